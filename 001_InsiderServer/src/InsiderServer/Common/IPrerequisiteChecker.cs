@@ -1,0 +1,10 @@
+namespace InsiderServer.Common
+{
+    /// <summary>
+    /// Answers the client's Flash detection request.
+    /// </summary>
+    public interface IPrerequisiteChecker
+    {
+        bool IsFlashInstalled();
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using InsiderServer.Common;
+
+namespace InsiderServer.PC
+{
+    public class PrerequisiteChecker : IPrerequisiteChecker
+    {
+        public bool IsFlashInstalled()
+        {            
+            // Only checks that the Flash ActiveX ProgID is registered; the type is never
+            // instantiated, so a broken install still counts as present.
+            Type _type = Type.GetTypeFromProgID("ShockwaveFlash.ShockwaveFlash");
+            return _type != null;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+namespace FenvaVo
+{
+    public class FlashDetectRequestMessage : Message
+    {
+        /// <summary>
+        /// Goes through the base constructor and uses the default packet factory.
+        /// </summary>
+        public FlashDetectRequestMessage()
+        { }
+
+        public FlashDetectRequestMessage(IBasicPacketFactory packetFactory)
+            : base(packetFactory)
+        { }
+
+        public override byte[] ToBytes()
+        {
+            // Byte 2 is not set, so it keeps whatever the factory's packet held.
+            byte[] result = PacketFactory.GetBasicPacket();
+
+            result[0] = (byte)0x05;
+            result[1] = (byte)0x05;
+            result[3] = (byte)0x00;
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using FenvaVo;
+using IxvaBex.SplashScreens;
+using IxvaBex.Utilities;
+using Microsoft.Xna.Framework;
+
+namespace IxvaBex
+{
+	/// <summary>
+	/// Keeps one Effect per variant in _effectsStore and three four-slot arrays that point into it.
+	/// Switching voices only repoints array entries and never creates new Effect objects.
+	/// </summary>
+	public class EffectsManager
+	{
+			#region PROPERTIES
+			public static EffectsManager Instance
+			{
+					get
+					{
+							// The lock stops two threads from each building an instance, which
+							// would run the constructor and signal the splash screen twice.
+							lock (m_padlock)
+							{
+									if (m_FxManInstance == null)
+									{
+											m_FxManInstance = new EffectsManager();
+									}
+									return m_FxManInstance;
+							}
+					}
+			}
+			#endregion PROPERTIES
+
+			#region PUBLIC METHODS
+			public Effect GetEffect(Patch.EffectTypes effectType, int nSlotNumber)
+			{
+					// would be better to throw an ArgumentOutOfRange Exception but that would require	wrapping pretty much all the 
+					// GUI existing code in try / catch blocks
+					if (nSlotNumber < 0 || nSlotNumber > 3)
+					{
+							// Slots run 0 to 3 to match the four-element arrays. An out-of-range
+							// slot or unknown type yields null, so callers must test the result.
+							return null;
+					}
+
+					if (effectType == Patch.EffectTypes.Modulation)
+					{
+							return _modulations[nSlotNumber];
+					}
+					else if (effectType == Patch.EffectTypes.Delay)
+					{
+							return _delays[nSlotNumber];
+					}
+					else if (effectType == Patch.EffectTypes.Reverb)
+					{
+							return _reverbs[nSlotNumber];
+					}
+					else if (effectType == Patch.EffectTypes.Distortion)
+					{
+							// Distortions share _reverbs, which SetDistortions overwrites for bass
+							// voices. Reverb and Distortion therefore both return whatever that
+							// array holds at the moment.
+							return _reverbs[nSlotNumber];
+					}
+					
+					return null;
+			}
+
+			public void SwitchEffectsIfNeeded(int voice, bool bIsSecondGeneration = false)
+			{
+					if (Patch.IsBassVoice(voice))
+					{
+							SwitchToBassEffects();
+					}
+					else
+					{
+							SwitchToRegularEffects(bIsSecondGeneration);
+					}
+			}
+
+			public void SetEffectVariants(Patch currentPatch)
+			{
+					// The slot number given here alone fixes the position. SetEffectVariant picks
+					// the array from the variant's enum range.
+					SetEffectVariant(currentPatch.PhaserType, 0);	
+					SetEffectVariant(currentPatch.FlangerType, 1);
+					SetEffectVariant(currentPatch.ChorusType, 2);
+					SetEffectVariant(currentPatch.TremoloType, 3);
+			
+					SetEffectVariant(currentPatch.LinearType, 0);
+					SetEffectVariant(currentPatch.AnalogueType, 1);
+					SetEffectVariant(currentPatch.TapeType, 2);
+					SetEffectVariant(currentPatch.MultiType, 3);
+
+					SetEffectVariant(currentPatch.RoomType, 0);
+					SetEffectVariant(currentPatch.HallType, 1);
+					SetEffectVariant(currentPatch.SpringType, 2);
+					SetEffectVariant(currentPatch.PlateType, 3);
+			}
+
+			public int GetSlotForEffect(IEffectPatch effectPatch)
+			{
+					// The Dictionary indexer throws KeyNotFoundException for any variant not added
+					// in the constructor.
+					return _effectsStore[effectPatch.EffectVariant].PreferredSlot;
+			}
+			#endregion PUBLIC METHODS
+
+			#region PRIVATE METHODS
+			private EffectsManager()
+			{
+					// The third value is the preferred slot. Bass and second-generation variants
+					// use slot 1 or 2, the positions they take over in _modulations.
+					_effectsStore[Patch.EffectVariants.ModPhaser] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ModPhaser, 0, "MIX", "DEPTH", "SPEED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.ModFlanger] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ModFlanger, 1, "F' BACK", "DEPTH", "SPEED", "MANUAL");
+					_effectsStore[Patch.EffectVariants.ModChorus] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ModChorus, 2, "MIX", "DEPTH", "SPEED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.ModTremolo] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ModTremolo, 3, "PITCH", "DEPTH", "SPEED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.BassFilthy] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.BassFilthy, 1, "SENS.", "DEPTH", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.SomartUwah] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.SomartUwah, 1, "MORPH", "MIX", "SPEED", "DEPTH");
+					_effectsStore[Patch.EffectVariants.SomartPitch] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.SomartPitch, 2, "PITCH", "MIX", "UNUSED", "UNUSED");
+
+					_effectsStore[Patch.EffectVariants.DelayLinear] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.DelayLinear, 0, "F' BACK", "LEVEL", "TIME", "UNUSED");
+					_effectsStore[Patch.EffectVariants.DelayAnalogue] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.DelayAnalogue, 1, "F' BACK", "LEVEL", "TIME", "UNUSED");
+					_effectsStore[Patch.EffectVariants.DelayTape] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.DelayTape, 2, "F' BACK", "LEVEL", "TIME", "UNUSED");
+					_effectsStore[Patch.EffectVariants.DelayMulti] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.DelayMulti, 3, "F' BACK", "LEVEL", "TIME", "UNUSED");
+					
+					_effectsStore[Patch.EffectVariants.ReverbRoom] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.ReverbRoom, 0, "SIZE", "LEVEL", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.ReverbHall] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.ReverbHall, 1, "SIZE", "LEVEL", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.ReverbSpring] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.ReverbSpring, 2, "SIZE", "LEVEL", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.ReverbPlate] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.ReverbPlate, 3, "SIZE", "LEVEL", "UNUSED", "UNUSED");
+			
+					_effectsStore[Patch.EffectVariants.DistFulldrive3] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.DistFulldrive3, 0, "BLEND", "GAIN", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.DistBassCrusher] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.DistBassCrusher, 1, "BLEND", "GAIN", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.DistBassBrute] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.DistBassBrute, 2, "BLEND", "GAIN", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.DistBassSHE] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.DistBassSHE, 3, "BLEND", "GAIN", "UNUSED", "UNUSED");
+
+					// The arrays start with the regular guitar set. SwitchEffectsIfNeeded and
+					// SetEffectVariants repoint entries later.
+					_modulations[0] = _effectsStore[Patch.EffectVariants.ModPhaser];
+					_modulations[1] = _effectsStore[Patch.EffectVariants.ModFlanger];
+					_modulations[2] = _effectsStore[Patch.EffectVariants.ModChorus];
+					_modulations[3] = _effectsStore[Patch.EffectVariants.ModTremolo];
+
+					_delays[0] = _effectsStore[Patch.EffectVariants.DelayLinear];
+					_delays[1] = _effectsStore[Patch.EffectVariants.DelayAnalogue];
+					_delays[2] = _effectsStore[Patch.EffectVariants.DelayTape];
+					_delays[3] = _effectsStore[Patch.EffectVariants.DelayMulti];
+
+					SetReverbs();	
+					// This is signalled only after every effect exists, because the first read of
+					// Instance is what runs this constructor.
+					SplashScreenController.EffectCreationCompleted();
+					m_bInitialised = true;
+			}
+
+			private void SetReverbs()
+			{
+					_reverbs[0] = _effectsStore[Patch.EffectVariants.ReverbRoom];
+					_reverbs[1] = _effectsStore[Patch.EffectVariants.ReverbHall];
+					_reverbs[2] = _effectsStore[Patch.EffectVariants.ReverbSpring];
+					_reverbs[3] = _effectsStore[Patch.EffectVariants.ReverbPlate];
+			}
+
+			private void SetDistortions()
+			{
+					_reverbs[0] = _effectsStore[Patch.EffectVariants.DistFulldrive3];
+					_reverbs[1] = _effectsStore[Patch.EffectVariants.DistBassCrusher];
+					_reverbs[2] = _effectsStore[Patch.EffectVariants.DistBassBrute];
+					_reverbs[3] = _effectsStore[Patch.EffectVariants.DistBassSHE];
+			}
+
+			private void SwitchToRegularEffects(bool bIsSecondGeneration = false)
+			{
+					SetReverbs();
+
+					if (bIsSecondGeneration)
+					{
+							// Second-generation voices replace slots 1 and 2. Slots 0 and 3 are
+							// left as they are.
+							_modulations[1] = _effectsStore[Patch.EffectVariants.SomartUwah];
+							_modulations[2] = _effectsStore[Patch.EffectVariants.SomartPitch];
+							return;
+					}
+
+					// Slots 1 and 2 are restored explicitly because an earlier bass or
+					// second-generation switch may have replaced them.
+					_modulations[1] = _effectsStore[Patch.EffectVariants.ModFlanger];
+					_modulations[2] = _effectsStore[Patch.EffectVariants.ModChorus];
+			}
+
+			private void SwitchToBassEffects()
+			{
+					// Only slot 1 of the modulations changes here. Slot 2 keeps whatever effect it
+					// held before.
+					SetDistortions();
+					_modulations[1] = _effectsStore[Patch.EffectVariants.BassFilthy];
+			}
+
+			private void SetEffectVariant(Patch.EffectVariants effectVariant, int nSlotNum)
+			{
+					// This depends on the enum declaring every reverb after every delay and every
+					// delay after every modulation. The checks run from the highest bound down,
+					// and variants below ModPhaser change nothing.
+					if (effectVariant >= Patch.EffectVariants.ReverbRoom)
+					{
+							_reverbs[nSlotNum] = _effectsStore[effectVariant];
+					}
+					else if (effectVariant >= Patch.EffectVariants.DelayLinear)
+					{
+							_delays[nSlotNum] = _effectsStore[effectVariant];
+					}
+					else if (effectVariant >= Patch.EffectVariants.ModPhaser)
+					{
+							_modulations[nSlotNum] = _effectsStore[effectVariant];
+					}
+			}
+
+			private Effect CreateEffect(Patch.EffectTypes enType, Patch.EffectVariants enVariant, int preferredSlot, string szControl1Name, string szControl2Name, string szControl3Name = "UNUSED", string szControl4Name = "UNUSED")
+			{
+					return new Effect
+					{
+							EffectType = enType,
+							EffectVariant = enVariant,
+							PreferredSlot = preferredSlot,
+							EffectName = Enumeration.GetDescription(enVariant),
+							Control1Name = szControl1Name,
+							Control2Name = szControl2Name,
+							Control3Name = szControl3Name,
+							Control4Name = szControl4Name
+					};
+			}
+			#endregion PRIVATE METHODS
+			
+			#region PARAMETERS
+
+			private static EffectsManager m_FxManInstance = null;
+			private static readonly object m_padlock = new object();
+
+			private bool m_bInitialised = false;
+
+			private Dictionary<Patch.EffectVariants, Effect> _effectsStore = new Dictionary<Patch.EffectVariants, Effect>();
+			private Effect[] _modulations = new Effect[4];
+			private Effect[] _delays = new Effect[4];
+			private Effect[] _reverbs = new Effect[4];
+			#endregion PARAMETERS
+	}
+}
