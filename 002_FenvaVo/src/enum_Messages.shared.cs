@@ -154,6 +154,10 @@ namespace FenvaVo
     public enum enMessageType
     {
         /// <summary>
+        /// A packet whose first byte is 0 is a no-op and is dropped unread.
+        /// </summary>
+        NULL = 0x00,
+        /// <summary>
         /// Implicit values run 1 to 9 up to Tuner; the explicit codes after that leave gaps.
         /// </summary>
         Coefficient_List = 0x01,

@@ -50,8 +50,8 @@ namespace InsiderServer.Common
                 Directory.CreateDirectory(szDirectoryToMonitor);
             }
 
-            // The filter given to the constructor is not applied; every file raises events.
-            fileWatcher = new FileSystemWatcher(szDirectoryToMonitor, "*.*");
+            // Only files that match the filter raise events.
+            fileWatcher = new FileSystemWatcher(szDirectoryToMonitor, szFileTypeFilter);
 
             // Add event handlers.
             fileWatcher.Created += fileWatcher_Created;

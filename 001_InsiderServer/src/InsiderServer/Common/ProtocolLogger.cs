@@ -45,7 +45,8 @@ namespace InsiderServer.Common
         private void SetCorrectLogger(bool shouldLog)
         {
             // Each switch to on creates a new FileLogging, which truncates the log file; the
-            // previous instance is replaced without being disposed.
+            // previous instance is disposed first, so its file is closed and can be opened again.
+            (_logger as IDisposable)?.Dispose();
             _logger = shouldLog ? new FileLogging() : (Logging)new NoLogging();
         }
 

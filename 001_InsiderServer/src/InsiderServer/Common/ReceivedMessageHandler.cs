@@ -35,6 +35,7 @@ namespace InsiderServer.Common
 
             public System.Net.Sockets.Socket CurrentSocket { get; private set; }
             public byte[] DataBuffer { get; private set; }
+            public int BytesReceived { get; set; }
         }
 
         private IUsbInterface _usbInterface;
@@ -95,9 +96,23 @@ namespace InsiderServer.Common
             {
                 SocketPacket theSockId = (SocketPacket)asyn.AsyncState ;
                 SocketError errorCode;
-                // The byte count and error code are not checked; the whole buffer is parsed even
-                // after a short read.
-                theSockId.CurrentSocket.EndReceive(asyn, out errorCode);
+                int bytesReceived = theSockId.CurrentSocket.EndReceive(asyn, out errorCode);
+                // No bytes, or an error, means the client has gone.
+                if (bytesReceived == 0 || errorCode != SocketError.Success)
+                {
+                    theSockId.CurrentSocket.Close();
+                    OnClientDisconnected();
+                    return;
+                }
+                // A short read is parsed only once the rest of the buffer has arrived.
+                theSockId.BytesReceived += bytesReceived;
+                if (theSockId.BytesReceived < theSockId.DataBuffer.Length)
+                {
+                    theSockId.CurrentSocket.BeginReceive(theSockId.DataBuffer, theSockId.BytesReceived,
+                        theSockId.DataBuffer.Length - theSockId.BytesReceived,
+                        SocketFlags.None, pfnWorkerCallBack, theSockId);
+                    return;
+                }
                 HandleReceivedData(theSockId);
             }
             catch (Exception ex)
@@ -172,8 +187,8 @@ namespace InsiderServer.Common
         static bool IsPacketUnfinished(byte[] buffer)
         {
             return
-                buffer[0] == (byte) kPacketType.ecPacketTypeLarge &&
-                buffer[1] == (byte) enLargePacketMessageId.eMessageLargeMessage &&
+                buffer[0] == (byte) enMessageType.GUI_Internal &&
+                buffer[1] == (byte) enGuiInternalMessageID.LogMessage &&
                 CalculateRemainingDataSize(buffer) > 0;
         }
 
@@ -189,14 +204,14 @@ namespace InsiderServer.Common
         private void ParseIncomingMessage(byte[] buffer)
         {
             // No-op packets are dropped unlogged.
-            if (buffer[0] == (byte)kPacketType.ecPacketTypeNoop)
+            if (buffer[0] == (byte)enMessageType.NULL)
             {
                 return;
             }
 
-            EldarelLogger.Log("SOCKETRX: " + EldarelLogger.FormatBytes(buffer,numberOfBytesToSkip: 6));
+            EldarelLogger.Log("SOCKETRX: " + EldarelLogger.FormatBytes(buffer, count: 6));
 
-            if (buffer[0] == (byte)kPacketType.ecPacketTypeInternal)
+            if (buffer[0] == (byte)enMessageType.GUI_Internal)
             {
                 ParseMessage(buffer);
             }
@@ -214,17 +229,17 @@ namespace InsiderServer.Common
         {
             switch (buffer[1])
             {
-                case (byte)enCoreApplicationMessageId.eLoggingStateChangedMessage:
+                case (byte)enGuiInternalMessageID.LoggingState:
                     {
                         ParseLoggingState(buffer);
                         break;
                     }
-                case (byte)enCoreApplicationMessageId.eCoreApplicationLogMessage:
+                case (byte)enGuiInternalMessageID.LogMessage:
                     {
                         ParseLogMessage(buffer);
                         break;
                     }
-                case (byte)enCoreApplicationMessageId.eFlashDetectRequestMessage:
+                case (byte)enGuiInternalMessageID.IsFlashInstalled:
                 {
                     ParseIsFlashInstalledMessage(buffer);
                     break;

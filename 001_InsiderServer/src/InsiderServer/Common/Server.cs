@@ -193,22 +193,22 @@ namespace InsiderServer.Common
             {
                 case WatcherChangeTypes.Created:
                     {
-                        SendPatchDirectoryChanged(enGuiInternalMessageID.ePatchDirectoryChanged, enFileChangeTypeMessageID.eFileChangeTypeCreated, e.FileName);
+                        SendPatchDirectoryChanged(enGuiInternalMessageID.PatchesDirectoryChanged, enFileChangeTypeMessageID.FileCreated, e.FileName);
                         break;
                     }
                 case WatcherChangeTypes.Deleted:
                     {
-                        SendPatchDirectoryChanged(enGuiInternalMessageID.ePatchDirectoryChanged, enFileChangeTypeMessageID.eFileChangeTypeDeleted, e.FileName);
+                        SendPatchDirectoryChanged(enGuiInternalMessageID.PatchesDirectoryChanged, enFileChangeTypeMessageID.FileDeleted, e.FileName);
                         break;
                     }
                 case WatcherChangeTypes.Renamed:
                     {
-                        SendPatchDirectoryChanged(enGuiInternalMessageID.ePatchDirectoryChanged, enFileChangeTypeMessageID.eFileChangeTypeRenamed, e.FileName);
+                        SendPatchDirectoryChanged(enGuiInternalMessageID.PatchesDirectoryChanged, enFileChangeTypeMessageID.FileRenamed, e.FileName);
                         break;
                     }
                 case WatcherChangeTypes.Changed:
                     {
-                        SendPatchDirectoryChanged(enGuiInternalMessageID.ePatchDirectoryChanged, enFileChangeTypeMessageID.eFileChangeTypeContentsChanged, e.FileName);
+                        SendPatchDirectoryChanged(enGuiInternalMessageID.PatchesDirectoryChanged, enFileChangeTypeMessageID.FileChanged, e.FileName);
                         break;
                     }
             }
@@ -223,22 +223,22 @@ namespace InsiderServer.Common
             {
                 case WatcherChangeTypes.Created:
                     {
-                        SendPatchDirectoryChanged(enGuiInternalMessageID.eEffectsDirectoryChanged , enFileChangeTypeMessageID.eFileChangeTypeCreated, e.FileName);
+                        SendPatchDirectoryChanged(enGuiInternalMessageID.EffectsDirectoryChanged , enFileChangeTypeMessageID.FileCreated, e.FileName);
                         break;
                     }
                 case WatcherChangeTypes.Deleted:
                     {
-                        SendPatchDirectoryChanged(enGuiInternalMessageID.eEffectsDirectoryChanged , enFileChangeTypeMessageID.eFileChangeTypeDeleted, e.FileName);
+                        SendPatchDirectoryChanged(enGuiInternalMessageID.EffectsDirectoryChanged , enFileChangeTypeMessageID.FileDeleted, e.FileName);
                         break;
                     }
                 case WatcherChangeTypes.Renamed:
                     {
-                        SendPatchDirectoryChanged(enGuiInternalMessageID.eEffectsDirectoryChanged , enFileChangeTypeMessageID.eFileChangeTypeRenamed, e.FileName);
+                        SendPatchDirectoryChanged(enGuiInternalMessageID.EffectsDirectoryChanged , enFileChangeTypeMessageID.FileRenamed, e.FileName);
                         break;
                     }
                 case WatcherChangeTypes.Changed:
                     {
-                        SendPatchDirectoryChanged(enGuiInternalMessageID.eEffectsDirectoryChanged , enFileChangeTypeMessageID.eFileChangeTypeContentsChanged, e.FileName);
+                        SendPatchDirectoryChanged(enGuiInternalMessageID.EffectsDirectoryChanged , enFileChangeTypeMessageID.FileChanged, e.FileName);
                         break;
                     }
             }
@@ -262,10 +262,10 @@ namespace InsiderServer.Common
             byte[] byArrPID = BitConverter.GetBytes(devicePID);
             m_random.NextBytes(byArrSendPacket);
 
-            byArrSendPacket[0] = (byte)kPacketType.ecPacketTypeInternal;
-            byArrSendPacket[1] = (byte)enGuiInternalMessageID.eDeviceConnectionChangedMessage;
+            byArrSendPacket[0] = (byte)enMessageType.GUI_Internal;
+            byArrSendPacket[1] = (byte)enGuiInternalMessageID.UsbConnectionState;
             byArrSendPacket[2] = (byte)0;
-            byArrSendPacket[3] = (byte)kPacketType.ecPacketTypeInternal;
+            byArrSendPacket[3] = (byte)enMessageType.GUI_Internal;
             byArrSendPacket[4] = Convert.ToByte(bState);
             Array.Copy(byArrPID, 0, byArrSendPacket, 5, byArrPID.Length);
             SendData(byArrSendPacket);
@@ -294,7 +294,7 @@ namespace InsiderServer.Common
                 Array.Resize(ref byArrFilename, 60);
             }
 
-            byArrSendPacket[0] = (byte)kPacketType.ecPacketTypeInternal;
+            byArrSendPacket[0] = (byte)enMessageType.GUI_Internal;
             byArrSendPacket[1] = Convert.ToByte(enDirectoryChangedID);
             byArrSendPacket[2] = Convert.ToByte(enFileChangeTypeID);
             byArrSendPacket[3] = Convert.ToByte(byArrFilename.Length);
