@@ -4,13 +4,15 @@ using System.IO.IsolatedStorage;
 using System.Windows.Input;
 using System.Diagnostics;
 using System.Reflection;
+using System.ComponentModel;
 
-using FenvaVo.Classes;
 
 using IxvaBex.SplashScreens;
 using IxvaBex.USB;
 using IxvaBex.Logging;
 using IxvaBex.Utilities;
+// WPF also has a System.Windows.SplashScreen; the start-up splash is the client's own.
+using SplashScreen = IxvaBex.SplashScreens.SplashScreen;
 
 namespace IxvaBex
 {

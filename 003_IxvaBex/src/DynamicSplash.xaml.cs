@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using FenvaVo.Events;
-using IxvaBex.Resources.Languages;
 using IxvaBex.SplashScreens;
 using IxvaBex.Utilities;
 

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using IxvaBex.PatchData;
+using FenvaVo.Utilities;
 using IxvaBex.Utilities;
 using FenvaVo;
 using IxvaBex.XML;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using FenvaVo;
 using IxvaBex.SplashScreens;
+using FenvaVo.Utilities;
 using IxvaBex.Utilities;
 using Microsoft.Xna.Framework;
 

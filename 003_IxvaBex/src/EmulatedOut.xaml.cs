@@ -7,6 +7,7 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using IxvaBex.USB;
+using FenvaVo.Utilities;
 using IxvaBex.Utilities;
 using FenvaVo;
 

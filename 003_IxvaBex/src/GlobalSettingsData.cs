@@ -4,7 +4,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 
-using IxvaBex.Attributes;
 using IxvaBex.Interfaces;
 using IxvaBex.USB;
 using FenvaVo;
@@ -766,7 +765,7 @@ namespace IxvaBex
             set
             {
                 m_FootswitchPatchA = value;
-                if (m_ampConnection.CurrentAmpRange == Amp.Amps.Kennet)
+                if (m_ampConnection.CurrentAmpRange == FenvaVo.Amp.Amps.Kennet)
                 {
                     m_enFS12ButtonD = (enKennetFootcontrollerData)Utilities.BitwiseHelper.GetHiNibble(m_FootswitchPatchA, true);
                     m_enFS12ButtonE = (enKennetFootcontrollerData)Utilities.BitwiseHelper.GetLoNibble(m_FootswitchPatchA);
@@ -788,7 +787,7 @@ namespace IxvaBex
             set
             {
                 m_FootswitchPatchB = value;
-                if (m_ampConnection.CurrentAmpRange == Amp.Amps.Kennet)
+                if (m_ampConnection.CurrentAmpRange == FenvaVo.Amp.Amps.Kennet)
                 {
                     m_enFS13ButtonA = (enKennetFootcontrollerData)Utilities.BitwiseHelper.GetHiNibble(m_FootswitchPatchB, true);
                     m_enFS13ButtonB = (enKennetFootcontrollerData)Utilities.BitwiseHelper.GetLoNibble(m_FootswitchPatchB);

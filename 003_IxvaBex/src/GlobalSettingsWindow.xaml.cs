@@ -5,7 +5,7 @@ using System.Windows.Media;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using FenvaVo.Patch;
+using static FenvaVo.Patch;
 using FenvaVo.Amp;
 using IxvaBex.USB;
 using IxvaBex.Logging;

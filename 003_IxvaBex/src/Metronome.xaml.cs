@@ -10,6 +10,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using FenvaVo;
 using Microsoft.Xna.Framework.Audio;
+using FenvaVo.Utilities;
 using IxvaBex.Utilities;
 
 namespace IxvaBex

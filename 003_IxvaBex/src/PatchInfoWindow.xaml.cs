@@ -9,11 +9,10 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using IxvaBex.Logging;
 using IxvaBex.PatchData;
-using IxvaBex.UserControls;
+using FenvaVo.Utilities;
 using IxvaBex.Utilities;
 using IxvaBex.XML;
 using FenvaVo;
-using FenvaVo.Classes;
 using IxvaBex.USB;
 using System.Collections.Generic;
 

@@ -317,7 +317,7 @@ namespace IxvaBex
 
                 FocusedEffect = (Patch.FocusedEffects)m_ampConnection.GetParameter(enParameterMessageID.eFocus),
 
-                FirmwareVersion = (m_ampConnection.CurrentAmpRange == Amp.Amps.Kennet) ? "2" : "1"
+                FirmwareVersion = (m_ampConnection.CurrentAmpRange == FenvaVo.Amp.Amps.Kennet) ? "2" : "1"
             };
 
             return patch;
@@ -1999,7 +1999,7 @@ namespace IxvaBex
         private void CorrectPatchVolumeIfIDCore(Patch patchCopy)
         {
             //this check added due to error with patch storage
-            if (m_ampConnection.CurrentAmpRange == Amp.Amps.IDCore || m_ampConnection.CurrentAmpRange == Amp.Amps.GLEMRange)
+            if (m_ampConnection.CurrentAmpRange == FenvaVo.Amp.Amps.IDCore || m_ampConnection.CurrentAmpRange == FenvaVo.Amp.Amps.GLEMRange)
             {
                 //its broken because the amp doesn't send the volume back for IDCore properly for this event...
                 patchCopy.Volume = m_ampConnection.GetParameter(enParameterMessageID.eVolume);

@@ -7,7 +7,7 @@ namespace FenvaVo.Utilities
 {
     public static class Enumeration
     {
-        public static string GetDescription(Enum value)
+        public static string GetDescription(this Enum value)
         {
             // Combined flag values and undefined numbers have no matching field, so their ToString
             // text is returned.

@@ -19,6 +19,8 @@ using IxvaBex.SplashScreens;
 using FenvaVo;
 using FenvaVo.Amp;
 using FenvaVo.Utilities;
+// Full .NET also has System.IO.ErrorEventArgs; the events here carry the library's.
+using ErrorEventArgs = FenvaVo.ErrorEventArgs;
 
 namespace IxvaBex.Amp
 {

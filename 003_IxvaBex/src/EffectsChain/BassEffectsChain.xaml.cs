@@ -5,19 +5,10 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using FenvaVo;
-using FenvaVo.Patch;
-using IxvaBex.EffectsChain.UI_Controls.CustomPopups;
+using static FenvaVo.Patch;
 using IxvaBex.Interfaces;
+using FenvaVo.Utilities;
 using IxvaBex.Utilities;
-using IxvaBex.Utilities.CrossThreadUI;
-using IxvaBex.Utilities.Taldatec;
-using FenvaVo.Controls;
-using IxvaBex.UI_Controls;
-using IxvaBex.UI_Controls.Controls;
-using IxvaBex.UI_Controls.Effects.Knobs.Sliders;
-using IxvaBex.UI_Controls.Effects.Knobs.Switches;
-using IxvaBex.UI_Controls.Effects.BassModulation;
-using Fenlano.SINGLE;
 
 #endregion
 

@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using IxvaBex.Interfaces;
-using FenvaVo.Patch;
+using static FenvaVo.Patch;
 using FenvaVo;
 using IxvaBex.Utilities;
 using FenvaVo.Amp;
@@ -622,7 +622,7 @@ namespace IxvaBex.EffectsChain
         {
             foreach (IEldarelControl control in Controls)
             {
-                if (control.ControlType == enEldarelControl.knb)
+                if (control.ControlType == ControlTypeEnum.KNOB)
                 {
                     Knob knob = control as Knob;
 

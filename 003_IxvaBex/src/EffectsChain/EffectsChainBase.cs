@@ -148,7 +148,7 @@ namespace IxvaBex.EffectsChain {
                     }
 
                     // Controls that are neither Knob nor BUTTON are left untouched.
-                    if (control.ControlType == ControlTypeEnum.Knob)
+                    if (control.ControlType == ControlTypeEnum.KNOB)
                     {
                         UpdateKnob(control);
                     }

@@ -626,7 +626,7 @@ namespace IxvaBex.EffectsChain
         {
             foreach (IEldarelControl control in Controls)
             {
-                if (control.ControlType == enControlType.KNOB)
+                if (control.ControlType == ControlTypeEnum.KNOB)
                 {
                     // knob is declared inside the loop, so each queued lambda captures its own
                     // knob.

@@ -2,8 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using FenvaVo.Patch;
-using FenvaVo.Voicings;
+using static FenvaVo.Patch;
 
 namespace IxvaBex.EffectsChain
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using FenvaVo;
 using System.Reflection;
-using FenvaVo.Classes;
 using IxvaBex;
 
 namespace IxvaBex.FirmwareUpgrade

@@ -167,7 +167,7 @@ namespace IxvaBex.PatchData
 			// silently ignored.
 			if ( nTargetPatch > 0 && nTargetPatch <= m_lstLibraryPatchNames.Count )
 			{
-				if ( AmpConnection.Instance.CurrentAmpRange == Amp.Amps.Kennet )
+				if ( AmpConnection.Instance.CurrentAmpRange == FenvaVo.Amp.Amps.Kennet )
 				{
 					patch.FirmwareVersion = "2";
 					patch.FlangerType = Patch.EffectVariants.FlangerClassic;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using IxvaBex.DigitalAnalog;
 
 namespace IxvaBex.SplashScreens
 {

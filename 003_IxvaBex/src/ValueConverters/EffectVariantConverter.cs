@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Controls;
+using FenvaVo.Utilities;
 using IxvaBex.Utilities;
 using FenvaVo;
 
