@@ -595,6 +595,11 @@ namespace FenvaVo
         public ModTypes CurrentMod { get { return m_enCurrentMod; } set { m_enCurrentMod = value; } }
         public DlyTypes CurrentDly { get { return m_enCurrentDly; } set { m_enCurrentDly = value; } }
         public RvbTypes CurrentRvb { get { return m_enCurrentRvb; } set { m_enCurrentRvb = value; } }
+        /// <summary>
+        /// Distortion shares the reverb field (see ApplyEffectPatchParameters and CurrentRvbDisplay), so
+        /// it is saved, sent and compared as CurrentRvb.
+        /// </summary>
+        public DistTypes CurrentDist { get { return (DistTypes)m_enCurrentRvb; } set { m_enCurrentRvb = (RvbTypes)value; } }
 
         /// <summary>
         /// Returns the pedal-floor name for the current modulation, or OFF when modulation is

@@ -129,6 +129,8 @@ namespace FenvaVo
         /// dsp will reset and return response of current sequence number
         /// </summary>
         COMMAND_DSP_RESET,
+
+        eSystemTimerTimedOut = -2,  /// the firmware timer ran out with no segment started; the code gives no value, -2 is one no other state has
     }
 
     /// <summary>
@@ -169,6 +171,7 @@ namespace FenvaVo
         Startup_Handshake,
         Settings,
         Tuner,
+        StandbyStatus = 0x0a,       /// byte 1 non-zero while the amp is busy (shows the wait splash); the code gives no value, 0x0a is one no other type has
         Model_Select = 0x0d,
         Audio_Controls = 0x0f,
         Firmware_Reserved = 0x80,
@@ -265,7 +268,15 @@ namespace FenvaVo
         /// <summary>
         /// Marks the count of parameters, not a real parameter.
         /// </summary>
-        END_PARAMETERS
+        END_PARAMETERS,
+
+        /// <summary>
+        /// Not parameters of the amp: IDs the client's controls skip or start with. The code gives
+        /// them no value; they follow END_PARAMETERS, where no parameter is.
+        /// </summary>
+        EFX_On_Off,
+        LED_BUTTON_CON,
+        FOOTSWITCH_VALUE,
     };
     
     /// <summary>
@@ -348,6 +359,13 @@ namespace FenvaVo
         UsbInToLineOutWidth = 0x27,
         UsbInToUsbOutWidth = 0x28,
         SpeakerMute = 0x29,
+        /// <summary>
+        /// Super wide stereo of each effect, Off 25 or On 100. The code gives no IDs; these are the
+        /// next ones no other setting has.
+        /// </summary>
+        Delay_SuperWide = 0x2A,
+        Modulation_SuperWide = 0x2B,
+        Reverb_SuperWide = 0x2C,
     };
 
     public enum enTunerMessageID
