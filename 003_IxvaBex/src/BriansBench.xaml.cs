@@ -21,7 +21,7 @@ namespace IxvaBex
         bool m_bFat = false;
         bool m_bHotBias = false;
         bool m_bSolidStateRectifier = false;
-        Patch.TVPs m_enTVPSetting = Patch.TVPs.TVP3;
+        Patch.TVPs m_enTVPSetting = Patch.TVPs.TVP_EL34;
         bool m_bTVPOn = false;
                 
         ImageBrush imgbrToggleUp = new ImageBrush();
@@ -134,17 +134,17 @@ namespace IxvaBex
                 {
                     switch (m_enTVPSetting)
                     {
-                        case Patch.TVPs.TVP1:
+                        case Patch.TVPs.TVP_EL84:
                             break;
-                        case Patch.TVPs.TVP2:
+                        case Patch.TVPs.TVP_6V6:
                             break;
-                        case Patch.TVPs.TVP3:
+                        case Patch.TVPs.TVP_EL34:
                             break;
-                        case Patch.TVPs.TVP4:
+                        case Patch.TVPs.TVP_KT66:
                             break;
-                        case Patch.TVPs.TVP5:
+                        case Patch.TVPs.TVP_6L6:
                             break;
-                        case Patch.TVPs.TVP6:
+                        case Patch.TVPs.TVP_KT88:
                             break;
                     }
                 }

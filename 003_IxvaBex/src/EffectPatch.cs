@@ -180,11 +180,11 @@ namespace IxvaBex
                     // variant.
                     if (patch.FirmwareVersion == "1")
                     {
-                        EffectVariant = patch.IsBassVoice() ? Patch.EffectVariants.BassFlanger : patch.FlangerType;
+                        EffectVariant = patch.IsBassVoice() ? Patch.EffectVariants.Envelope : patch.FlangerType;
                     }
                     else
                     { 
-                        EffectVariant = Patch.EffectVariants.SmoothFlanger; 
+                        EffectVariant = Patch.EffectVariants.ChorusFlanger; 
                     }
                     break;
 
@@ -196,7 +196,7 @@ namespace IxvaBex
                     else
                     {
 
-                        EffectVariant = Patch.EffectVariants.SmoothChorus;
+                        EffectVariant = Patch.EffectVariants.Octaver;
                     }
                     break;
 
@@ -233,7 +233,7 @@ namespace IxvaBex
                     EffectVariant = patch.LinearType;
                     break;
 
-                case Patch.DlyTypes.Analog:
+                case Patch.DlyTypes.Analogue:
                     EffectVariant = patch.AnalogueType;
                     break;
 
@@ -312,22 +312,22 @@ namespace IxvaBex
 
         private void CreateDistortionEffectPatch(Patch patch)
         {
-            switch (patch.CurrentRvb)
+            switch (patch.CurrentDist)
             {
-                case Patch.DistTypes.Pure:
-                    EffectVariant = Patch.EffectVariants.PureDist;
+                case Patch.DistTypes.Drive:
+                    EffectVariant = Patch.EffectVariants.Drive;
                     break;
 
-                case Patch.DistTypes.Stomper:
-                    EffectVariant = Patch.EffectVariants.StompDist;
+                case Patch.DistTypes.Dist:
+                    EffectVariant = Patch.EffectVariants.Dist;
                     break;
 
                 case Patch.DistTypes.Modern:
-                    EffectVariant = Patch.EffectVariants.ModernDist;
+                    EffectVariant = Patch.EffectVariants.Modern;
                     break;
 
-                case Patch.DistTypes.Shred:
-                    EffectVariant = Patch.EffectVariants.ShredDist;
+                case Patch.DistTypes.Fuzz:
+                    EffectVariant = Patch.EffectVariants.Fuzz;
                     break;
             }
 

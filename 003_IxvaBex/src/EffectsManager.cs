@@ -113,40 +113,40 @@ namespace IxvaBex
 			{
 					// The third value is the preferred slot. Bass and second-generation variants
 					// use slot 1 or 2, the positions they take over in _modulations.
-					_effectsStore[Patch.EffectVariants.ModPhaser] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ModPhaser, 0, "MIX", "DEPTH", "SPEED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.ModFlanger] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ModFlanger, 1, "F' BACK", "DEPTH", "SPEED", "MANUAL");
-					_effectsStore[Patch.EffectVariants.ModChorus] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ModChorus, 2, "MIX", "DEPTH", "SPEED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.ModTremolo] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ModTremolo, 3, "PITCH", "DEPTH", "SPEED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.BassFilthy] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.BassFilthy, 1, "SENS.", "DEPTH", "UNUSED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.SomartUwah] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.SomartUwah, 1, "MORPH", "MIX", "SPEED", "DEPTH");
-					_effectsStore[Patch.EffectVariants.SomartPitch] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.SomartPitch, 2, "PITCH", "MIX", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstPhaser] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.FirstPhaser, 0, "MIX", "DEPTH", "SPEED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstFlanger] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.FirstFlanger, 1, "F' BACK", "DEPTH", "SPEED", "MANUAL");
+					_effectsStore[Patch.EffectVariants.FirstChorus] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.FirstChorus, 2, "MIX", "DEPTH", "SPEED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstTremolo] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.FirstTremolo, 3, "PITCH", "DEPTH", "SPEED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.Envelope] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.Envelope, 1, "SENS.", "DEPTH", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.ChorusFlanger] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.ChorusFlanger, 1, "MORPH", "MIX", "SPEED", "DEPTH");
+					_effectsStore[Patch.EffectVariants.Octaver] = CreateEffect(Patch.EffectTypes.Modulation, Patch.EffectVariants.Octaver, 2, "PITCH", "MIX", "UNUSED", "UNUSED");
 
-					_effectsStore[Patch.EffectVariants.DelayLinear] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.DelayLinear, 0, "F' BACK", "LEVEL", "TIME", "UNUSED");
-					_effectsStore[Patch.EffectVariants.DelayAnalogue] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.DelayAnalogue, 1, "F' BACK", "LEVEL", "TIME", "UNUSED");
-					_effectsStore[Patch.EffectVariants.DelayTape] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.DelayTape, 2, "F' BACK", "LEVEL", "TIME", "UNUSED");
-					_effectsStore[Patch.EffectVariants.DelayMulti] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.DelayMulti, 3, "F' BACK", "LEVEL", "TIME", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstLinear] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.FirstLinear, 0, "F' BACK", "LEVEL", "TIME", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstAnalogue] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.FirstAnalogue, 1, "F' BACK", "LEVEL", "TIME", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstTape] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.FirstTape, 2, "F' BACK", "LEVEL", "TIME", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstMulti] = CreateEffect(Patch.EffectTypes.Delay, Patch.EffectVariants.FirstMulti, 3, "F' BACK", "LEVEL", "TIME", "UNUSED");
 					
-					_effectsStore[Patch.EffectVariants.ReverbRoom] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.ReverbRoom, 0, "SIZE", "LEVEL", "UNUSED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.ReverbHall] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.ReverbHall, 1, "SIZE", "LEVEL", "UNUSED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.ReverbSpring] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.ReverbSpring, 2, "SIZE", "LEVEL", "UNUSED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.ReverbPlate] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.ReverbPlate, 3, "SIZE", "LEVEL", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstRoom] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.FirstRoom, 0, "SIZE", "LEVEL", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstHall] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.FirstHall, 1, "SIZE", "LEVEL", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstSpring] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.FirstSpring, 2, "SIZE", "LEVEL", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.FirstPlate] = CreateEffect(Patch.EffectTypes.Reverb, Patch.EffectVariants.FirstPlate, 3, "SIZE", "LEVEL", "UNUSED", "UNUSED");
 			
-					_effectsStore[Patch.EffectVariants.DistFulldrive3] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.DistFulldrive3, 0, "BLEND", "GAIN", "UNUSED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.DistBassCrusher] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.DistBassCrusher, 1, "BLEND", "GAIN", "UNUSED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.DistBassBrute] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.DistBassBrute, 2, "BLEND", "GAIN", "UNUSED", "UNUSED");
-					_effectsStore[Patch.EffectVariants.DistBassSHE] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.DistBassSHE, 3, "BLEND", "GAIN", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.Drive] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.Drive, 0, "BLEND", "GAIN", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.Dist] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.Dist, 1, "BLEND", "GAIN", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.Modern] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.Modern, 2, "BLEND", "GAIN", "UNUSED", "UNUSED");
+					_effectsStore[Patch.EffectVariants.Fuzz] = CreateEffect(Patch.EffectTypes.Distortion, Patch.EffectVariants.Fuzz, 3, "BLEND", "GAIN", "UNUSED", "UNUSED");
 
 					// The arrays start with the regular guitar set. SwitchEffectsIfNeeded and
 					// SetEffectVariants repoint entries later.
-					_modulations[0] = _effectsStore[Patch.EffectVariants.ModPhaser];
-					_modulations[1] = _effectsStore[Patch.EffectVariants.ModFlanger];
-					_modulations[2] = _effectsStore[Patch.EffectVariants.ModChorus];
-					_modulations[3] = _effectsStore[Patch.EffectVariants.ModTremolo];
+					_modulations[0] = _effectsStore[Patch.EffectVariants.FirstPhaser];
+					_modulations[1] = _effectsStore[Patch.EffectVariants.FirstFlanger];
+					_modulations[2] = _effectsStore[Patch.EffectVariants.FirstChorus];
+					_modulations[3] = _effectsStore[Patch.EffectVariants.FirstTremolo];
 
-					_delays[0] = _effectsStore[Patch.EffectVariants.DelayLinear];
-					_delays[1] = _effectsStore[Patch.EffectVariants.DelayAnalogue];
-					_delays[2] = _effectsStore[Patch.EffectVariants.DelayTape];
-					_delays[3] = _effectsStore[Patch.EffectVariants.DelayMulti];
+					_delays[0] = _effectsStore[Patch.EffectVariants.FirstLinear];
+					_delays[1] = _effectsStore[Patch.EffectVariants.FirstAnalogue];
+					_delays[2] = _effectsStore[Patch.EffectVariants.FirstTape];
+					_delays[3] = _effectsStore[Patch.EffectVariants.FirstMulti];
 
 					SetReverbs();	
 					// This is signalled only after every effect exists, because the first read of
@@ -157,18 +157,18 @@ namespace IxvaBex
 
 			private void SetReverbs()
 			{
-					_reverbs[0] = _effectsStore[Patch.EffectVariants.ReverbRoom];
-					_reverbs[1] = _effectsStore[Patch.EffectVariants.ReverbHall];
-					_reverbs[2] = _effectsStore[Patch.EffectVariants.ReverbSpring];
-					_reverbs[3] = _effectsStore[Patch.EffectVariants.ReverbPlate];
+					_reverbs[0] = _effectsStore[Patch.EffectVariants.FirstRoom];
+					_reverbs[1] = _effectsStore[Patch.EffectVariants.FirstHall];
+					_reverbs[2] = _effectsStore[Patch.EffectVariants.FirstSpring];
+					_reverbs[3] = _effectsStore[Patch.EffectVariants.FirstPlate];
 			}
 
 			private void SetDistortions()
 			{
-					_reverbs[0] = _effectsStore[Patch.EffectVariants.DistFulldrive3];
-					_reverbs[1] = _effectsStore[Patch.EffectVariants.DistBassCrusher];
-					_reverbs[2] = _effectsStore[Patch.EffectVariants.DistBassBrute];
-					_reverbs[3] = _effectsStore[Patch.EffectVariants.DistBassSHE];
+					_reverbs[0] = _effectsStore[Patch.EffectVariants.Drive];
+					_reverbs[1] = _effectsStore[Patch.EffectVariants.Dist];
+					_reverbs[2] = _effectsStore[Patch.EffectVariants.Modern];
+					_reverbs[3] = _effectsStore[Patch.EffectVariants.Fuzz];
 			}
 
 			private void SwitchToRegularEffects(bool bIsSecondGeneration = false)
@@ -179,15 +179,15 @@ namespace IxvaBex
 					{
 							// Second-generation voices replace slots 1 and 2. Slots 0 and 3 are
 							// left as they are.
-							_modulations[1] = _effectsStore[Patch.EffectVariants.SomartUwah];
-							_modulations[2] = _effectsStore[Patch.EffectVariants.SomartPitch];
+							_modulations[1] = _effectsStore[Patch.EffectVariants.ChorusFlanger];
+							_modulations[2] = _effectsStore[Patch.EffectVariants.Octaver];
 							return;
 					}
 
 					// Slots 1 and 2 are restored explicitly because an earlier bass or
 					// second-generation switch may have replaced them.
-					_modulations[1] = _effectsStore[Patch.EffectVariants.ModFlanger];
-					_modulations[2] = _effectsStore[Patch.EffectVariants.ModChorus];
+					_modulations[1] = _effectsStore[Patch.EffectVariants.FirstFlanger];
+					_modulations[2] = _effectsStore[Patch.EffectVariants.FirstChorus];
 			}
 
 			private void SwitchToBassEffects()
@@ -195,7 +195,7 @@ namespace IxvaBex
 					// Only slot 1 of the modulations changes here. Slot 2 keeps whatever effect it
 					// held before.
 					SetDistortions();
-					_modulations[1] = _effectsStore[Patch.EffectVariants.BassFilthy];
+					_modulations[1] = _effectsStore[Patch.EffectVariants.Envelope];
 			}
 
 			private void SetEffectVariant(Patch.EffectVariants effectVariant, int nSlotNum)
@@ -203,15 +203,15 @@ namespace IxvaBex
 					// This depends on the enum declaring every reverb after every delay and every
 					// delay after every modulation. The checks run from the highest bound down,
 					// and variants below ModPhaser change nothing.
-					if (effectVariant >= Patch.EffectVariants.ReverbRoom)
+					if (effectVariant >= Patch.EffectVariants.FirstRoom)
 					{
 							_reverbs[nSlotNum] = _effectsStore[effectVariant];
 					}
-					else if (effectVariant >= Patch.EffectVariants.DelayLinear)
+					else if (effectVariant >= Patch.EffectVariants.FirstLinear)
 					{
 							_delays[nSlotNum] = _effectsStore[effectVariant];
 					}
-					else if (effectVariant >= Patch.EffectVariants.ModPhaser)
+					else if (effectVariant >= Patch.EffectVariants.FirstPhaser)
 					{
 							_modulations[nSlotNum] = _effectsStore[effectVariant];
 					}

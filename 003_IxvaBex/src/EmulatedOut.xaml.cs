@@ -68,7 +68,7 @@ namespace IxvaBex
                         m_nCabinet = 1;
                         imgCabinet.Source = imgBr112.ImageSource;
                     }
-                    m_ampConnection.SendSetting(enSettingsMessageID.SetEmulatedOutput, m_nCabinet);
+                    m_ampConnection.SendSetting(enSettingsMessageID.Emulated_Cab_Size, m_nCabinet);
                 }
             }
         }

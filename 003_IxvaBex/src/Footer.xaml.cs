@@ -37,7 +37,7 @@ namespace IxvaBex
         private void menuExitDemoMode_Click(object sender, RoutedEventArgs e)
         {
             // This video_frame_rate_25 message is what a 'dummy' value should be to put the amp out of demo mode - no actual video_frame_rate setting is changed
-            AmpConnection.Instance.SendSetting(enSettingsMessageID.video_frame_rate, 240);
+            AmpConnection.Instance.SendSetting(enSettingsMessageID.Demo_Mode, 240);
             // Demo mode is cleared locally at once rather than waiting for the amp to report it.
             lblDemoMode.Visibility = Visibility.Collapsed;
             GlobalSettingsData.Instance.DemoMode = false;

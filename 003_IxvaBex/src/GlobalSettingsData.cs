@@ -290,9 +290,9 @@ namespace IxvaBex
                         // The field is updated only after the send, so this tests the old state:
                         // leaving demo mode sends 240, entering it sends 181.
                         if (m_bIsInDemoMode)
-                            m_ampConnection.SendSetting(enSettingsMessageID.Audio_Control, 240);
+                            m_ampConnection.SendSetting(enSettingsMessageID.Demo_Mode, 240);
                         else
-                            m_ampConnection.SendSetting(enSettingsMessageID.Audio_Control, 181);
+                            m_ampConnection.SendSetting(enSettingsMessageID.Demo_Mode, 181);
                     }
 
                     m_bIsInDemoMode = value;
@@ -340,7 +340,7 @@ namespace IxvaBex
                     m_enMicAngle = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.Mic_Angle, (int)m_enMicAngle);
+                        m_ampConnection.SendSetting(enSettingsMessageID.Emulated_Mic_Angle, (int)m_enMicAngle);
                 }
             }
         }
@@ -355,7 +355,7 @@ namespace IxvaBex
                     m_enMicPosition = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.Mic_Position, (int)m_enMicPosition);
+                        m_ampConnection.SendSetting(enSettingsMessageID.Emulated_Mic_Position, (int)m_enMicPosition);
                 }
             }
         }
@@ -370,7 +370,7 @@ namespace IxvaBex
                     m_enMicType = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.Mic_Type, (int)m_enMicType);
+                        m_ampConnection.SendSetting(enSettingsMessageID.Emulated_Mic_Type, (int)m_enMicType);
                 }
             }
         }
@@ -385,7 +385,7 @@ namespace IxvaBex
                     m_enCabinetSize = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.Cab_Size, (int)m_enCabinetSize);
+                        m_ampConnection.SendSetting(enSettingsMessageID.Emulated_Cab_Size, (int)m_enCabinetSize);
                 }
             }
         }
@@ -400,7 +400,7 @@ namespace IxvaBex
                     m_enSpeakerType = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.Speaker_Type, (int)m_enSpeakerType);
+                        m_ampConnection.SendSetting(enSettingsMessageID.Emulated_Speaker_Type, (int)m_enSpeakerType);
                 }
             }
         }
@@ -416,7 +416,7 @@ namespace IxvaBex
 
                     if (SendMessagesToAmp)
                     {
-                        m_ampConnection.SendSetting(enSettingsMessageID.DTS_Space, Convert.ToInt32(m_byDelayTailsSpillover));
+                        m_ampConnection.SendSetting(enSettingsMessageID.Delay_Spillover, Convert.ToInt32(m_byDelayTailsSpillover));
                     }
                 }
             }
@@ -461,19 +461,19 @@ namespace IxvaBex
                             default:
                                 {
 
-                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.ALL_ON, 0);
+                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, 0);
                                 }
                                 break;
 
                             case enAudioModes.Record2:
                                 {
-                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.ALL_ON, 1);
+                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, 1);
                                 }
                                 break;
 
                             case enAudioModes.Reamp:
                                 {
-                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.ALL_ON, 2);
+                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, 2);
                                 }
                                 break;
                         }
@@ -504,7 +504,7 @@ namespace IxvaBex
                     m_enTuningMode = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.Tuner_Mode, (int)m_enTuningMode);
+                        m_ampConnection.SendSetting(enSettingsMessageID.Tuning_Mode, (int)m_enTuningMode);
                 }
             }
         }
@@ -519,7 +519,7 @@ namespace IxvaBex
                     m_byNoiseGate = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.Noise_Gate_Threshold, (int)m_byNoiseGate);
+                        m_ampConnection.SendSetting(enSettingsMessageID.NoiseGate, (int)m_byNoiseGate);
                     }
             }
         }
@@ -534,7 +534,7 @@ namespace IxvaBex
                     m_byEffectsLoop = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.FX_Loop_Send, (int)m_byEffectsLoop);
+                        m_ampConnection.SendSetting(enSettingsMessageID.EffectsLoop, (int)m_byEffectsLoop);
                 }
             }
         }
@@ -549,7 +549,7 @@ namespace IxvaBex
                     m_byLineInToEmulated = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.AudioIn_To_Emulated, (int)m_byLineInToEmulated);
+                        m_ampConnection.SendSetting(enSettingsMessageID.LineInToEmulated, (int)m_byLineInToEmulated);
                 }
             }
         }
@@ -564,7 +564,7 @@ namespace IxvaBex
                     m_byLineInToPowerAmp = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.AudioIn_To_Power_Amp, (int)m_byLineInToPowerAmp);
+                        m_ampConnection.SendSetting(enSettingsMessageID.LineInToPowerAmp, (int)m_byLineInToPowerAmp);
                 }
             }
         }
@@ -579,7 +579,7 @@ namespace IxvaBex
                     m_byUsbInToEmulated = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.USB_Recording_To_Emulated, (int)m_byUsbInToEmulated);
+                        m_ampConnection.SendSetting(enSettingsMessageID.UsbInToEmulated, (int)m_byUsbInToEmulated);
                 }
             }
         }
@@ -594,7 +594,7 @@ namespace IxvaBex
                     m_byUsbInToPowerAmp = value;
 
                     if (SendMessagesToAmp)
-                        m_ampConnection.SendSetting(enSettingsMessageID.USB_Recording_To_Power_Amp, (int)m_byUsbInToPowerAmp);
+                        m_ampConnection.SendSetting(enSettingsMessageID.UsbInToPowerAmp, (int)m_byUsbInToPowerAmp);
                 }
             }
         }
@@ -615,7 +615,7 @@ namespace IxvaBex
                     m_bEnableAmpSettings = value;
                     if (!m_bEnableAmpSettings)
                     {
-                        m_ampConnection.SendAudioControl(enAudioControlMessageID.ALL_ON, 0);
+                        m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, 0);
                     }
                 }
             }
@@ -750,7 +750,7 @@ namespace IxvaBex
                 m_FootswitchMode = value;
                 if(SendMessagesToAmp)
                 {
-                    m_ampConnection.SendSetting(enSettingsMessageID.Footswitch_Mode, (int)(byte)m_FootswitchMode);
+                    m_ampConnection.SendSetting(enSettingsMessageID.FootswitchMode, (int)(byte)m_FootswitchMode);
                 }
             }
         }
@@ -773,7 +773,7 @@ namespace IxvaBex
 
                 if (SendMessagesToAmp)
                 {
-                    m_ampConnection.SendSetting(enSettingsMessageID.FootSwitch_Assign, (int)m_FootswitchPatchA);
+                    m_ampConnection.SendSetting(enSettingsMessageID.FootswitchPatchA, (int)m_FootswitchPatchA);
                 }
             }
         }
@@ -794,7 +794,7 @@ namespace IxvaBex
                 }
                 if(SendMessagesToAmp)
                 {
-                    m_ampConnection.SendSetting(enSettingsMessageID.Expansion_Assign, (int)m_FootswitchPatchB);
+                    m_ampConnection.SendSetting(enSettingsMessageID.FootswitchPatchB, (int)m_FootswitchPatchB);
                 }
             }
         }
@@ -812,7 +812,7 @@ namespace IxvaBex
                 {
                     // There is no change guard, so every assignment sends 1 for mute and 0
                     // otherwise.
-                    m_ampConnection.SendSetting(enSettingsMessageID.Standby_Mute, m_SpeakerMute ? 1 : 0);
+                    m_ampConnection.SendSetting(enSettingsMessageID.SpeakerMute, m_SpeakerMute ? 1 : 0);
                 }
             }
         }
@@ -853,7 +853,7 @@ namespace IxvaBex
                     }
                     if (SendMessagesToAmp)
                     {
-                        m_ampConnection.SendSetting(enSettingsMessageID.FootSwitch_Assign, (int)m_byFS12ButtonData);
+                        m_ampConnection.SendSetting(enSettingsMessageID.FootswitchPatchA, (int)m_byFS12ButtonData);
                     }
                 }
             }
@@ -892,7 +892,7 @@ namespace IxvaBex
                     }
                      if (SendMessagesToAmp)
                     {
-                        m_ampConnection.SendSetting(enSettingsMessageID.FootSwitch_Assign, (int)m_byFS12ButtonData);
+                        m_ampConnection.SendSetting(enSettingsMessageID.FootswitchPatchA, (int)m_byFS12ButtonData);
                     }
                 }
             }
@@ -932,7 +932,7 @@ namespace IxvaBex
                     }
                     if (SendMessagesToAmp)
                     {
-                        m_ampConnection.SendSetting(enSettingsMessageID.Expansion_Assign, (int)m_byFS13ButtonData);
+                        m_ampConnection.SendSetting(enSettingsMessageID.FootswitchPatchB, (int)m_byFS13ButtonData);
                     }
                 }
             }
@@ -971,7 +971,7 @@ namespace IxvaBex
                     }
                     if (SendMessagesToAmp)
                     {
-                        m_ampConnection.SendSetting(enSettingsMessageID.Expansion_Assign, (int)m_byFS13ButtonData);
+                        m_ampConnection.SendSetting(enSettingsMessageID.FootswitchPatchB, (int)m_byFS13ButtonData);
                     }
                 }
             }

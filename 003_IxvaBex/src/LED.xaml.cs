@@ -184,7 +184,7 @@ namespace IxvaBex
 
             // Set the control type
             this.UpdateData = true;     // not causing message sends to the amp
-            this.ParameterID = enParameterMessageID.MASTER;
+            this.ParameterID = enParameterMessageID.MasterVol;
             this.ControlType = Interfaces.ControlTypeEnum.LED;
 
             // Create the LED images

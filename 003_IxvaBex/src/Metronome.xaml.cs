@@ -143,8 +143,8 @@ namespace IxvaBex
             m_tDecreaseTempo.Tick += new EventHandler(DecreaseTempo_Tick);
 
             var lstMetronomeTypes = Enumeration.GetDescriptionList<Patch.MetronomeTypes>(
-                Patch.MetronomeTypes.Metronome1,
-                Patch.MetronomeTypes.Metronome6);
+                Patch.MetronomeTypes.FirstMetronome,
+                Patch.MetronomeTypes.LastMetronome);
             cmbTone.ItemsSource = lstMetronomeTypes;
             cmbTone.SelectedIndex = 0;
 

@@ -159,8 +159,8 @@ namespace IxvaBex
                 // Special clause for Stream Mod - set mix effects type
                 if (patch.FirmwareVersion == "2") 
                 {
-                    patch.FlangerType = Patch.EffectVariants.CE1CHORUS;
-                    patch.ChorusType = Patch.EffectVariants.DUAL_MONO;
+                    patch.FlangerType = Patch.EffectVariants.ChorusFlanger;
+                    patch.ChorusType = Patch.EffectVariants.Octaver;
                 }
 
                 // Dont respond to any messages whilst saving

@@ -276,46 +276,46 @@ namespace IxvaBex
             // as the high byte. For example, b1 = 0x2C and b2 = 0x01 give (0x01 << 8) + 0x2C =
             // 0x012C = 300. Convert.ToByte throws OverflowException for a numeric value outside
             // 0–255.
-            byte b1 = Convert.ToByte(m_ampConnection.GetParameter(enParameterMessageID.eModDly_Tempo1));
-            byte b2 = Convert.ToByte(m_ampConnection.GetParameter(enParameterMessageID.eModDly_Tempo2));
+            byte b1 = Convert.ToByte(m_ampConnection.GetParameter(enParameterMessageID.DlyTapLo));
+            byte b2 = Convert.ToByte(m_ampConnection.GetParameter(enParameterMessageID.DlyTapHi));
 
             // FirmwareVersion is "2" for the Kennet range and "1" for every other range.
             // patchDoubleClicked and menuSync_Click compare it with CurrentAmpRange.Generation to
             // decide whether to show the different-range warning.
             Patch patch = new Patch
             {
-                Voice = (Patch.Voices)m_ampConnection.GetParameter(enParameterMessageID.eVoice),
-                Gain = m_ampConnection.GetParameter(enParameterMessageID.eGain),
-                Volume = m_ampConnection.GetParameter(enParameterMessageID.eVolume),
-                Bass = m_ampConnection.GetParameter(enParameterMessageID.eBass),
-                Middle = m_ampConnection.GetParameter(enParameterMessageID.eMiddle),
-                Treble = m_ampConnection.GetParameter(enParameterMessageID.eTreble),
-                ISF = m_ampConnection.GetParameter(enParameterMessageID.eISF),
-                TVP = (Patch.TVPs)m_ampConnection.GetParameter(enParameterMessageID.eTVP),
+                Voice = (Patch.Voices)m_ampConnection.GetParameter(enParameterMessageID.Voice),
+                Gain = m_ampConnection.GetParameter(enParameterMessageID.Gain),
+                Volume = m_ampConnection.GetParameter(enParameterMessageID.Volume),
+                Bass = m_ampConnection.GetParameter(enParameterMessageID.Bass),
+                Middle = m_ampConnection.GetParameter(enParameterMessageID.Middle),
+                Treble = m_ampConnection.GetParameter(enParameterMessageID.Treble),
+                ISF = m_ampConnection.GetParameter(enParameterMessageID.ISF),
+                TVP = (Patch.TVPs)m_ampConnection.GetParameter(enParameterMessageID.TVP),
 
-                TvpOn = Convert.ToBoolean(m_ampConnection.GetParameter(enParameterMessageID.eTVP_On)),
-                ModOn = Convert.ToBoolean(m_ampConnection.GetParameter(enParameterMessageID.eMod_On)),
-                DlyOn = Convert.ToBoolean(m_ampConnection.GetParameter(enParameterMessageID.eDly_On)),
-                RvbOn = Convert.ToBoolean(m_ampConnection.GetParameter(enParameterMessageID.eRvb_On)),
+                TvpOn = Convert.ToBoolean(m_ampConnection.GetParameter(enParameterMessageID.TVPOn)),
+                ModOn = Convert.ToBoolean(m_ampConnection.GetParameter(enParameterMessageID.ModOn)),
+                DlyOn = Convert.ToBoolean(m_ampConnection.GetParameter(enParameterMessageID.DlyOn)),
+                RvbOn = Convert.ToBoolean(m_ampConnection.GetParameter(enParameterMessageID.RvbOn)),
 
-                CurrentMod = (Patch.ModTypes)m_ampConnection.GetParameter(enParameterMessageID.ePedal_Mod),
-                ModAdjust = m_ampConnection.GetParameter(enParameterMessageID.eMod_Adj),
-                ModAdjust2 = m_ampConnection.GetParameter(enParameterMessageID.eMod_Adj2),
-                ModLevel = m_ampConnection.GetParameter(enParameterMessageID.eMod_Level),
-                ModRate = m_ampConnection.GetParameter(enParameterMessageID.eMod_Rate),
+                CurrentMod = (Patch.ModTypes)m_ampConnection.GetParameter(enParameterMessageID.ModType),
+                ModAdjust = m_ampConnection.GetParameter(enParameterMessageID.ModAdjust),
+                ModAdjust2 = m_ampConnection.GetParameter(enParameterMessageID.ModAdjust2),
+                ModLevel = m_ampConnection.GetParameter(enParameterMessageID.ModLevel),
+                ModRate = m_ampConnection.GetParameter(enParameterMessageID.ModRate),
 
-                CurrentDly = (Patch.DlyTypes)m_ampConnection.GetParameter(enParameterMessageID.ePedal_Dly),
-                DlyAdjust = m_ampConnection.GetParameter(enParameterMessageID.eDly_Adj),
-                DlyAdjust2 = m_ampConnection.GetParameter(enParameterMessageID.eDly_Adj2),
-                DlyLevel = m_ampConnection.GetParameter(enParameterMessageID.eDly_Level),
+                CurrentDly = (Patch.DlyTypes)m_ampConnection.GetParameter(enParameterMessageID.DlyType),
+                DlyAdjust = m_ampConnection.GetParameter(enParameterMessageID.DlyAdjust),
+                DlyAdjust2 = m_ampConnection.GetParameter(enParameterMessageID.DlyAdjust2),
+                DlyLevel = m_ampConnection.GetParameter(enParameterMessageID.DlyLevel),
                 DlyTempo = (ushort)((b2 << 8) + b1), //teensy uses little endian so the Most Significant Byte is b2 (index of 1) and the Least Significant Byte is b1 (index of 0)
 
-                CurrentRvb = (Patch.RvbTypes)m_ampConnection.GetParameter(enParameterMessageID.ePedal_Rvb),
-                RvbAdjust = m_ampConnection.GetParameter(enParameterMessageID.eRvb_Adjust),
-                RvbAdjust2 = m_ampConnection.GetParameter(enParameterMessageID.eRvb_Adjust2),
-                RvbLevel = m_ampConnection.GetParameter(enParameterMessageID.eRvb_Level),
+                CurrentRvb = (Patch.RvbTypes)m_ampConnection.GetParameter(enParameterMessageID.RvbType),
+                RvbAdjust = m_ampConnection.GetParameter(enParameterMessageID.RvbAdjust),
+                RvbAdjust2 = m_ampConnection.GetParameter(enParameterMessageID.RvbAdjust2),
+                RvbLevel = m_ampConnection.GetParameter(enParameterMessageID.RvbLevel),
 
-                FocusedEffect = (Patch.FocusedEffects)m_ampConnection.GetParameter(enParameterMessageID.eFocus),
+                FocusedEffect = (Patch.FocusedEffects)m_ampConnection.GetParameter(enParameterMessageID.CurrentlyFocusedEffect),
 
                 FirmwareVersion = (m_ampConnection.CurrentAmpRange == FenvaVo.Amp.Amps.Kennet) ? "2" : "1"
             };
@@ -547,7 +547,7 @@ namespace IxvaBex
                 //send the tuner mode parameter so the amp also switches into tuning mode
                 if (GlobalSettingsData.Instance.SendMessagesToAmp)
                 {
-                    m_ampConnection.SendSetting(enSettingsMessageID.eTunerMode, 1);
+                    m_ampConnection.SendSetting(enSettingsMessageID.Tuner_Enable, 1);
                 }
 
                 expTuner.Foreground = m_brExpandedHeader;
@@ -608,7 +608,7 @@ namespace IxvaBex
                 //send the tuner mode parameter so the amp also switches out of tuning mode
                 if (GlobalSettingsData.Instance.SendMessagesToAmp)
                 {
-                    m_ampConnection.SendSetting(enSettingsMessageID.eTunerMode, 0);
+                    m_ampConnection.SendSetting(enSettingsMessageID.Tuner_Enable, 0);
                 }
 
                 expTuner.Foreground = m_brCollapsedHeader;
@@ -1775,17 +1775,17 @@ namespace IxvaBex
             this.frontPanel.ClearEffectPatch(enType);
             switch (enType)
             {
-                case Patch.EffectTypes.MOD:
+                case Patch.EffectTypes.Modulation:
                     {
                         this.effectsChain.CurrentModEffectPatch = null;
                         break;
                     }
-                case Patch.EffectTypes.DLY:
+                case Patch.EffectTypes.Delay:
                     {
                         this.effectsChain.CurrentDlyEffectPatch = null;
                         break;
                     }
-                case Patch.EffectTypes.RVB:
+                case Patch.EffectTypes.Reverb:
                     {
                         this.effectsChain.CurrentRvbEffectPatch = null;
                         break;
@@ -1806,17 +1806,17 @@ namespace IxvaBex
             frontPanel.SetLoadedEffectPatch(ref effectPatch);
             switch (effectPatch.EffectType)
             {
-                case Patch.EffectTypes.MOD:
+                case Patch.EffectTypes.Modulation:
                     {
                         this.effectsChain.CurrentModEffectPatch = effectPatch;
                         break;
                     }
-                case Patch.EffectTypes.DLY:
+                case Patch.EffectTypes.Delay:
                     {
                         this.effectsChain.CurrentDlyEffectPatch = effectPatch;
                         break;
                     }
-                case Patch.EffectTypes.RVB:
+                case Patch.EffectTypes.Reverb:
                     {
                         this.effectsChain.CurrentRvbEffectPatch = effectPatch;
                         break;
@@ -2002,7 +2002,7 @@ namespace IxvaBex
             if (m_ampConnection.CurrentAmpRange == FenvaVo.Amp.Amps.IDCore || m_ampConnection.CurrentAmpRange == FenvaVo.Amp.Amps.GLEMRange)
             {
                 //its broken because the amp doesn't send the volume back for IDCore properly for this event...
-                patchCopy.Volume = m_ampConnection.GetParameter(enParameterMessageID.eVolume);
+                patchCopy.Volume = m_ampConnection.GetParameter(enParameterMessageID.Volume);
             }
 
             //[EASTER EGGS]

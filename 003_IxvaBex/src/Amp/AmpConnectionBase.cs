@@ -112,7 +112,7 @@ namespace IxvaBex.Amp
                                     m_nCurrentPatchToSync = 1;
                                     m_nPatchSyncTries = 25;
                                     m_bRetryPatchSyncMessage = true;
-                                    m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.NotUsed;
+                                    m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.COMMAND_GET_PATCH_NAME;
                                     CurrentlySyncingPatches = false;
 
                                     OnPatchSyncingErrorOcurred("The amplifier patches were not synced to the Library as the USB connection was lost");
@@ -189,8 +189,8 @@ namespace IxvaBex.Amp
             SetParameter(Convert.ToInt32(enParameterMessageID.Middle),      patch.Middle);
             SetParameter(Convert.ToInt32(enParameterMessageID.Treble),      patch.Treble);
             SetParameter(Convert.ToInt32(enParameterMessageID.ISF),         patch.ISF);
-            SetParameter(Convert.ToInt32(enParameterMessageID.TVPType),     (int)patch.TVP);
-            SetParameter(Convert.ToInt32(enParameterMessageID.TvpOn),       Convert.ToInt32(patch.TvpOn));
+            SetParameter(Convert.ToInt32(enParameterMessageID.TVP),         (int)patch.TVP);
+            SetParameter(Convert.ToInt32(enParameterMessageID.TVPOn),       Convert.ToInt32(patch.TvpOn));
             SetParameter(Convert.ToInt32(enParameterMessageID.ModOn),       Convert.ToInt32(patch.ModOn));
             SetParameter(Convert.ToInt32(enParameterMessageID.DlyOn),       Convert.ToInt32(patch.DlyOn));
             SetParameter(Convert.ToInt32(enParameterMessageID.RvbOn),       Convert.ToInt32(patch.RvbOn));
@@ -207,21 +207,21 @@ namespace IxvaBex.Amp
             // BitConverter follows host byte order, so on a little-endian host element 0 is the
             // low byte. For example, tempo 500 (0x01F4) gives LSB 0xF4 and MSB 0x01.
             byte[] byArrTempo = BitConverter.GetBytes(patch.DlyTempo);
-            SetParameter(Convert.ToInt32(enParameterMessageID.DlyTempoLsb), byArrTempo[0]);
-            SetParameter(Convert.ToInt32(enParameterMessageID.DlyTempoMsb), byArrTempo[1]);
+            SetParameter(Convert.ToInt32(enParameterMessageID.DlyTapLo),    byArrTempo[0]);
+            SetParameter(Convert.ToInt32(enParameterMessageID.DlyTapHi),    byArrTempo[1]);
             SetParameter(Convert.ToInt32(enParameterMessageID.RvbType),     (int)patch.CurrentRvb);
             SetParameter(Convert.ToInt32(enParameterMessageID.RvbAdjust),   patch.RvbAdjust);
             SetParameter(Convert.ToInt32(enParameterMessageID.RvbAdjust2),  patch.RvbAdjust2);
             SetParameter(Convert.ToInt32(enParameterMessageID.RvbLevel),    patch.RvbLevel);
 
-            SetParameter(Convert.ToInt32(enParameterMessageID.Focus),       (int)patch.FocusedEffect);
+            SetParameter(Convert.ToInt32(enParameterMessageID.CurrentlyFocusedEffect), (int)patch.FocusedEffect);
 
-            SetParameter(Convert.ToInt32(enParameterMessageID.GainSw),      0);
-            SetParameter(Convert.ToInt32(enParameterMessageID.VolumeSw),    0);
-            SetParameter(Convert.ToInt32(enParameterMessageID.MidSw),       0);
-            SetParameter(Convert.ToInt32(enParameterMessageID.FXReturnSw),  0);
-            SetParameter(Convert.ToInt32(enParameterMessageID.NoiseGateSw), 0);
-            SetParameter(Convert.ToInt32(enParameterMessageID.MasterSw),    0);
+            SetParameter(Convert.ToInt32(enParameterMessageID.EffectsOrder1), 0);
+            SetParameter(Convert.ToInt32(enParameterMessageID.EffectsOrder2), 0);
+            SetParameter(Convert.ToInt32(enParameterMessageID.ModSlot2_1Contents), 0);
+            SetParameter(Convert.ToInt32(enParameterMessageID.ModSlot4_3Contents), 0);
+            SetParameter(Convert.ToInt32(enParameterMessageID.DlySlot2_1Contents), 0);
+            SetParameter(Convert.ToInt32(enParameterMessageID.DlySlot4_3Contents), 0);
         }
         /// <summary>
         /// Sends a Packet that identifies the user's GUI version, then waits in a loop until the 
@@ -254,8 +254,8 @@ namespace IxvaBex.Amp
             // beyond the count keep random content, so the receiver must rely on byte 3.
             m_random.NextBytes(byArrMessage);
 
-            byArrMessage[0] = Convert.ToByte(enMessageType.Preset);
-            byArrMessage[1] = Convert.ToByte(enPatchMessageID.GetPatchData);
+            byArrMessage[0] = Convert.ToByte(enMessageType.Patch);
+            byArrMessage[1] = Convert.ToByte(enPatchMessageID.Read_Data);
             byArrMessage[2] = Convert.ToByte(nTargetPatch);
             byArrMessage[3] = 0x00;
 
@@ -294,8 +294,8 @@ namespace IxvaBex.Amp
 
             byte[] byArrPatchNameMsg = new byte[PacketSize];
             m_random.NextBytes(byArrPatchNameMsg);
-            byArrPatchNameMsg[0] = Convert.ToByte(enMessageType.Preset);
-            byArrPatchNameMsg[1] = Convert.ToByte(enPatchMessageID.StorePatchName);
+            byArrPatchNameMsg[0] = Convert.ToByte(enMessageType.Patch);
+            byArrPatchNameMsg[1] = Convert.ToByte(enPatchMessageID.Store_Name);
             byArrPatchNameMsg[2] = Convert.ToByte(nTargetLocation);
             // Byte 3 always holds the full field size, not the name's length. The name is zero
             // padded to that size, so PatchNameMaxNumBytes must not exceed 60.
@@ -324,10 +324,10 @@ namespace IxvaBex.Amp
             byte[] byArrPatchMsg = new byte[PacketSize];
             m_random.NextBytes(byArrPatchMsg);
 
-            byArrPatchMsg[0] = Convert.ToByte(enMessageType.Preset);
-            byArrPatchMsg[1] = Convert.ToByte(enPatchMessageID.StorePatchData);
+            byArrPatchMsg[0] = Convert.ToByte(enMessageType.Patch);
+            byArrPatchMsg[1] = Convert.ToByte(enPatchMessageID.Store_Data);
             byArrPatchMsg[2] = Convert.ToByte(nTargetLocation);
-            byArrPatchMsg[3] = Convert.ToByte(enParameterMessageID.NoiseGateSw);
+            byArrPatchMsg[3] = Convert.ToByte(enParameterMessageID.DlySlot2_1Contents);
             // The bSetParameter argument is false, so storing to a slot leaves the local live
             // parameter cache unchanged.
             ComposePatchMessage(ref patch, ref byArrPatchMsg, false);
@@ -340,8 +340,8 @@ namespace IxvaBex.Amp
             byte[] byArrMessage = new byte[PacketSize];
             m_random.NextBytes(byArrMessage);
 
-            byArrMessage[0] = Convert.ToByte(enMessageType.Preset);
-            byArrMessage[1] = Convert.ToByte(enPatchMessageID.RecallPatch);
+            byArrMessage[0] = Convert.ToByte(enMessageType.Patch);
+            byArrMessage[1] = Convert.ToByte(enPatchMessageID.Recall);
             byArrMessage[2] = Convert.ToByte(nPatchNum);
             byArrMessage[3] = 0x00;
        
@@ -372,10 +372,10 @@ namespace IxvaBex.Amp
             m_random.NextBytes(byArrMessage);
             byArrMessage[0] = Convert.ToByte(enCommand);
                 
-            if (enCommand == enFirmwareMessageID.MsgStart)
+            if (enCommand == enFirmwareMessageID.COMMAND_READ_BOOT_INFO)
             {
                 byArrMessage[3] = 1;
-                // MsgStart carries one data byte, the delay, which is why byte 3 is 1.
+                // COMMAND_READ_BOOT_INFO carries one data byte, the delay, which is why byte 3 is 1.
                 byArrMessage[4] = Convert.ToByte(firmwareMessageDelay); // user defined delay between subseqently sent messages
             }
             else
@@ -424,9 +424,9 @@ namespace IxvaBex.Amp
         }
         public void SendParameter(enParameterMessageID enParameterID, int nValue)
         {
-            // MessageID marks the end of the parameter IDs and is not a parameter, so it is
+            // END_PARAMETERS marks the end of the parameter IDs and is not a parameter, so it is
             // ignored. SendParameters(Patch) uses it to count parameters.
-            if (enParameterID == enParameterMessageID.MessageID)
+            if (enParameterID == enParameterMessageID.END_PARAMETERS)
             {
                 return;
             }
@@ -535,11 +535,11 @@ namespace IxvaBex.Amp
 
             byArrMessage[0] = Convert.ToByte(enMessageType.Parameter);
             // This sends a full block starting at parameter 1. The count is every parameter ID
-            // below MessageID.
+            // below END_PARAMETERS.
             byArrMessage[1] = 0x01;
             byArrMessage[2] = 0x00;
 
-            int nNumParams = Convert.ToInt32(enParameterMessageID.MessageID) - 1;
+            int nNumParams = Convert.ToInt32(enParameterMessageID.END_PARAMETERS) - 1;
             byArrMessage[3] = Convert.ToByte(nNumParams);
             ComposePatchMessage(ref patch, ref byArrMessage, true);
 
@@ -552,7 +552,7 @@ namespace IxvaBex.Amp
             byte[] byArrMessage = new byte[PacketSize];
             m_random.NextBytes(byArrMessage);
 
-            byArrMessage[0] = Convert.ToByte(enMessageType.AudioControl);
+            byArrMessage[0] = Convert.ToByte(enMessageType.Audio_Controls);
             byArrMessage[1] = Convert.ToByte(enAudioControlID);
             byArrMessage[2] = 0x00;
             byArrMessage[3] = 0x01;
@@ -571,7 +571,7 @@ namespace IxvaBex.Amp
                 return;
             }
 
-            byArrMessage[0] = Convert.ToByte(enMessageType.AudioControl);
+            byArrMessage[0] = Convert.ToByte(enMessageType.Audio_Controls);
             byArrMessage[1] = Convert.ToByte(enStartAudioControlID);
             byArrMessage[2] = 0x00;
             byArrMessage[3] = Convert.ToByte(byArrValues.Length);
@@ -590,7 +590,7 @@ namespace IxvaBex.Amp
             byte[] byArrMessage = new byte[PacketSize];
             m_random.NextBytes(byArrMessage);
 
-            byArrMessage[0] = Convert.ToByte(enMessageType.MiscCommand);
+            byArrMessage[0] = Convert.ToByte(enMessageType.Model_Select);
             byArrMessage[1] = 0x00;
             byArrMessage[2] = byValue;
             byArrMessage[3] = 0x00;
@@ -832,8 +832,8 @@ namespace IxvaBex.Amp
             byte[] byArrMessage = new byte[PacketSize];
             m_random.NextBytes(byArrMessage);
 
-            byArrMessage[0] = Convert.ToByte(enMessageType.GuiInternalMessage);
-            byArrMessage[1] = Convert.ToByte(enGuiInternalMessageID.Logging);
+            byArrMessage[0] = Convert.ToByte(enMessageType.GUI_Internal);
+            byArrMessage[1] = Convert.ToByte(enGuiInternalMessageID.LoggingState);
             byArrMessage[2] = 0x01;
             byArrMessage[3] = 0x00;
 
@@ -853,7 +853,7 @@ namespace IxvaBex.Amp
             byte[] byArrMessage = new byte[PacketSize];
             m_random.NextBytes(byArrMessage);
 
-            byArrMessage[0] = Convert.ToByte(enFirmwareMessageID.MsgStart);
+            byArrMessage[0] = Convert.ToByte(enFirmwareMessageID.COMMAND_READ_BOOT_INFO);
             // The four data bytes are the message delay and the GUI major, minor and revision
             // numbers. Each version part must fit in a byte or Convert.ToByte throws.
             byArrMessage[3] = 4; // number of data bytes
@@ -884,8 +884,8 @@ namespace IxvaBex.Amp
             byte[] byArrMessage = new byte[PacketSize];
             m_random.NextBytes(byArrMessage);
 
-            byArrMessage[0] = Convert.ToByte(enMessageType.Preset);
-            byArrMessage[1] = Convert.ToByte(enPatchMessageID.GetPatchName);
+            byArrMessage[0] = Convert.ToByte(enMessageType.Patch);
+            byArrMessage[1] = Convert.ToByte(enPatchMessageID.Read_Name);
             byArrMessage[2] = Convert.ToByte(nTargetPatch);
             byArrMessage[3] = 0x00;
 
@@ -898,8 +898,8 @@ namespace IxvaBex.Amp
             byte[] byArrMessage = new byte[PacketSize];
             m_random.NextBytes(byArrMessage);
 
-            byArrMessage[0] = Convert.ToByte(enMessageType.Preset);
-            byArrMessage[1] = Convert.ToByte(enPatchMessageID.GetCurrentPatch);
+            byArrMessage[0] = Convert.ToByte(enMessageType.Patch);
+            byArrMessage[1] = Convert.ToByte(enPatchMessageID.Status);
             byArrMessage[2] = 0x00;
             byArrMessage[3] = 0x00;
 
@@ -965,8 +965,8 @@ namespace IxvaBex.Amp
                     SetParameter(Convert.ToInt32(enParameterMessageID.Middle),      patch.Middle);
                     SetParameter(Convert.ToInt32(enParameterMessageID.Treble),      patch.Treble);
                     SetParameter(Convert.ToInt32(enParameterMessageID.ISF),         patch.ISF);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.TVPType),     (int)patch.TVP);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.TvpOn),       Convert.ToInt32(patch.TvpOn));
+                    SetParameter(Convert.ToInt32(enParameterMessageID.TVP),         (int)patch.TVP);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.TVPOn),       Convert.ToInt32(patch.TvpOn));
                     SetParameter(Convert.ToInt32(enParameterMessageID.ModOn),       Convert.ToInt32(patch.ModOn));
                     SetParameter(Convert.ToInt32(enParameterMessageID.DlyOn),       Convert.ToInt32(patch.DlyOn));
                     SetParameter(Convert.ToInt32(enParameterMessageID.RvbOn),       Convert.ToInt32(patch.RvbOn));
@@ -979,19 +979,19 @@ namespace IxvaBex.Amp
                     SetParameter(Convert.ToInt32(enParameterMessageID.DlyAdjust),   patch.DlyAdjust);
                     SetParameter(Convert.ToInt32(enParameterMessageID.DlyAdjust2),  patch.DlyAdjust2);
                     SetParameter(Convert.ToInt32(enParameterMessageID.DlyLevel),    patch.DlyLevel);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.DlyTempoLsb), byArrTempo[0]);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.DlyTempoMsb), byArrTempo[1]);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.DlyTapLo),    byArrTempo[0]);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.DlyTapHi),    byArrTempo[1]);
                     SetParameter(Convert.ToInt32(enParameterMessageID.RvbType),     (int)patch.CurrentRvb);
                     SetParameter(Convert.ToInt32(enParameterMessageID.RvbAdjust),   patch.RvbAdjust);
                     SetParameter(Convert.ToInt32(enParameterMessageID.RvbAdjust2),  patch.RvbAdjust2);
                     SetParameter(Convert.ToInt32(enParameterMessageID.RvbLevel),    patch.RvbLevel);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.Focus),       (int)patch.FocusedEffect);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.GainSw),      0);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.VolumeSw),    0);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.MidSw),       0);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.FXReturnSw),  0);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.NoiseGateSw), 0);
-                    SetParameter(Convert.ToInt32(enParameterMessageID.MasterSw),    0);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.CurrentlyFocusedEffect), (int)patch.FocusedEffect);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.EffectsOrder1), 0);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.EffectsOrder2), 0);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.ModSlot2_1Contents), 0);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.ModSlot4_3Contents), 0);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.DlySlot2_1Contents), 0);
+                    SetParameter(Convert.ToInt32(enParameterMessageID.DlySlot4_3Contents), 0);
                 
                 }
             }
@@ -1094,10 +1094,10 @@ namespace IxvaBex.Amp
                     case (byte)enMessageType.Parameter:
                         ParseParameter(byArrMessage);
                         break;
-                    case (byte)enMessageType.Preset:
+                    case (byte)enMessageType.Patch:
                         ParsePatch(byArrMessage);
                         break;
-                    case (byte)enMessageType.ConnectionHandshake:
+                    case (byte)enMessageType.Startup_Handshake:
                         ParseConnectionHandshake(byArrMessage);
                         break;
                     case (byte)enMessageType.Settings:
@@ -1186,7 +1186,7 @@ namespace IxvaBex.Amp
         }
         private void ParsePatch(byte[] byArrMessage)
         {
-            if (byArrMessage[1] == (byte)enPatchMessageID.GetPatchName)
+            if (byArrMessage[1] == (byte)enPatchMessageID.Read_Name)
             {
                 int nTargetLocation = byArrMessage[2];
                 // The name field is always PatchNameMaxNumBytes long from byte 4, padded with
@@ -1225,7 +1225,7 @@ namespace IxvaBex.Amp
                     }
                 }
             }
-            else if (byArrMessage[1] == (byte)enPatchMessageID.GetPatchData)
+            else if (byArrMessage[1] == (byte)enPatchMessageID.Read_Data)
             {
                 int nTargetLocation = byArrMessage[2];
 
@@ -1259,10 +1259,10 @@ namespace IxvaBex.Amp
                             m_nCurrentPatchToSync = 1;
                             m_nPatchSyncTries = 10;
                             m_bRetryPatchSyncMessage = true;
-                            m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.NotUsed;
+                            m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.COMMAND_GET_PATCH_NAME;
 
                             // After the last slot, the amp is asked which patch is current. The
-                            // reply sets CurrentPatch through the GetCurrentPatch branch below.
+                            // reply sets CurrentPatch through the Status branch below.
                             SendRequestPatchStatusCommand();
                         }
                     }
@@ -1274,7 +1274,7 @@ namespace IxvaBex.Amp
                     }
                 }
             }
-            else if (byArrMessage[1] == (byte)enPatchMessageID.GetCurrentPatch)
+            else if (byArrMessage[1] == (byte)enPatchMessageID.Status)
             {
                 CurrentPatch = byArrMessage[2];
             }
@@ -1427,7 +1427,7 @@ namespace IxvaBex.Amp
         {
             switch (enSetting)
             {
-                case enSettingsMessageID.DemoMode:
+                case enSettingsMessageID.Demo_Mode:
                     {
                         // 0xF0 turns demo mode off and 0xB5 turns it on. Any other value leaves it
                         // unchanged.
@@ -1441,22 +1441,22 @@ namespace IxvaBex.Amp
                         }
                     }
                     break;
-                case enSettingsMessageID.DistributorModelSelect:
+                case enSettingsMessageID.ModelOverride:
                     GlobalSettingsData.Instance.ModelSelect = (byte)nValue;
                     break;
-                case enSettingsMessageID.NoiseGateDepth:
+                case enSettingsMessageID.NoiseGate:
                     GlobalSettingsData.Instance.NoiseGate = (byte)nValue;
                     break;
-                case enSettingsMessageID.MidiChannel:
+                case enSettingsMessageID.MIDI_Channel:
                     GlobalSettingsData.Instance.MidiChannel = nValue;
                     break;
                 case enSettingsMessageID.EffectsLoop:
                     GlobalSettingsData.Instance.EffectsLoop = (byte)nValue;
                     break;
-                case enSettingsMessageID.QuickTune:
+                case enSettingsMessageID.Tuner_Enable:
                     TunerMode = (nValue == 1);
                     break;
-                case enSettingsMessageID.DelayRelease:
+                case enSettingsMessageID.Delay_Spillover:
                     GlobalSettingsData.Instance.DelayTailsSpillover = (byte)nValue;
                     break;
                 case enSettingsMessageID.LineInToEmulated:
@@ -1480,14 +1480,14 @@ namespace IxvaBex.Amp
                 case enSettingsMessageID.FootswitchPatchB:
                     GlobalSettingsData.Instance.FootswitchPatchB = (byte)nValue;
                     break;
-                case enSettingsMessageID.Wide:
-                case enSettingsMessageID.WideStage:
-                case enSettingsMessageID.WideSolo:
-                    // Only the Mode100 value maps to Mode100; every other value becomes Mode25.
-                    GlobalSettingsData.Instance.SuperWidestereo = (GlobalSettingsData.enSuperWidestereoMode)(nValue == ((int)GlobalSettingsData.enSuperWidestereoMode.Mode100) ?
-                        GlobalSettingsData.enSuperWidestereoMode.Mode100 : GlobalSettingsData.enSuperWidestereoMode.Mode25);
+                case enSettingsMessageID.Delay_SuperWide:
+                case enSettingsMessageID.Modulation_SuperWide:
+                case enSettingsMessageID.Reverb_SuperWide:
+                    // Only the On value maps to On; every other value becomes Off.
+                    GlobalSettingsData.Instance.SuperWidestereo = (GlobalSettingsData.enSuperWidestereoMode)(nValue == ((int)GlobalSettingsData.enSuperWidestereoMode.On) ?
+                        GlobalSettingsData.enSuperWidestereoMode.On : GlobalSettingsData.enSuperWidestereoMode.Off);
                     break;
-                case enSettingsMessageID.MuteAmpSpeaker:
+                case enSettingsMessageID.SpeakerMute:
                     // Only the low byte of the value is compared with the mute code.
                     GlobalSettingsData.Instance.SpeakerMute = ((byte)nValue == (byte)GlobalSettingsData.enSpeakerMode.Mute);
                     break;
@@ -1517,19 +1517,19 @@ namespace IxvaBex.Amp
                 {
                     if (CurrentlySyncingPatches == true)
                     {
-                        if (m_enNextPatchSyncMsgToSend == enPatchSyncMessageID.NotUsed)
+                        if (m_enNextPatchSyncMsgToSend == enPatchSyncMessageID.COMMAND_GET_PATCH_NAME)
                         {
                             GetAmpPatchName(m_nCurrentPatchToSync);
-                            m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.GetPatchData;
-                            m_enLastPatchSyncMsgSent = enPatchSyncMessageID.NotUsed;
+                            m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.COMMAND_GET_PATCH_DATA;
+                            m_enLastPatchSyncMsgSent = enPatchSyncMessageID.COMMAND_GET_PATCH_NAME;
 
                             m_nLastPatchSync = m_nCurrentPatchToSync;
                         }
-                        else if (m_enNextPatchSyncMsgToSend == enPatchSyncMessageID.GetPatchData)
+                        else if (m_enNextPatchSyncMsgToSend == enPatchSyncMessageID.COMMAND_GET_PATCH_DATA)
                         {
                             GetAmpPatchData(m_nCurrentPatchToSync);
-                            m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.NotUsed;
-                            m_enLastPatchSyncMsgSent = enPatchSyncMessageID.GetPatchData;
+                            m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.COMMAND_GET_PATCH_NAME;
+                            m_enLastPatchSyncMsgSent = enPatchSyncMessageID.COMMAND_GET_PATCH_DATA;
 
                             m_nLastPatchSync = m_nCurrentPatchToSync;
 
@@ -1587,7 +1587,7 @@ namespace IxvaBex.Amp
                         {
                             m_enNextPatchSyncMsgToSend = m_enLastPatchSyncMsgSent;
 
-                            if (m_enLastPatchSyncMsgSent == enPatchSyncMessageID.GetPatchData)
+                            if (m_enLastPatchSyncMsgSent == enPatchSyncMessageID.COMMAND_GET_PATCH_DATA)
                             {
                                 // DoWork has already advanced the slot after sending a data
                                 // request, so the counted retry steps back one to request the same
@@ -1606,7 +1606,7 @@ namespace IxvaBex.Amp
                             m_nCurrentPatchToSync = 1;
                             m_nPatchSyncTries = 25;
                             m_bRetryPatchSyncMessage = true;
-                            m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.NotUsed;
+                            m_enNextPatchSyncMsgToSend = enPatchSyncMessageID.COMMAND_GET_PATCH_NAME;
 
                             new MessageWindow("An error has occurred whilst attempting to sync the amplifier " +
                             "patches into the Library.\r\nPlease ensure that the USB cable is connected and the amplifier is switched on.", "Patch Sync Error", MessageBoxButton.OK);

@@ -239,30 +239,30 @@ namespace IxvaBex.EffectsChain
 
 					SetModEffectKnobs
 						(
-						EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Phaser)
+						EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Phaser)
 						);
 
 					SetModEffectSwitches
 						(
-						EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Phaser)
+						EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Phaser)
 						);
 
 					break;
 				case ModTypes.Flanger:
 					// Unlike the other modulation types, the flanger's pedal label comes from the
 					// effect definition's name rather than fixed text.
-					lblModPedalType.Content = EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Flanger).EffectName;
+					lblModPedalType.Content = EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Flanger).EffectName;
 					lblModType.Content = "MODULATION: FLANGER";
 					SetModWhatsThisContent(ModTypes.Flanger);
 
 					SetModEffectKnobs
 						(
-						EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Flanger)
+						EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Flanger)
 						);
 
 					SetModEffectSwitches
 						(
-						EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Flanger)
+						EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Flanger)
 						);
 
 					break;
@@ -273,12 +273,12 @@ namespace IxvaBex.EffectsChain
 
 					SetModEffectKnobs
 						(
-						EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Chorus)
+						EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Chorus)
 						);
 
 					SetModEffectSwitches
 						(
-						EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Chorus)
+						EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Chorus)
 						);
 
 					break;
@@ -289,12 +289,12 @@ namespace IxvaBex.EffectsChain
 
 					SetModEffectKnobs
 						(
-						EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Tremolo)
+						EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Tremolo)
 						);
 
 					SetModEffectSwitches
 						(
-						EffectsManager.Instance.GetEffect(EffectTypes.Mod, (int)ModTypes.Tremolo)
+						EffectsManager.Instance.GetEffect(EffectTypes.Modulation, (int)ModTypes.Tremolo)
 						);
 					break;
 			}
@@ -426,7 +426,7 @@ namespace IxvaBex.EffectsChain
 			// Envelope-type modulation has no rate, so the tap button, its LED and their images
 			// are hidden. Every other variant restores them, so switching back from an envelope
 			// effect shows them again.
-			if (effect.EffectVariant == EffectVariants.ModEnvelope)
+			if (effect.EffectVariant == EffectVariants.Envelope)
 			{
 				//move the rate controls out of the way
 				btnModEffectRate.Visibility = Visibility.Collapsed;
@@ -508,7 +508,7 @@ namespace IxvaBex.EffectsChain
 		private void ModEffectOn_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
 			int value = btnModEffectOn.Value;
-			Amp.SendParameter(enParameterMessageID.ModOnOff, value);
+			Amp.SendParameter(enParameterMessageID.ModOn, value);
 
 			// A value of zero means off and any other value means on. The LED and the patch take
 			// the new state before the focused effect is chosen from it.
@@ -522,13 +522,13 @@ namespace IxvaBex.EffectsChain
 			System.Threading.Thread.Sleep(10);
 
 			if (status)
-				CurrentPatch.FocusedEffect = FocusedEffects.Mod_On;
+				CurrentPatch.FocusedEffect = FocusedEffects.ModSelected;
 			else
-				CurrentPatch.FocusedEffect = FocusedEffects.Mod_Off;
+				CurrentPatch.FocusedEffect = FocusedEffects.ModDeselected;
 
 			// This is sent after the on/off message, with a focus value that matches the new state
 			// (on or off) of this pedal.
-			Amp.SendParameter(enParameterMessageID.FocusedEffectSelect, (int)CurrentPatch.FocusedEffect);
+			Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)CurrentPatch.FocusedEffect);
 
 			// The patch is flagged as edited on both the toolbar and the front panel.
 			App.UI.toolbar.PatchEdited = true;
@@ -540,7 +540,7 @@ namespace IxvaBex.EffectsChain
 		{
 			int value = btnDlyEffectOn.Value;
 
-			Amp.SendParameter(enParameterMessageID.DelayOnOff, value);
+			Amp.SendParameter(enParameterMessageID.DlyOn, value);
 
 			bool status = Convert.ToBoolean(value);
 
@@ -550,11 +550,11 @@ namespace IxvaBex.EffectsChain
 			System.Threading.Thread.Sleep(10);
 
 			if (status)
-				CurrentPatch.FocusedEffect = FocusedEffects.Delay_On;
+				CurrentPatch.FocusedEffect = FocusedEffects.DlySelected;
 			else
-				CurrentPatch.FocusedEffect = FocusedEffects.Delay_Off;
+				CurrentPatch.FocusedEffect = FocusedEffects.DlyDeselected;
 
-			Amp.SendParameter(enParameterMessageID.FocusedEffectSelect, (int)CurrentPatch.FocusedEffect);
+			Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)CurrentPatch.FocusedEffect);
 
 			App.UI.toolbar.PatchEdited = true;
 
@@ -565,7 +565,7 @@ namespace IxvaBex.EffectsChain
 		{
 			int value = btnDistEffectOn.Value;
 
-			Amp.SendParameter(enParameterMessageID.RvbOnOff, value);
+			Amp.SendParameter(enParameterMessageID.RvbOn, value);
 
 			bool status = Convert.ToBoolean(value);
 
@@ -575,11 +575,11 @@ namespace IxvaBex.EffectsChain
 			System.Threading.Thread.Sleep(10);
 
 			if (status)
-				CurrentPatch.FocusedEffect = FocusedEffects.Rvb_On;
+				CurrentPatch.FocusedEffect = FocusedEffects.RvbSelected;
 			else
-				CurrentPatch.FocusedEffect = FocusedEffects.Rvb_Off;
+				CurrentPatch.FocusedEffect = FocusedEffects.RvbDeselected;
 
-			Amp.SendParameter(enParameterMessageID.FocusedEffectSelect, (int)CurrentPatch.FocusedEffect);
+			Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)CurrentPatch.FocusedEffect);
 
 			App.UI.toolbar.PatchEdited = true;
 

@@ -295,7 +295,7 @@ namespace IxvaBex.EffectsChain
             int nValue = GetControl(enEffectControls.BTN_MOD_ON).Value;
             // The pedal state is sent to the amp before the patch and the focus are updated.
             // Convert.ToBoolean treats any non-zero button value as on.
-            Amp.SendParameter(enParameterMessageID.ModPedal, nValue);
+            Amp.SendParameter(enParameterMessageID.ModOn, nValue);
             bool bOn = Convert.ToBoolean(nValue);
             ledModStatus.On = bOn;
             CurrentPatch.ModOn = bOn;
@@ -306,13 +306,13 @@ namespace IxvaBex.EffectsChain
             // the matching Off value.
             if (bOn)
             {
-                CurrentPatch.FocusedEffect = FocusedEffects.Mod;
+                CurrentPatch.FocusedEffect = FocusedEffects.ModSelected;
             }
             else
             {
-                CurrentPatch.FocusedEffect = FocusedEffects.ModOff;
+                CurrentPatch.FocusedEffect = FocusedEffects.ModDeselected;
             }
-            Amp.SendParameter(enParameterMessageID.FocusedEffect, (int)CurrentPatch.FocusedEffect);
+            Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)CurrentPatch.FocusedEffect);
 
             App.UI.toolbar.PatchEdited = true;
             App.UI.frontPanel.ModEffectPatchEdited = true;
@@ -324,20 +324,20 @@ namespace IxvaBex.EffectsChain
         private void DlyEffectOn_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             int nValue = GetControl(enEffectControls.BTN_DLY_ON).Value;
-            Amp.SendParameter(enParameterMessageID.DelayPedal, nValue);
+            Amp.SendParameter(enParameterMessageID.DlyOn, nValue);
             bool bOn = Convert.ToBoolean(nValue);
             ledDlyStatus.On = bOn;
             CurrentPatch.DlyOn = bOn;
             System.Threading.Thread.Sleep(10);
             if (bOn)
             {
-                CurrentPatch.FocusedEffect = FocusedEffects.Dly;
+                CurrentPatch.FocusedEffect = FocusedEffects.DlySelected;
             }
             else
             {
-                CurrentPatch.FocusedEffect = FocusedEffects.DlyOff;
+                CurrentPatch.FocusedEffect = FocusedEffects.DlyDeselected;
             }
-            Amp.SendParameter(enParameterMessageID.FocusedEffect, (int)CurrentPatch.FocusedEffect);
+            Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)CurrentPatch.FocusedEffect);
 
             App.UI.toolbar.PatchEdited = true;
             App.UI.frontPanel.DlyEffectPatchEdited = true;
@@ -349,20 +349,20 @@ namespace IxvaBex.EffectsChain
         private void RvbEffectOn_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             int nValue = GetControl(enEffectControls.BTN_RVB_ON).Value;
-            Amp.SendParameter(enParameterMessageID.ReverbPedal, nValue);
+            Amp.SendParameter(enParameterMessageID.RvbOn, nValue);
             bool bOn = Convert.ToBoolean(nValue);
             ledRvbStatus.On = bOn;
             CurrentPatch.RvbOn = bOn;
             System.Threading.Thread.Sleep(10);
             if (bOn)
             {
-                CurrentPatch.FocusedEffect = FocusedEffects.Rvb;
+                CurrentPatch.FocusedEffect = FocusedEffects.RvbSelected;
             }
             else
             {
-                CurrentPatch.FocusedEffect = FocusedEffects.RvbOff;
+                CurrentPatch.FocusedEffect = FocusedEffects.RvbDeselected;
             }
-            Amp.SendParameter(enParameterMessageID.FocusedEffect, (int)CurrentPatch.FocusedEffect);
+            Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)CurrentPatch.FocusedEffect);
 
             App.UI.toolbar.PatchEdited = true;
             App.UI.frontPanel.RvbEffectPatchEdited = true;
@@ -403,28 +403,28 @@ namespace IxvaBex.EffectsChain
                     SetModWhatsThisContent(ModTypes.Phaser);
                     // The index passed to GetEffect follows the case order: Phaser 0, Flanger 1,
                     // Chorus 2, Tremolo 3.
-                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Mod, 0));
+                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Modulation, 0));
                     break;
 
                 case ModTypes.Flanger:
                     lblModPedalType.Content = "FLANGER";
                     lblModType.Content = "MODULATION: FLANGER";
                     SetModWhatsThisContent(ModTypes.Flanger);
-                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Mod, 1));
+                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Modulation, 1));
                     break;
 
                 case ModTypes.Chorus:
                     lblModPedalType.Content = "CHORUS";
                     lblModType.Content = "MODULATION: CHORUS";
                     SetModWhatsThisContent(ModTypes.Chorus);
-                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Mod, 2));
+                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Modulation, 2));
                     break;
 
                 case ModTypes.Tremolo:
                     lblModPedalType.Content = "TREMOLO";
                     lblModType.Content = "MODULATION: TREMOLO";
                     SetModWhatsThisContent(ModTypes.Tremolo);
-                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Mod, 3));
+                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Modulation, 3));
                     break;
             }
 
@@ -470,28 +470,28 @@ namespace IxvaBex.EffectsChain
                     lblDlyPedalType.Content = "LINEAR";
                     lblDlyType.Content = "DELAY: LINEAR";
                     SetDlyWhatsThisContent(DlyTypes.Linear);
-                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Dly, 0));
+                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Delay, 0));
                     break;
 
                 case DlyTypes.Analogue:
                     lblDlyPedalType.Content = "ANALOGUE";
                     lblDlyType.Content = "DELAY: ANALOGUE";
                     SetDlyWhatsThisContent(DlyTypes.Analogue);
-                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Dly, 1));
+                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Delay, 1));
                     break;
 
                 case DlyTypes.Tape:
                     lblDlyPedalType.Content = "TAPE";
                     lblDlyType.Content = "DELAY: TAPE";
                     SetDlyWhatsThisContent(DlyTypes.Tape);
-                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Dly, 2));
+                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Delay, 2));
                     break;
 
                 case DlyTypes.Multi:
                     lblDlyPedalType.Content = "MULTI";
                     lblDlyType.Content = "DELAY: MULTI";
                     SetDlyWhatsThisContent(DlyTypes.Multi);
-                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Dly, 3));
+                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Delay, 3));
                     break;
             }
 
@@ -535,28 +535,28 @@ namespace IxvaBex.EffectsChain
                     lblRvbPedalType.Content = "ROOM";
                     lblRvbType.Content = "REVERB: ROOM";
                     SetRvbWhatsThisContent(RvbTypes.Room);
-                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Rvb, 0));
+                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Reverb, 0));
                     break;
 
                 case RvbTypes.Hall:
                     lblRvbPedalType.Content = "HALL";
                     lblRvbType.Content = "REVERB: HALL";
                     SetRvbWhatsThisContent(RvbTypes.Hall);
-                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Rvb, 1));
+                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Reverb, 1));
                     break;
 
                 case RvbTypes.Spring:
                     lblRvbPedalType.Content = "SPRING";
                     lblRvbType.Content = "REVERB: SPRING";
                     SetRvbWhatsThisContent(RvbTypes.Spring);
-                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Rvb, 2));
+                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Reverb, 2));
                     break;
 
                 case RvbTypes.Plate:
                     lblRvbPedalType.Content = "PLATE";
                     lblRvbType.Content = "REVERB: PLATE";
                     SetRvbWhatsThisContent(RvbTypes.Plate);
-                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Rvb, 3));
+                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(EffectTypes.Reverb, 3));
                     break;
             }
 
@@ -662,7 +662,7 @@ namespace IxvaBex.EffectsChain
             // pedal sends nothing.
             if (CurrentPatch.ModOn)
             {
-                Amp.SendParameter(enParameterMessageID.FocusedEffect, (int)FocusedEffects.Mod);
+                Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)FocusedEffects.ModSelected);
             }
         }
 
@@ -670,7 +670,7 @@ namespace IxvaBex.EffectsChain
         {
             if (CurrentPatch.DlyOn)
             {
-                Amp.SendParameter(enParameterMessageID.FocusedEffect, (int)FocusedEffects.Dly);
+                Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)FocusedEffects.DlySelected);
             }
         }
 
@@ -678,7 +678,7 @@ namespace IxvaBex.EffectsChain
         {
             if (CurrentPatch.RvbOn)
             {
-                Amp.SendParameter(enParameterMessageID.FocusedEffect, (int)FocusedEffects.Rvb);
+                Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, (int)FocusedEffects.RvbSelected);
             }
         }
 
@@ -859,7 +859,7 @@ namespace IxvaBex.EffectsChain
                 lstParams.Add(BitwiseHelper.GetLoByte(newTempo));
                 lstParams.Add(BitwiseHelper.GetHiByte(newTempo));
 
-                Amp.SendParameters(enParameterMessageID.DelayTempo, lstParams);
+                Amp.SendParameters(enParameterMessageID.DlyTapLo, lstParams);
 
                 App.UI.toolbar.PatchEdited = true;
                 App.UI.frontPanel.DlyEffectPatchEdited = true;

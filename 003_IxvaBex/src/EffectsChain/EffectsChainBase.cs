@@ -135,7 +135,7 @@ namespace IxvaBex.EffectsChain {
             foreach (var control in Controls) {
                 {
                     // Cab bypass is never refreshed from amp data.
-                    if (control.ParameterID == enParameterMessageID.CAB_BYPASS_EN)
+                    if (control.ParameterID == enParameterMessageID.EmulatedOut)
                     {
                         continue;
                     }
@@ -162,8 +162,8 @@ namespace IxvaBex.EffectsChain {
         }
 
         protected virtual void UpdateDlyTempo() {
-            byte dlyHi = (byte)Amp.GetParameter(enParameterMessageID.DLY_TIME_HI);
-            byte dlyLo = (byte)Amp.GetParameter(enParameterMessageID.DLY_TIME_LO);
+            byte dlyHi = (byte)Amp.GetParameter(enParameterMessageID.DlyTapHi);
+            byte dlyLo = (byte)Amp.GetParameter(enParameterMessageID.DlyTapLo);
 
             if( _lastDlyTapHi == dlyHi &&
                 _lastDlyTapLo == dlyLo )
@@ -243,11 +243,11 @@ namespace IxvaBex.EffectsChain {
 
 
                 // Enable buttons also drive their section's on/off display.
-                if (button.ParameterID == enParameterMessageID.MOD_EN) {
+                if (button.ParameterID == enParameterMessageID.ModOn) {
                     UpdateModStatus(bOn);
-                } else if (button.ParameterID == enParameterMessageID.DLY_EN) {
+                } else if (button.ParameterID == enParameterMessageID.DlyOn) {
                     UpdateDlyStatus(bOn);
-                } else if (button.ParameterID == enParameterMessageID.RVB_EN) {
+                } else if (button.ParameterID == enParameterMessageID.RvbOn) {
                     UpdateRvbStatus(bOn);
                 }
 
@@ -333,7 +333,7 @@ namespace IxvaBex.EffectsChain {
             // stays updated if the send fails.
             try {
                 CurrentPatch.DlyTempo = tempo;
-                Amp.SendParameters(enParameterMessageID.DLY_TIME_LO, dlays);
+                Amp.SendParameters(enParameterMessageID.DlyTapLo, dlays);
             } catch (Exception e ) {
                 InsiderLogger.Log( e );
             }
@@ -407,7 +407,7 @@ namespace IxvaBex.EffectsChain {
         protected virtual void SaveMod() {
             Patch p = App.UI.CreatePatchFromAmpData();
 
-            EffectPatch mod = new EffectPatch(ref p, Patch.EffectTypes.Mod);
+            EffectPatch mod = new EffectPatch(ref p, Patch.EffectTypes.Modulation);
 
             if (CurrentModEffectPatch != null) {
                 mod.ApplyEffectPatchInfo(CurrentModEffectPatch);
@@ -420,7 +420,7 @@ namespace IxvaBex.EffectsChain {
         protected virtual void SaveDly() {
             Patch p = App.UI.CreatePatchFromAmpData();
 
-            EffectPatch dly = new EffectPatch(ref p, Patch.EffectTypes.Dly);
+            EffectPatch dly = new EffectPatch(ref p, Patch.EffectTypes.Delay);
 
             if (CurrentDlyEffectPatch != null) {
                 dly.ApplyEffectPatchInfo(CurrentDlyEffectPatch);
@@ -433,7 +433,7 @@ namespace IxvaBex.EffectsChain {
         protected virtual void SaveRvb() {
             Patch p = App.UI.CreatePatchFromAmpData();
             
-            EffectPatch rvb = new EffectPatch(ref p, Patch.EffectTypes.Rvb);
+            EffectPatch rvb = new EffectPatch(ref p, Patch.EffectTypes.Reverb);
 
             if (CurrentRvbEffectPatch != null) {
                 rvb.ApplyEffectPatchInfo(CurrentRvbEffectPatch);
@@ -449,7 +449,7 @@ namespace IxvaBex.EffectsChain {
         protected virtual void SaveDist() {
             Patch p = App.UI.CreatePatchFromAmpData();
 
-            EffectPatch dist = new EffectPatch(ref p, Patch.EffectTypes.Dist);
+            EffectPatch dist = new EffectPatch(ref p, Patch.EffectTypes.Distortion);
 
             if (CurrentRvbEffectPatch != null) {
                 dist.ApplyEffectPatchInfo(CurrentRvbEffectPatch);

@@ -223,21 +223,21 @@ namespace IxvaBex.EffectsChain
 
             // This switch reads the patch's mod type, not _currentModType, and SetCurrentModType
             // does not write CurrentPatch.CurrentMod.
-            switch (CurrentPatch.CurrentMod)
+            switch ((Patch.KennetModTypes)CurrentPatch.CurrentMod)
             {
-                case Patch.ModTypes.PHASER:
+                case Patch.KennetModTypes.Phaser:
                     fSpeed = ((((double)(1000.0 / (double)nSpeed) - 0.1) / 9.9) * 127);
                     break;
 
-                case Patch.ModTypes.CHORUS_FLANGER:
+                case Patch.KennetModTypes.ChorusFlanger:
                     fSpeed = ((((double)(1000.0 / (double)nSpeed) - 0.28) / 3.52) * 127);
                     break;
 
-                case Patch.ModTypes.OCTAVER:
+                case Patch.KennetModTypes.Octaver:
                     fSpeed = 0;
                     break;
 
-                case Patch.ModTypes.TREMOLO:
+                case Patch.KennetModTypes.Tremolo:
                     fSpeed = (((double)(1000.0 / (double)nSpeed) - 0.7) / 11.3) * 127;
                     break;
             }
@@ -258,7 +258,7 @@ namespace IxvaBex.EffectsChain
             IEldarelControl pControl = GetControl(enEffectControls.BTN_MOD_ON);
             int nValue = pControl.Value;
             
-            Amp.SendParameter(enParameterMessageID.MOD_ON, nValue);
+            Amp.SendParameter(enParameterMessageID.ModOn, nValue);
             bool bOn = (Convert.ToBoolean(nValue));
             ledModStatus.On = bOn;
             CurrentPatch.ModOn = bOn;
@@ -268,14 +268,14 @@ namespace IxvaBex.EffectsChain
             if (bOn)
             {
                 // focus on mod
-                CurrentPatch.FocusedEffect = Patch.FocusedEffects.MODULATION;
+                CurrentPatch.FocusedEffect = Patch.FocusedEffects.ModSelected;
             }
             else
             {
-                CurrentPatch.FocusedEffect = Patch.FocusedEffects.MODULATION_OFF;
+                CurrentPatch.FocusedEffect = Patch.FocusedEffects.ModDeselected;
             }
             
-            Amp.SendParameter(enParameterMessageID.FOCUSED_EFFECT, Convert.ToInt32(CurrentPatch.FocusedEffect));
+            Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, Convert.ToInt32(CurrentPatch.FocusedEffect));
             
             // Both the toolbar and the front panel are flagged, so the edit shows in both places.
             App.UI.toolbar.PatchEdited = true;
@@ -291,7 +291,7 @@ namespace IxvaBex.EffectsChain
             IEldarelControl pControl = GetControl(enEffectControls.BTN_DLY_ON);
             int nValue = pControl.Value;
             
-            Amp.SendParameter(enParameterMessageID.DLY_ON, nValue);
+            Amp.SendParameter(enParameterMessageID.DlyOn, nValue);
             bool bOn = (Convert.ToBoolean(nValue));
             ledDlyStatus.On = bOn;
             CurrentPatch.DlyOn = bOn;
@@ -299,14 +299,14 @@ namespace IxvaBex.EffectsChain
             if (bOn)
             {
                 // focus on dly
-                CurrentPatch.FocusedEffect = Patch.FocusedEffects.DELAY;
+                CurrentPatch.FocusedEffect = Patch.FocusedEffects.DlySelected;
             }
             else
             {
-                CurrentPatch.FocusedEffect = Patch.FocusedEffects.DELAY_OFF;
+                CurrentPatch.FocusedEffect = Patch.FocusedEffects.DlyDeselected;
             }
             
-            Amp.SendParameter(enParameterMessageID.FOCUSED_EFFECT, Convert.ToInt32(CurrentPatch.FocusedEffect));
+            Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, Convert.ToInt32(CurrentPatch.FocusedEffect));
             
             App.UI.toolbar.PatchEdited = true;
             App.UI.frontPanel.DlyEffectPatchEdited = true;
@@ -320,7 +320,7 @@ namespace IxvaBex.EffectsChain
             IEldarelControl pControl = GetControl(enEffectControls.BTN_RVB_ON);
             int nValue = pControl.Value;
             
-            Amp.SendParameter(enParameterMessageID.RVB_ON, nValue);
+            Amp.SendParameter(enParameterMessageID.RvbOn, nValue);
             bool bOn = (Convert.ToBoolean(nValue));
             ledRvbStatus.On = bOn;
             CurrentPatch.RvbOn = bOn;
@@ -328,14 +328,14 @@ namespace IxvaBex.EffectsChain
             if (bOn)
             {
                 // focus on rvb
-                CurrentPatch.FocusedEffect = Patch.FocusedEffects.REVERB;
+                CurrentPatch.FocusedEffect = Patch.FocusedEffects.RvbSelected;
             }
             else
             {
-                CurrentPatch.FocusedEffect = Patch.FocusedEffects.REVERB_OFF;
+                CurrentPatch.FocusedEffect = Patch.FocusedEffects.RvbDeselected;
             }
             
-            Amp.SendParameter(enParameterMessageID.FOCUSED_EFFECT, Convert.ToInt32(CurrentPatch.FocusedEffect));
+            Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, Convert.ToInt32(CurrentPatch.FocusedEffect));
             
             App.UI.toolbar.PatchEdited = true;
             App.UI.frontPanel.RvbEffectPatchEdited = true;
@@ -349,7 +349,7 @@ namespace IxvaBex.EffectsChain
         {
             if (Amp != null)
             {
-                knbModSpeed.Value = Amp.GetParameter(enParameterMessageID.MOD_TIME);
+                knbModSpeed.Value = Amp.GetParameter(enParameterMessageID.ModRate);
                 btnModEffectRate.Tempo = ModulationKnobToMilliseconds(knbModSpeed.Value);
                 ledModEffectRate.FlashRate = btnModEffectRate.Tempo;
             }
@@ -370,38 +370,38 @@ namespace IxvaBex.EffectsChain
         {
             _currentModType = modType;
                 
-            switch (modType)
+            switch ((Patch.KennetModTypes)modType)
             {
-                case Patch.ModTypes.PHASER:
+                case Patch.KennetModTypes.Phaser:
                     lblModPedalType.Content = "PHASER";
                     lblModType.Content = "MODULATION: PHASER";
-                    SetModWhatsThisContent(Patch.ModTypes.PHASER);
-                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.MODEFFECT, 0));
-                    SetModEffectSwitches(EffectsManager.Instance.GetEffect(Patch.EffectTypes.MODEFFECT, 0));
+                    SetModWhatsThisContent(Patch.KennetModTypes.Phaser);
+                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Modulation, 0));
+                    SetModEffectSwitches(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Modulation, 0));
                     break;
 
-                case Patch.ModTypes.CHORUS_FLANGER:
+                case Patch.KennetModTypes.ChorusFlanger:
                     lblModPedalType.Content = "CHORUS-FLANGER";                            
                     lblModType.Content = "MODULATION: CHORUS-FLANGER";
-                    SetModWhatsThisContent(Patch.ModTypes.CHORUS_FLANGER);
-                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.MODEFFECT, 1));
-                    SetModEffectSwitches(EffectsManager.Instance.GetEffect(Patch.EffectTypes.MODEFFECT, 1));
+                    SetModWhatsThisContent(Patch.KennetModTypes.ChorusFlanger);
+                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Modulation, 1));
+                    SetModEffectSwitches(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Modulation, 1));
                     break;
 
-                case Patch.ModTypes.OCTAVER:
+                case Patch.KennetModTypes.Octaver:
                     lblModPedalType.Content = "OCTAVER";
                     lblModType.Content = "MODULATION: OCTAVER";
-                    SetModWhatsThisContent(Patch.ModTypes.OCTAVER);
-                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.MODEFFECT, 2));
-                    SetModEffectSwitches(EffectsManager.Instance.GetEffect(Patch.EffectTypes.MODEFFECT, 2));
+                    SetModWhatsThisContent(Patch.KennetModTypes.Octaver);
+                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Modulation, 2));
+                    SetModEffectSwitches(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Modulation, 2));
                     break;
 
-                case Patch.ModTypes.TREMOLO:
+                case Patch.KennetModTypes.Tremolo:
                     lblModPedalType.Content = "TREMOLO";
                     lblModType.Content = "MODULATION: TREMOLO";
-                    SetModWhatsThisContent(Patch.ModTypes.TREMOLO);
-                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.MODEFFECT, 3));
-                    SetModEffectSwitches(EffectsManager.Instance.GetEffect(Patch.EffectTypes.MODEFFECT, 3));
+                    SetModWhatsThisContent(Patch.KennetModTypes.Tremolo);
+                    SetModEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Modulation, 3));
+                    SetModEffectSwitches(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Modulation, 3));
                     break;
             }
 
@@ -448,32 +448,32 @@ namespace IxvaBex.EffectsChain
             
             switch (dlyType)
             {
-                case Patch.DlyTypes.LINEAR:
+                case Patch.DlyTypes.Linear:
                     lblDlyPedalType.Content = "LINEAR";
                     lblDlyType.Content = "DELAY: LINEAR";
-                    SetDlyWhatsThisContent(Patch.DlyTypes.LINEAR);
-                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.DLYEFFECT, 0));
+                    SetDlyWhatsThisContent(Patch.DlyTypes.Linear);
+                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Delay, 0));
                     break;
 
-                case Patch.DlyTypes.ANALOGUE:
+                case Patch.DlyTypes.Analogue:
                     lblDlyPedalType.Content = "ANALOGUE";             
                     lblDlyType.Content = "DELAY: ANALOGUE";
-                    SetDlyWhatsThisContent(Patch.DlyTypes.ANALOGUE);
-                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.DLYEFFECT, 1));
+                    SetDlyWhatsThisContent(Patch.DlyTypes.Analogue);
+                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Delay, 1));
                     break;
 
-                case Patch.DlyTypes.TAPE:
+                case Patch.DlyTypes.Tape:
                     lblDlyPedalType.Content = "TAPE";
                     lblDlyType.Content = "DELAY: TAPE";
-                    SetDlyWhatsThisContent(Patch.DlyTypes.TAPE);
-                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.DLYEFFECT, 2));
+                    SetDlyWhatsThisContent(Patch.DlyTypes.Tape);
+                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Delay, 2));
                     break;
 
-                case Patch.DlyTypes.MULTI:
+                case Patch.DlyTypes.Multi:
                     lblDlyPedalType.Content = "MULTI";                                                    
                     lblDlyType.Content = "DELAY: MULTI";
-                    SetDlyWhatsThisContent(Patch.DlyTypes.MULTI);                    
-                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.DLYEFFECT, 3));
+                    SetDlyWhatsThisContent(Patch.DlyTypes.Multi);                    
+                    SetDlyEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Delay, 3));
                     break;
             }
 
@@ -509,32 +509,32 @@ namespace IxvaBex.EffectsChain
 
             switch (rvbType)
             {
-                case Patch.RvbTypes.ROOM:
+                case Patch.RvbTypes.Room:
                     lblRvbPedalType.Content = "ROOM";                    
                     lblRvbType.Content = "REVERB: ROOM";
-                    SetRvbWhatsThisContent(Patch.RvbTypes.ROOM);                                        
-                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.RVBEFFECT, 0));
+                    SetRvbWhatsThisContent(Patch.RvbTypes.Room);                                        
+                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Reverb, 0));
                     break;
 
-                case Patch.RvbTypes.HALL:
+                case Patch.RvbTypes.Hall:
                     lblRvbPedalType.Content = "HALL";                    
                     lblRvbType.Content = "REVERB: HALL";
-                    SetRvbWhatsThisContent(Patch.RvbTypes.HALL);                    
-                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.RVBEFFECT, 1));
+                    SetRvbWhatsThisContent(Patch.RvbTypes.Hall);                    
+                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Reverb, 1));
                     break;
 
-                case Patch.RvbTypes.SPRING:
+                case Patch.RvbTypes.Spring:
                     lblRvbPedalType.Content = "SPRING";                    
                     lblRvbType.Content = "REVERB: SPRING";
-                    SetRvbWhatsThisContent(Patch.RvbTypes.SPRING);                    
-                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.RVBEFFECT, 2));
+                    SetRvbWhatsThisContent(Patch.RvbTypes.Spring);                    
+                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Reverb, 2));
                     break;
 
-                case Patch.RvbTypes.PLATE:
+                case Patch.RvbTypes.Plate:
                     lblRvbPedalType.Content = "PLATE";                    
                     lblRvbType.Content = "REVERB: PLATE";
-                    SetRvbWhatsThisContent(Patch.RvbTypes.PLATE);                    
-                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.RVBEFFECT, 3));
+                    SetRvbWhatsThisContent(Patch.RvbTypes.Plate);                    
+                    SetRvbEffectKnobs(EffectsManager.Instance.GetEffect(Patch.EffectTypes.Reverb, 3));
                     break;
             }
 
@@ -561,7 +561,7 @@ namespace IxvaBex.EffectsChain
             // switch moves over. In both branches the status LED sits 5 px right of and 17 px
             // above the switch (106/111 against 111/94, and 27/111 against 32/94). Keep that
             // offset if either margin changes.
-            if (effect.EffectVariant == Patch.EffectVariants.MODTREMOLO4SPEED)
+            if (effect.EffectVariant == Patch.EffectVariants.FirstTremolo)
             {
                 // If we're dealing with tremolo, the tap tempo isn't adjustable
                 btnModEffectRate.Visibility = Visibility.Collapsed;                
@@ -666,7 +666,7 @@ namespace IxvaBex.EffectsChain
         {
             if (CurrentPatch.ModOn)
             {
-                Amp.SendParameter(enParameterMessageID.FOCUSED_EFFECT, Convert.ToInt32(Patch.FocusedEffects.MODULATION));
+                Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, Convert.ToInt32(Patch.FocusedEffects.ModSelected));
             }
         }
 
@@ -674,7 +674,7 @@ namespace IxvaBex.EffectsChain
         {
             if (CurrentPatch.DlyOn)
             {
-                Amp.SendParameter(enParameterMessageID.FOCUSED_EFFECT, Convert.ToInt32(Patch.FocusedEffects.DELAY));
+                Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, Convert.ToInt32(Patch.FocusedEffects.DlySelected));
             }
         }
 
@@ -682,7 +682,7 @@ namespace IxvaBex.EffectsChain
         {
             if (CurrentPatch.RvbOn)
             {
-                Amp.SendParameter(enParameterMessageID.FOCUSED_EFFECT, Convert.ToInt32(Patch.FocusedEffects.REVERB));
+                Amp.SendParameter(enParameterMessageID.CurrentlyFocusedEffect, Convert.ToInt32(Patch.FocusedEffects.RvbSelected));
             }
         }
 
@@ -741,11 +741,11 @@ namespace IxvaBex.EffectsChain
         /// The knob help texts depend on the mod type; knobs that a type does not use get the text
         /// "UNUSED".
         /// </summary>
-        private void SetModWhatsThisContent(Patch.ModTypes modType)
+        private void SetModWhatsThisContent(Patch.KennetModTypes modType)
         {
             switch (modType)
             {
-                case Patch.ModTypes.TREMOLO:
+                case Patch.KennetModTypes.Tremolo:
                     // KNOBS            
                     knbModSegment.WhatsThisContent = "Tremolo itself is a modulation of volume. For an extra degree of sound-shaping, you can use the pitch control to introduce a gentle pitch modulation as well, similar to a classic vibrato pedal.";
                     knbModLevel.WhatsThisContent = "Controls the depth of the modulation effect. Counter-clockwise you’ll get subtle modulation. Turning the control clockwise increases the intensity of the effect.";
@@ -753,7 +753,7 @@ namespace IxvaBex.EffectsChain
                     knbModGUI.WhatsThisContent = "UNUSED";                    
                     break;
 
-                case Patch.ModTypes.CHORUS_FLANGER:
+                case Patch.KennetModTypes.ChorusFlanger:
                     // KNOBS            
                     knbModSegment.WhatsThisContent = "Turning the feedback control clockwise increases the amount of modulated signal ‘fed back’ into the effect. More feedback = more effect.";
                     knbModLevel.WhatsThisContent = "Controls the ratio of ‘dry to wet’ signal. Counter-clockwise you’ll hear more of your un-modulated ‘original’ guitar signal. Turn the control clockwise to add more modulation.";
@@ -761,7 +761,7 @@ namespace IxvaBex.EffectsChain
                     knbModGUI.WhatsThisContent = "Controls the depth of the modulation effect. Counter-clockwise you’ll get subtle modulation. Turning the control clockwise increases the intensity of the effect.";
                     break;
 
-                case Patch.ModTypes.OCTAVER:
+                case Patch.KennetModTypes.Octaver:
                     // KNOBS            
                     knbModSegment.WhatsThisContent = "Sets the blend between the octave down (lower pitch) and octave up (higher pitch) of the effect. Counter-clockwise will be all/more octave down and clockwise will be all/more octave up.";
                     knbModLevel.WhatsThisContent = "Controls the ratio of ‘dry to wet’ signal. Counter-clockwise you’ll hear more of your un-modulated ‘original’ guitar signal. Turn the control clockwise to add more modulation.";
@@ -769,7 +769,7 @@ namespace IxvaBex.EffectsChain
                     knbModGUI.WhatsThisContent = "UNUSED";                    
                     break;
 
-                case Patch.ModTypes.PHASER:
+                case Patch.KennetModTypes.Phaser:
                     // KNOBS            
                     knbModSegment.WhatsThisContent = "Controls the ratio of ‘dry to wet’ signal. Counter-clockwise you’ll hear more of your un-modulated ‘original’ guitar signal. Turn the control clockwise to add more modulation.";
                     knbModLevel.WhatsThisContent = "Controls the depth of the modulation effect. Counter-clockwise you’ll get subtle modulation. Turning the control clockwise increases the intensity of the effect.";
@@ -783,7 +783,7 @@ namespace IxvaBex.EffectsChain
         {
             switch (dlyType)
             {
-                case Patch.DlyTypes.LINEAR:
+                case Patch.DlyTypes.Linear:
                     // KNOBS
                     knbDlySegment.WhatsThisContent = "Controls the number of repeats you’ll hear. As you turn the control clockwise, the number of repeats increases.";
                     knbDlyLevel.WhatsThisContent = "Controls the volume of the repeated notes, relative to your guitar’s volume. As you turn the control clockwise, your delayed notes will become more pronounced.";
@@ -791,7 +791,7 @@ namespace IxvaBex.EffectsChain
                     knbDlyGUI.WhatsThisContent = "UNUSED";                    
                     break;
 
-                case Patch.DlyTypes.ANALOGUE:
+                case Patch.DlyTypes.Analogue:
                     // KNOBS            
                     knbDlySegment.WhatsThisContent = "Controls the number of repeats you’ll hear. As you turn the control clockwise, the number of repeats increases.";
                     knbDlyLevel.WhatsThisContent = "Controls the volume of the repeated notes, relative to your guitar’s volume. As you turn the control clockwise, your delayed notes will become more pronounced.";
@@ -799,7 +799,7 @@ namespace IxvaBex.EffectsChain
                     knbDlyGUI.WhatsThisContent = "UNUSED";                    
                     break;
 
-                case Patch.DlyTypes.TAPE:
+                case Patch.DlyTypes.Tape:
                     // KNOBS            
                     knbDlySegment.WhatsThisContent = "Controls the number of repeats you’ll hear. As you turn the control clockwise, the number of repeats increases.";
                     knbDlyLevel.WhatsThisContent = "Controls the volume of the repeated notes, relative to your guitar’s volume. As you turn the control clockwise, your delayed notes will become more pronounced.";
@@ -807,7 +807,7 @@ namespace IxvaBex.EffectsChain
                     knbDlyGUI.WhatsThisContent = "UNUSED";                    
                     break;
 
-                case Patch.DlyTypes.MULTI:
+                case Patch.DlyTypes.Multi:
                     // KNOBS            
                     knbDlySegment.WhatsThisContent = "Controls the number of repeats you’ll hear. As you turn the control clockwise, the number of repeats increases.";
                     knbDlyLevel.WhatsThisContent = "Controls the volume of the repeated notes, relative to your guitar’s volume. As you turn the control clockwise, your delayed notes will become more pronounced.";
@@ -822,28 +822,28 @@ namespace IxvaBex.EffectsChain
         {
             switch (rvbType)
             {
-                case Patch.RvbTypes.ROOM:
+                case Patch.RvbTypes.Room:
                     // KNOBS            
                     knbRvbSegment.WhatsThisContent = "Controls the ‘decay’ time of the reverb effect. Turning the control clockwise increases the time it takes for the effect to fade, giving the impression of playing in a larger space.";
                     knbRvbLevel.WhatsThisContent = "Controls the amount of reverb effect mixed with your ‘dry’ guitar signal. Counter-clockwise gives a subtle ambience effect, turning the control clockwise increases the amount of reverb, creating the impression of playing in a larger space.";
                     knbRvbGUI.WhatsThisContent = "UNUSED";                    
                     break;
 
-                case Patch.RvbTypes.HALL:
+                case Patch.RvbTypes.Hall:
                     // KNOBS            
                     knbRvbSegment.WhatsThisContent = "Controls the ‘decay’ time of the reverb effect. Turning the control clockwise increases the time it takes for the effect to fade, giving the impression of playing in a larger space.";
                     knbRvbLevel.WhatsThisContent = "Controls the amount of reverb effect mixed with your ‘dry’ guitar signal. Counter-clockwise gives a subtle ambience effect, turning the control clockwise increases the amount of reverb, creating the impression of playing in a larger space.";
                     knbRvbGUI.WhatsThisContent = "UNUSED";                    
                     break;
 
-                case Patch.RvbTypes.SPRING:
+                case Patch.RvbTypes.Spring:
                     // KNOBS            
                     knbRvbSegment.WhatsThisContent = "Controls the ‘decay’ time of the reverb effect. Turning the control clockwise increases the time it takes for the effect to fade, giving the impression of playing in a larger space.";
                     knbRvbLevel.WhatsThisContent = "Controls the amount of reverb effect mixed with your ‘dry’ guitar signal. Counter-clockwise gives a subtle ambience effect, turning the control clockwise increases the amount of reverb, creating the impression of playing in a larger space.";
                     knbRvbGUI.WhatsThisContent = "UNUSED";                    
                     break;
 
-                case Patch.RvbTypes.PLATE:
+                case Patch.RvbTypes.Plate:
                     // KNOBS            
                     knbRvbSegment.WhatsThisContent = "Controls the ‘decay’ time of the reverb effect. Turning the control clockwise increases the time it takes for the effect to fade, giving the impression of playing in a larger space.";
                     knbRvbLevel.WhatsThisContent = "Controls the amount of reverb effect mixed with your ‘dry’ guitar signal. Counter-clockwise gives a subtle ambience effect, turning the control clockwise increases the amount of reverb, creating the impression of playing in a larger space.";
@@ -874,7 +874,7 @@ namespace IxvaBex.EffectsChain
             knbModSpeed.Value = knobValue;
             
             // Send value to amp
-            Amp.SendParameter(enParameterMessageID.MOD_TIME, knobValue);
+            Amp.SendParameter(enParameterMessageID.ModRate, knobValue);
 
             App.UI.toolbar.PatchEdited = true;
             App.UI.frontPanel.ModEffectPatchEdited = true;
@@ -908,7 +908,7 @@ namespace IxvaBex.EffectsChain
                 data.Add(BitwiseHelper.GetLoByte(data0));
                 data.Add(BitwiseHelper.GetHiByte(data0));
 
-                Amp.SendParameters((byte)enParameterMessageID.DLY_TIME, data);
+                Amp.SendParameters(enParameterMessageID.DlyTapLo, data);
 
                 App.UI.toolbar.PatchEdited = true;
                 App.UI.frontPanel.DlyEffectPatchEdited = true;

@@ -47,7 +47,7 @@ namespace IxvaBex.EffectsChain
         {
             switch (currentModType)
             {
-                case ModTypes.Phase:
+                case ModTypes.Phaser:
                     if (bAllLinearLaws)
                     {
                         double dResult = 1000 / ((nKnobValue * m_dPHASER_POT_INCREMENT) + m_dPHASER_SLOW_RATE_MS);
@@ -61,7 +61,7 @@ namespace IxvaBex.EffectsChain
                         return Convert.ToInt32(Math.Round(dRate, 0));
                     }
 
-                case ModTypes.Flange:
+                case ModTypes.Flanger:
                     if (bAllLinearLaws)
                     {
                         double dResult = 1000 / ((nKnobValue * m_dFLANGER_POT_INCREMENT) + m_dFLANGER_SLOW_RATE_MS);
@@ -79,7 +79,7 @@ namespace IxvaBex.EffectsChain
                     double dChorusResult = 1000 / ((nKnobValue * m_dCHORUS_POT_INCREMENT) + m_dCHORUS_SLOW_RATE_MS);
                     return Convert.ToInt32(Math.Round(dChorusResult, 0));
 
-                case ModTypes.Trem:
+                case ModTypes.Tremolo:
                     double dTremoloResult = 1000 / ((nKnobValue * m_dTREMOLO_POT_INCREMENT) + m_dTREMOLO_SLOW_RATE_HZ);
                     return Convert.ToInt32(Math.Round(dTremoloResult, 0));
             }
@@ -92,18 +92,18 @@ namespace IxvaBex.EffectsChain
        {
            switch (currentModType)
             {
-                case ModTypes.Phase:
+                case ModTypes.Phaser:
                     double dResult = 1000 / ((nKnobValue * m_dPHASER_POT_INCREMENT) + m_dPHASER_SLOW_RATE_MS);
                     return Convert.ToInt32(Math.Round(dResult, 0));
 
-                case ModTypes.Flange:
+                case ModTypes.Flanger:
                    double dChorusResult = 1000 / ((nKnobValue * m_dCHORUS_POT_INCREMENT) + m_dCHORUS_SLOW_RATE_MS);
                    return Convert.ToInt32(Math.Round(dChorusResult, 0));
 
                 case ModTypes.Chorus:
                    return 0;
 
-                case ModTypes.Trem:
+                case ModTypes.Tremolo:
                    double dTremoloResult = 1000 / ((nKnobValue * m_dTREMOLO_POT_INCREMENT) + m_dTREMOLO_SLOW_RATE_HZ);
                    return Convert.ToInt32(Math.Round(dTremoloResult, 0));
             }

@@ -55,7 +55,7 @@ namespace IxvaBex.FirmwareUpgrade
 		public IFirmwareFlashMaps GetFlashMaps(Amps.AmpRangeEnum enRange)
 		{
 
-			if (enRange == FenvaVo.Amp.Amps.AmpRangeEnum.IDBeam)
+			if (enRange == FenvaVo.Amp.Amps.AmpRangeEnum.Glem)
 			{
 				if (!App.GodMode)
 				{

@@ -350,7 +350,7 @@ namespace IxvaBex.FirmwareUpgrade
             m_bIsBluetoothTriggerUpgradeRequired = false;
 
             var library = new FirmwareLibrary(_connection);
-            var maps = library.GetFlashMaps(FenvaVo.Amp.Amps.AmpRangeEnum.ID);
+            var maps = library.GetFlashMaps(FenvaVo.Amp.Amps.AmpRangeEnum.Glem);
             uint flashMap = maps.GetFlashMapForVersion(_connection.AmpFirmwareVersion);
 
             // Any bit in 0x000F0000 marks that the Bluetooth step is needed.

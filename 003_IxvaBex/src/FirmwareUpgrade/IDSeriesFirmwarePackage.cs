@@ -50,7 +50,7 @@ namespace IxvaBex.FirmwareUpgrade
 		private bool m_bDspUpgradeCompleted = false;
 		private bool m_bFinalisedFirmwareUpgrade = false;
 		private ManualResetEvent m_evFirmwareUpgrade = new ManualResetEvent(false);
-		private enFirmwareMessageID m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenDspDownloadSession;
+		private enFirmwareMessageID m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_RESET;
 		private int m_nFirmwareTries = 1;
 		private enFirmwareErrorStates m_enFirmwareErrorState;
 		#endregion
@@ -60,14 +60,14 @@ namespace IxvaBex.FirmwareUpgrade
 		public IDSeriesFirmwarePackage(IAmpConnection connection)
 		{
 			_connection = connection;
-			m_enLastFirmwareMsgSent = enFirmwareMessageID.eStartFirmwareUpdate;
+			m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_READ_BOOT_INFO;
 			if (UpdateDSPFirmware)
 			{
-				m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenDspDownloadSession;
+				m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_RESET;
 			}
 			else if (UpdateMicroAppFirmware)
 			{
-				m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenMicroAppDownloadSession;
+				m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_SEND_APP_CRC;
 			}
 
 			m_nFirmwareTries = App.FirmwareUpgradeTotalTries;
@@ -152,120 +152,120 @@ namespace IxvaBex.FirmwareUpgrade
 		{
 			switch (enCommand)
 			{
-				case enFirmwareMessageID.eStartFirmwareUpdate:// 0x81
-					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.eStartFirmwareUpdate, m_nFirmwareMessageDelay);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eStartFirmwareUpdate;
+				case enFirmwareMessageID.COMMAND_READ_BOOT_INFO:// 0x81
+					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.COMMAND_READ_BOOT_INFO, m_nFirmwareMessageDelay);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_READ_BOOT_INFO;
 					// After a timeout, only the segment that was in progress is reopened, so a
 					// finished DSP image is not sent again.
 					if (m_bFirmwareTimedOut)
 					{
 						m_bFirmwareTimedOut = false;
-						if (m_enFirmwareUpdateInProgress == enCurrentFirmwareUpdate.eUpdateDspApp)
+						if (m_enFirmwareUpdateInProgress == enCurrentFirmwareUpdate.DSP)
 						{
-							m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenDspDownloadSession;
+							m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_RESET;
 						}
-						else if (m_enFirmwareUpdateInProgress == enCurrentFirmwareUpdate.eUpdateMicroApp)
+						else if (m_enFirmwareUpdateInProgress == enCurrentFirmwareUpdate.Micro_App)
 						{
-							m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenMicroAppDownloadSession;
+							m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_SEND_APP_CRC;
 						}
 					}
 					else
 					{
 						if (UpdateDSPFirmware)
 						{
-							m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenDspDownloadSession;
+							m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_RESET;
 						}
 						else if (UpdateMicroAppFirmware)
 						{
-							m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenMicroAppDownloadSession;
+							m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_SEND_APP_CRC;
 						}
 					}
 
 					break;
 
-				case enFirmwareMessageID.eOpenMicroAppDownloadSession:// 0x84
+				case enFirmwareMessageID.COMMAND_SEND_APP_CRC:// 0x84
 					m_nNextFirmwareChunkToSend = 0;
-					m_enFirmwareUpdateInProgress = enCurrentFirmwareUpdate.eUpdateMicroApp;
+					m_enFirmwareUpdateInProgress = enCurrentFirmwareUpdate.Micro_App;
 					SetUpProgressBar(m_enFirmwareUpdateInProgress);
 					// The payload is the two micro CRC bytes, high byte first.
 					byte[] CRC = new byte[2] { App.MicroAppCrcHiByte, App.MicroAppCrcLoByte };
-					_connection.SendFirmwareUpdateData(enFirmwareMessageID.eOpenMicroAppDownloadSession, CRC, true);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eOpenMicroAppDownloadSession;
-					m_enNextFirmwareMsgToSend = enFirmwareMessageID.eMicroAppDownloadOk;
+					_connection.SendFirmwareUpdateData(enFirmwareMessageID.COMMAND_SEND_APP_CRC, CRC, true);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_SEND_APP_CRC;
+					m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_ERASE_ALL_APP_FLASH;
 					break;
 
-				case enFirmwareMessageID.eMicroAppDownloadOk:// 0x82
-					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.eMicroAppDownloadOk, m_nFirmwareMessageDelay);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eMicroAppDownloadOk;
-					m_enNextFirmwareMsgToSend = enFirmwareMessageID.eSendMicroAppData;
+				case enFirmwareMessageID.COMMAND_ERASE_ALL_APP_FLASH:// 0x82
+					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.COMMAND_ERASE_ALL_APP_FLASH, m_nFirmwareMessageDelay);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_ERASE_ALL_APP_FLASH;
+					m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_PROGRAM_FLASH;
 					break;
 
-				case enFirmwareMessageID.eSendMicroAppData:// 0x85
+				case enFirmwareMessageID.COMMAND_PROGRAM_FLASH:// 0x85
 					int nNumMsgs = MicroImageConverter.GetFirmwareDataPackets().Count;
 					// Micro chunks are counted after all DSP packets, so the bar carries on from
 					// where DSP stopped. With 400 DSP packets, micro chunk 10 reports 410.
 					OnProgressUpdated(m_nNextFirmwareChunkToSend + (UpdateDSPFirmware ? DspImageConverter.GetFirmwareDataPackets().Count : 0));
-					_connection.SendFirmwareUpdateData(enFirmwareMessageID.eSendMicroAppData, MicroImageConverter.GetFirmwareDataPackets()[m_nNextFirmwareChunkToSend], true);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eSendMicroAppData;
+					_connection.SendFirmwareUpdateData(enFirmwareMessageID.COMMAND_PROGRAM_FLASH, MicroImageConverter.GetFirmwareDataPackets()[m_nNextFirmwareChunkToSend], true);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_PROGRAM_FLASH;
 					m_nNextFirmwareChunkToSend++;
 					// The index has already moved on, so sending the last chunk switches the next
 					// step to finalise.
 					if (nNumMsgs <= m_nNextFirmwareChunkToSend)
 					{
-						m_enNextFirmwareMsgToSend = enFirmwareMessageID.eFinaliseMicroAppDownload;
+						m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_VERIFY;
 					}
 					break;
 
-				case enFirmwareMessageID.eFinaliseMicroAppDownload:// 0x86
-					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.eFinaliseMicroAppDownload, m_nFirmwareMessageDelay);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eFinaliseMicroAppDownload;
-					m_enNextFirmwareMsgToSend = enFirmwareMessageID.eMicroAppUpdateFinalised;
+				case enFirmwareMessageID.COMMAND_VERIFY:// 0x86
+					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.COMMAND_VERIFY, m_nFirmwareMessageDelay);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_VERIFY;
+					m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_JMP_TO_APP;
 					break;
 
-				case enFirmwareMessageID.eMicroAppUpdateFinalised:// 0x87
+				case enFirmwareMessageID.COMMAND_JMP_TO_APP:// 0x87
 					// State is cleared before the command is sent. The worker does not rearm the
 					// timeout after this message, because no reply is waited for.
 					m_bFinalisedFirmwareUpgrade = true;
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eMicroAppUpdateFinalised;
-					m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenMicroAppDownloadSession;
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_JMP_TO_APP;
+					m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_SEND_APP_CRC;
 					m_nNextFirmwareChunkToSend = 0;
 					IsUpgradingFirmware = false;
-					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.eMicroAppUpdateFinalised, m_nFirmwareMessageDelay);
+					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.COMMAND_JMP_TO_APP, m_nFirmwareMessageDelay);
 					break;
 
-				case enFirmwareMessageID.eOpenDspDownloadSession:// 0x8d
+				case enFirmwareMessageID.COMMAND_DSP_RESET:// 0x8d
 					// Once a run is finalised, further open-session requests send nothing.
 					if (m_bFinalisedFirmwareUpgrade)
 					{
 						break;
 					}
-					m_enFirmwareUpdateInProgress = enCurrentFirmwareUpdate.eUpdateDspApp;
-					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.eOpenDspDownloadSession, m_nFirmwareMessageDelay);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eOpenDspDownloadSession;
+					m_enFirmwareUpdateInProgress = enCurrentFirmwareUpdate.DSP;
+					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.COMMAND_DSP_RESET, m_nFirmwareMessageDelay);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_DSP_RESET;
 					// The DSP session is opened a second time after finalise. The completed flag
 					// routes that second pass on to the micro image instead of restarting the DSP.
 					if (m_bDspUpgradeCompleted)
 					{
 						if (UpdateMicroAppFirmware)
 						{
-							m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenMicroAppDownloadSession;
+							m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_SEND_APP_CRC;
 						}
 						else
 						{
-							m_enNextFirmwareMsgToSend = enFirmwareMessageID.eMicroAppUpdateFinalised;
+							m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_JMP_TO_APP;
 						}
 					}
 					else
 					{
-						m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenDspDownloadOk;
+						m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_ENTER_PROGRAMMING;
 					}
 					break;
 
-				case enFirmwareMessageID.eOpenDspDownloadOk:// 0x8a
+				case enFirmwareMessageID.COMMAND_DSP_ENTER_PROGRAMMING:// 0x8a
 					Thread.Sleep(3000);
 					m_bFinalisedFirmwareUpgrade = false;
 					m_nNextFirmwareChunkToSend = 0;
-					m_enFirmwareUpdateInProgress = enCurrentFirmwareUpdate.eUpdateDspApp;
+					m_enFirmwareUpdateInProgress = enCurrentFirmwareUpdate.DSP;
 					SetUpProgressBar(m_enFirmwareUpdateInProgress);
 					// Ten bytes in this order: two CRC bytes, four length bytes, four programming
 					// job bytes.
@@ -275,33 +275,33 @@ namespace IxvaBex.FirmwareUpgrade
 						App.DspLengthByte0, App.DspLengthByte1, App.DspLengthByte2, App.DspLengthByte3,
 						App.DspProgrammingJobByte0, App.DspProgrammingJobByte1, App.DspProgrammingJobByte2, App.DspProgrammingJobByte3
 					};
-					_connection.SendFirmwareUpdateData(enFirmwareMessageID.eOpenDspDownloadOk, CRC_LenProg, true);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eOpenDspDownloadOk;
-					m_enNextFirmwareMsgToSend = enFirmwareMessageID.eSendDspData;
+					_connection.SendFirmwareUpdateData(enFirmwareMessageID.COMMAND_DSP_ENTER_PROGRAMMING, CRC_LenProg, true);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_DSP_ENTER_PROGRAMMING;
+					m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_FILE_CHUNK;
 					break;
 
-				case enFirmwareMessageID.eSendDspData:// 0x8b
+				case enFirmwareMessageID.COMMAND_DSP_FILE_CHUNK:// 0x8b
 					if (m_nNextFirmwareChunkToSend == 0) //dsp programmer needs a long delay after the OpenDspDownloadOk to set itself up
 					{
 						Thread.Sleep(5000);
 					}
 					int nNumDspMsgs = DspImageConverter.GetFirmwareDataPackets().Count;
 					OnProgressUpdated(m_nNextFirmwareChunkToSend);
-					_connection.SendFirmwareUpdateData(enFirmwareMessageID.eSendDspData, DspImageConverter.GetFirmwareDataPackets()[m_nNextFirmwareChunkToSend], false);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eSendDspData;
+					_connection.SendFirmwareUpdateData(enFirmwareMessageID.COMMAND_DSP_FILE_CHUNK, DspImageConverter.GetFirmwareDataPackets()[m_nNextFirmwareChunkToSend], false);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_DSP_FILE_CHUNK;
 					m_nNextFirmwareChunkToSend++;
 					if (nNumDspMsgs <= m_nNextFirmwareChunkToSend)
 					{
-						m_enNextFirmwareMsgToSend = enFirmwareMessageID.eFinaliseDspDownload;
+						m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_RESPONSE;
 					}
 					break;
 
-				case enFirmwareMessageID.eFinaliseDspDownload:// 0x8c
+				case enFirmwareMessageID.COMMAND_DSP_RESPONSE:// 0x8c
 					// Waits 5 s after the last DSP chunk before asking the amp to finalise.
 					Thread.Sleep(5000);
-					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.eFinaliseDspDownload, m_nFirmwareMessageDelay);
-					m_enLastFirmwareMsgSent = enFirmwareMessageID.eFinaliseDspDownload;
-					m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenDspDownloadSession;
+					_connection.SendFirmwareUpdateCommand(enFirmwareMessageID.COMMAND_DSP_RESPONSE, m_nFirmwareMessageDelay);
+					m_enLastFirmwareMsgSent = enFirmwareMessageID.COMMAND_DSP_RESPONSE;
+					m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_RESET;
 					m_bDspUpgradeCompleted = true;
 					break;
 
@@ -322,7 +322,7 @@ namespace IxvaBex.FirmwareUpgrade
 			{
 				// While upgrading, the echo of the start command only stops the timeout and does
 				// not advance the worker.
-				if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.eStartFirmwareUpdate)
+				if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.COMMAND_READ_BOOT_INFO)
 				{
 					Deployment.Current.Dispatcher.BeginInvoke(() => m_tFirmwareTimeout.Stop());
 					return new Task(() => { });
@@ -337,20 +337,20 @@ namespace IxvaBex.FirmwareUpgrade
 				{
 					// Timer start and stop calls are marshalled to the UI thread.
 					Deployment.Current.Dispatcher.BeginInvoke(() => m_tFirmwareTimeout.Stop());
-					if (m_enFirmwareUpdateInProgress == enCurrentFirmwareUpdate.eUpdateDspApp)
+					if (m_enFirmwareUpdateInProgress == enCurrentFirmwareUpdate.DSP)
 					{
 						bFirmwareUpdateSegmentError = false;
 						// The finalise reply must carry 7 in byte 5. The OpenDspDownloadOk reply
 						// is not checked. Every other DSP reply must echo the DSP CRC-OK bytes in
 						// bytes 4 and 5, so replies need at least six bytes.
-						if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.eFinaliseDspDownload)
+						if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.COMMAND_DSP_RESPONSE)
 						{
 							if (message[5] != 7)
 							{
 								bFirmwareUpdateSegmentError = true;
 							}
 						}
-						else if (m_enLastFirmwareMsgReceived != enFirmwareMessageID.eOpenDspDownloadOk)
+						else if (m_enLastFirmwareMsgReceived != enFirmwareMessageID.COMMAND_DSP_ENTER_PROGRAMMING)
 						{
 							if ((message[4] != App.DspCrcOkHiByte) || (message[5] != App.DspCrcOkLoByte))
 							{
@@ -378,19 +378,19 @@ namespace IxvaBex.FirmwareUpgrade
 								});
 							}
 							m_bDspUpgradeCompleted = false;
-							m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenDspDownloadSession;
+							m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_RESET;
 						}
 					}
 					else
 					{
-						if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.eStartFirmwareUpdate)
+						if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.COMMAND_READ_BOOT_INFO)
 						{
 							if (!IsUpgradingFirmware)
 							{
 								StartFirmwareUpdateAsync();
 							}
 						}
-						else if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.eFinaliseMicroAppDownload)
+						else if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.COMMAND_VERIFY)
 						{
 							// Only the micro finalise reply is checked. Replies to single micro
 							// chunks are accepted whatever they contain.
@@ -409,7 +409,7 @@ namespace IxvaBex.FirmwareUpgrade
 										m_nFirmwareMessageDelay = App.FirmwareUpgradeMessageDelayMs;
 									});
 								}
-								m_enNextFirmwareMsgToSend = enFirmwareMessageID.eOpenMicroAppDownloadSession;
+								m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_SEND_APP_CRC;
 							}
 						}
 					}
@@ -432,7 +432,7 @@ namespace IxvaBex.FirmwareUpgrade
 					SendFirmwareUpdate(m_enNextFirmwareMsgToSend);
 
 					// The final message gets no reply, so no timeout is armed for it.
-					if (m_enLastFirmwareMsgSent != enFirmwareMessageID.eMicroAppUpdateFinalised)
+					if (m_enLastFirmwareMsgSent != enFirmwareMessageID.COMMAND_JMP_TO_APP)
 					{
 						Deployment.Current.Dispatcher.BeginInvoke(() =>
 						{
@@ -460,9 +460,9 @@ namespace IxvaBex.FirmwareUpgrade
 				if (m_nFirmwareTries > 0)
 				{
 					m_nFirmwareMessageDelay++;
-					if (m_enFirmwareUpdateInProgress != enCurrentFirmwareUpdate.eNone)
+					if (m_enFirmwareUpdateInProgress != enCurrentFirmwareUpdate.None)
 					{
-						m_enNextFirmwareMsgToSend = enFirmwareMessageID.eStartFirmwareUpdate;
+						m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_READ_BOOT_INFO;
 					}
 					else
 					{
@@ -500,7 +500,7 @@ namespace IxvaBex.FirmwareUpgrade
 
 			switch (enCurrentlyUpdating)
 			{
-				case enCurrentFirmwareUpdate.eUpdateDspApp:
+				case enCurrentFirmwareUpdate.DSP:
 					if (UpdateDSPFirmware)
 					{
 						nNumofPackets += DspImageConverter.GetFirmwareDataPackets().Count;
@@ -511,7 +511,7 @@ namespace IxvaBex.FirmwareUpgrade
 					}
 					break;
 
-				case enCurrentFirmwareUpdate.eUpdateMicroApp:
+				case enCurrentFirmwareUpdate.Micro_App:
 					if (UpdateDSPFirmware)
 					{
 						nNumofPackets += DspImageConverter.GetFirmwareDataPackets().Count;

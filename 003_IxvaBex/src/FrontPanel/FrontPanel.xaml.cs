@@ -646,7 +646,7 @@ As you move from KT88 to EL84 the amount of compression and overdrive available 
                 {
                     if (Amp != null)
                     {
-                        Amp.SendParameter(enParameterMessageID.TVPSwitch, onOff);
+                        Amp.SendParameter(enParameterMessageID.TVPOn, onOff);
                     }
                 }
                 m_currentPatch.TvpOn = Convert.ToBoolean(onOff);

@@ -530,8 +530,8 @@ namespace IxvaBex.FrontPanel
 					break;
 
 				case Patch.EffectTypes.Reverb:
-				// Room presets use the reverb display and cluster.
-				case Patch.EffectTypes.Room:
+				// Distortion presets use the reverb display and cluster.
+				case Patch.EffectTypes.Distortion:
 					RvbPatchDisplay.Set(effectPatch);
 
 					RvbCluster.SetKnobStepValue(slot);

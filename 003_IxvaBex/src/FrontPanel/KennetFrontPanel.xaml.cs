@@ -379,7 +379,7 @@ namespace IxvaBex.FrontPanel
             {
                 foreach (IEldarelControl control in this.Controls)
                 {
-                    if (control.ParameterID != enParameterMessageID.Unknown &&
+                    if (control.ParameterID != enParameterMessageID.END_PARAMETERS &&
                         this.Amp != null && control.Value != this.Amp.GetParameter(control.ParameterID))
                     {
                         this.UpdateControl(control);
@@ -645,7 +645,7 @@ namespace IxvaBex.FrontPanel
                 {
                     if (this.Amp != null)
                     {
-                        this.Amp.SendParameter(enParameterMessageID.BTN_TVP, value);
+                        this.Amp.SendParameter(enParameterMessageID.TVPOn, value);
                     }
                 }
                 // Keeps the stored patch in step with what was sent, so saving the patch records

@@ -38,7 +38,7 @@ namespace IxvaBex.Interfaces
         /// <summary>
         /// Stays Undefined until a parameter is assigned.
         /// </summary>
-        private enParameterMessageID m_enParameterID = enParameterMessageID.Undefined;
+        private enParameterMessageID m_enParameterID = enParameterMessageID.END_PARAMETERS;
         public enParameterMessageID ParameterID
         {
             set { m_enParameterID = value; }

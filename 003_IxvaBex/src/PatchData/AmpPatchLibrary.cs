@@ -170,8 +170,8 @@ namespace IxvaBex.PatchData
 				if ( AmpConnection.Instance.CurrentAmpRange == FenvaVo.Amp.Amps.Kennet )
 				{
 					patch.FirmwareVersion = "2";
-					patch.FlangerType = Patch.EffectVariants.FlangerClassic;
-					patch.ChorusType = Patch.EffectVariants.ChorusClassic;
+					patch.FlangerType = Patch.EffectVariants.ChorusFlanger;
+					patch.ChorusType = Patch.EffectVariants.Octaver;
 				}
 				// The stored name always replaces the incoming patch's name, so a slot's name
 				// should be set before its data.
