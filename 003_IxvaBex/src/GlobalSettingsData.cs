@@ -131,6 +131,14 @@ namespace IxvaBex
         }
 
         /// <summary>
+        /// The amp's speaker mute setting: Mute is the 1 that SpeakerMute sends when muted.
+        /// </summary>
+        public enum enSpeakerMode
+        {
+            Mute = 1
+        }
+
+        /// <summary>
         /// These numbers go to the amp unchanged in all three super-wide messages, so they are not
         /// positions. Both fit in the byte cast used when sending.
         /// </summary>

@@ -301,7 +301,7 @@ namespace IxvaBex
             // slot number is cast to Voices only to get its display name.
             for (Int32 i = 0; i < amp.PatchStorageSlots; i++)
             {
-                items.Add(IxvaBex.Utilities.Enumeration.GetDescription((Voices)i));
+                items.Add(FenvaVo.Utilities.Enumeration.GetDescription((Voices)i));
             }
         }
 
