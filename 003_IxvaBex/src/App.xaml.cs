@@ -247,6 +247,28 @@ namespace IxvaBex
             }
         }
 
+        /// <summary>
+        /// Contains the high byte of the DSP's ok reply, the amp's programming OK code 0xB5.
+        /// </summary>
+        public static byte DspCrcOkHiByte
+        {
+            get
+            {
+                return (byte)FenvaVo.enFirmwareMessageID.RESPONSE_DSP_ENTER_PROGRAMMING_OK;
+            }
+        }
+
+        /// <summary>
+        /// Contains the low byte of the DSP's ok reply: 0xB5 again, as in the micro's 0xB5B5.
+        /// </summary>
+        public static byte DspCrcOkLoByte
+        {
+            get
+            {
+                return (byte)FenvaVo.enFirmwareMessageID.RESPONSE_DSP_ENTER_PROGRAMMING_OK;
+            }
+        }
+
         // The name of the DSP updater file.  Has to reside in the XAP.
         public static string DspFirmwareFilename
         {

@@ -127,6 +127,13 @@ namespace System.Windows.Controls
         protected virtual void OnClosing(ComponentModel.CancelEventArgs e) { }
     }
 
+    // Silverlight's link button (WPF has only the Hyperlink text element); OnClick opens NavigateUri.
+    public class HyperlinkButton : Primitives.ButtonBase
+    {
+        public Uri NavigateUri { get; set; }
+        public string TargetName { get; set; }
+    }
+
     // Silverlight's file dialogs (WPF's live in Microsoft.Win32 and differ).
     public sealed class OpenFileDialog
     {

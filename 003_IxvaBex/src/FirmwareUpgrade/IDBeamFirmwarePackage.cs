@@ -230,6 +230,8 @@ namespace IxvaBex.FirmwareUpgrade
         /// </summary>
         private void FirmwareUpdateScript()
         {
+            // A failure of an earlier run must not mark this one as failed.
+            _error = null;
             try
             {
                 SetupSectorChunker();
@@ -259,6 +261,12 @@ namespace IxvaBex.FirmwareUpgrade
             {
                 // Cancellation only comes from the disconnect handler, hence this message.
                 var ex = new InvalidOperationException("USB cable was disconnected.", cancelException);
+                Error = ex;
+            }
+            catch (Exception ex)
+            {
+                // Set here, before the finally below reports the end of the upgrade, so the end
+                // is not taken for a success.
                 Error = ex;
             }
             finally
@@ -350,7 +358,7 @@ namespace IxvaBex.FirmwareUpgrade
             m_bIsBluetoothTriggerUpgradeRequired = false;
 
             var library = new FirmwareLibrary(_connection);
-            var maps = library.GetFlashMaps(FenvaVo.Amp.Amps.AmpRangeEnum.ID);
+            var maps = library.GetFlashMaps(FenvaVo.Amp.Amps.AmpRangeEnum.IDBeam);
             uint flashMap = maps.GetFlashMapForVersion(_connection.AmpFirmwareVersion);
 
             // Any bit in 0x000F0000 marks that the Bluetooth step is needed.
