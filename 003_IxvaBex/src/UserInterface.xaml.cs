@@ -255,9 +255,10 @@ namespace IxvaBex
             }
 
             //Popout Window Titles
-            if (Application.Current.IsRunningOutOfBrowser && Application.Current.HasElevatedPermissions)
+            if ((Environment.OSVersion.Platform != PlatformID.MacOSX) && Application.Current.IsRunningOutOfBrowser && Application.Current.HasElevatedPermissions)
             {
-                // The Show…PopoutWindow methods use these titles for their chrome text.
+                // Same test as the constructor, which makes the windows. The Show…PopoutWindow methods
+                // use these titles for their chrome text.
                 m_wndEffects.Title = "EFFECTS CHAIN";
                 m_wndAudio.Title = "AUDIO";
                 m_wndLibrary.Title = "LIBRARY";

@@ -36,7 +36,7 @@ namespace IxvaBex
         /// Default chrome has an empty title, no resize handles and no minimise button.
         /// </summary>
         public WindowChrome() : this("", false, false) { }
-        public WindowChrome(string szTitle, bool bResizable, bool bShowMinimize = true)
+        public WindowChrome(string szTitle, bool bResizable = false, bool bShowMinimize = true)
         {
             InitializeComponent();
             this.lblTitle.Content = szTitle;
@@ -69,25 +69,25 @@ namespace IxvaBex
                 if (m_nResizable)
                 {
                     // Setup dragging algorithms
-                    RightResize.MouseLeftButtonDown += (s, ea) => m_wndParent.DragResize(WindowResizeEdge.Right);
+                    RightResize.MouseLeftButtonDown += new MouseButtonEventHandler((s, ea) => m_wndParent.DragResize(WindowResizeEdge.Right));
                     RightResize.Cursor = Cursors.SizeWE;
 
-                    LeftResize.MouseLeftButtonDown += (s, ea) => m_wndParent.DragResize(WindowResizeEdge.Left);
+                    LeftResize.MouseLeftButtonDown += new MouseButtonEventHandler((s, ea) => m_wndParent.DragResize(WindowResizeEdge.Left));
                     LeftResize.Cursor = Cursors.SizeWE;
 
-                    BottomResize.MouseLeftButtonDown += (s, ea) => m_wndParent.DragResize(WindowResizeEdge.Bottom);
+                    BottomResize.MouseLeftButtonDown += new MouseButtonEventHandler((s, ea) => m_wndParent.DragResize(WindowResizeEdge.Bottom));
                     BottomResize.Cursor = Cursors.SizeNS;
 
-                    LeftBottomResize.MouseLeftButtonDown += (s, ea) => m_wndParent.DragResize(WindowResizeEdge.BottomLeft);
+                    LeftBottomResize.MouseLeftButtonDown += new MouseButtonEventHandler((s, ea) => m_wndParent.DragResize(WindowResizeEdge.BottomLeft));
                     LeftBottomResize.Cursor = Cursors.SizeNESW;
 
-                    RightBottomResize.MouseLeftButtonDown += (s, ea) => m_wndParent.DragResize(WindowResizeEdge.BottomRight);
+                    RightBottomResize.MouseLeftButtonDown += new MouseButtonEventHandler((s, ea) => m_wndParent.DragResize(WindowResizeEdge.BottomRight));
                     RightBottomResize.Cursor = Cursors.SizeNWSE;
                 }
 
                 // Moving by drag is wired whether or not the window is resizable.
-                TitleBar.MouseLeftButtonDown += (s, ea) => m_wndParent.DragMove();
-                lblTitle.MouseLeftButtonDown += (s, ea) => m_wndParent.DragMove();
+                TitleBar.MouseLeftButtonDown += new MouseButtonEventHandler((s, ea) => m_wndParent.DragMove());
+                lblTitle.MouseLeftButtonDown += new MouseButtonEventHandler((s, ea) => m_wndParent.DragMove());
             }
         }
 
