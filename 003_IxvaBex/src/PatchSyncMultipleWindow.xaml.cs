@@ -90,7 +90,7 @@ namespace IxvaBex
             numTargetLocation.Value = _settings.StartIndex;
             // The handler is attached after the initial value so that setting it does not call
             // back into the settings.
-            numTargetLocation.ValueChanged += numTargetLocation_ValueChanged;
+            numTargetLocation.ValueChanged += new RoutedPropertyChangedEventHandler<double>( numTargetLocation_ValueChanged );
 
             setEndLocationLabel();
 
