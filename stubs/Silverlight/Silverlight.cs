@@ -127,6 +127,20 @@ namespace System.Windows.Controls
         protected virtual void OnClosing(ComponentModel.CancelEventArgs e) { }
     }
 
+    // Silverlight Toolkit drag and drop: a DragDropTarget puts an ItemDragEventArgs in the drag
+    // data, its Data holding the dragged items as a SelectionCollection.
+    public sealed class ItemDragEventArgs : EventArgs
+    {
+        public object Data { get { throw new NotImplementedException(); } }
+    }
+
+    public class SelectionCollection : System.Collections.ObjectModel.Collection<Selection> { }
+
+    public class Selection
+    {
+        public object Item { get { throw new NotImplementedException(); } }
+    }
+
     // Silverlight's file dialogs (WPF's live in Microsoft.Win32 and differ).
     public sealed class OpenFileDialog
     {
