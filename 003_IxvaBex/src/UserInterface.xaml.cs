@@ -1109,7 +1109,7 @@ namespace IxvaBex
                 //set the AmpLocation to -1 in the copy, or might end up sending to the amp when importing!
                 patchCopy.AmpLocation = -1;
 
-                PatchInfoWindow wnd = new PatchInfoWindow(ref patchCopy, false);
+                PatchInfoWindow wnd = new PatchInfoWindow(ref patchCopy, true);
                 break;
             }
         }
