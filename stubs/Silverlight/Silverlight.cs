@@ -134,6 +134,20 @@ namespace System.Windows.Controls
         public string TargetName { get; set; }
     }
 
+    // Silverlight Toolkit drag and drop: a DragDropTarget puts an ItemDragEventArgs in the drag
+    // data, its Data holding the dragged items as a SelectionCollection.
+    public sealed class ItemDragEventArgs : EventArgs
+    {
+        public object Data { get { throw new NotImplementedException(); } }
+    }
+
+    public class SelectionCollection : System.Collections.ObjectModel.Collection<Selection> { }
+
+    public class Selection
+    {
+        public object Item { get { throw new NotImplementedException(); } }
+    }
+
     // Silverlight's file dialogs (WPF's live in Microsoft.Win32 and differ).
     public sealed class OpenFileDialog
     {
