@@ -168,6 +168,7 @@ namespace IxvaBex
 
             //give the front panel a reference to the amp
             frontPanel.Amp = m_ampConnection;
+            effectsChain.Amp = m_ampConnection;
         }
 
         /// <summary>

@@ -80,7 +80,7 @@ namespace IxvaBex.FrontPanel
       set
       {
         _currentPatch = value;
-        int voiceValue = _currentPatch.Voice;
+        int voiceValue = (int)_currentPatch.Voice;
 
         // Must come before the conversion on the next line, which reads the bank flag. For
         // example, voice 8 switches to the alternative bank and then becomes knob step 2. In the
@@ -91,9 +91,9 @@ namespace IxvaBex.FrontPanel
         // Effect variants are loaded before the type knobs are set from the patch.
         EffectsManager.Instance.SetEffectVariants(_currentPatch);
         
-        SetModWithStepValue(_currentPatch.CurrentMod);
-        SetDlyWithStepValue(_currentPatch.CurrentDly);
-        SetRvbWithStepValue(_currentPatch.CurrentRvb);
+        SetModWithStepValue((int)_currentPatch.CurrentMod);
+        SetDlyWithStepValue((int)_currentPatch.CurrentDly);
+        SetRvbWithStepValue((int)_currentPatch.CurrentRvb);
 
         
         if (App.InterpolateOnPatchChange)
@@ -233,7 +233,7 @@ namespace IxvaBex.FrontPanel
       {
         if (Amp != null)
         {
-          int parameterID = control.ParameterID;
+          enParameterMessageID parameterID = control.ParameterID;
           int newValue = Amp.GetParameter(parameterID);
           Knob knob = control as Knob;
 
