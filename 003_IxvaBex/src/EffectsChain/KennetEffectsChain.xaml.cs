@@ -908,7 +908,7 @@ namespace IxvaBex.EffectsChain
                 data.Add(BitwiseHelper.GetLoByte(data0));
                 data.Add(BitwiseHelper.GetHiByte(data0));
 
-                Amp.SendParameters((byte)enParameterMessageID.DLY_TIME, data);
+                Amp.SendParameters(enParameterMessageID.DLY_TIME, data);
 
                 App.UI.toolbar.PatchEdited = true;
                 App.UI.frontPanel.DlyEffectPatchEdited = true;
