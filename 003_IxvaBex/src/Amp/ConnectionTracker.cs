@@ -14,16 +14,10 @@ namespace IxvaBex.Amp
         private const string CONNECTED_RANGES_KEY = "ConnectedAmpRanges";
 
         /// <summary>
-        /// Called once the amp's settings have been read. An amp in demo mode is a shop's display
-        /// amp, which says nothing of what the user owns, so it is not recorded.
+        /// Called once the amp's settings have been read.
         /// </summary>
         public void RecordConnection(short rangeID, GlobalSettingsData settings)
         {
-            if (settings.DemoMode)
-            {
-                return;
-            }
-
             string szRange = Amps.LookupRangebyRangeID(rangeID).Range;
             List<string> lstRanges = GetConnectedRanges();
             if (!lstRanges.Contains(szRange))
