@@ -168,6 +168,7 @@ namespace IxvaBex
 
             //give the front panel a reference to the amp
             frontPanel.Amp = m_ampConnection;
+            effectsChain.Amp = m_ampConnection;
         }
 
         /// <summary>
@@ -255,9 +256,10 @@ namespace IxvaBex
             }
 
             //Popout Window Titles
-            if (Application.Current.IsRunningOutOfBrowser && Application.Current.HasElevatedPermissions)
+            if ((Environment.OSVersion.Platform != PlatformID.MacOSX) && Application.Current.IsRunningOutOfBrowser && Application.Current.HasElevatedPermissions)
             {
-                // The Show…PopoutWindow methods use these titles for their chrome text.
+                // Same test as the constructor, which makes the windows. The Show…PopoutWindow methods
+                // use these titles for their chrome text.
                 m_wndEffects.Title = "EFFECTS CHAIN";
                 m_wndAudio.Title = "AUDIO";
                 m_wndLibrary.Title = "LIBRARY";
@@ -1109,7 +1111,7 @@ namespace IxvaBex
                 //set the AmpLocation to -1 in the copy, or might end up sending to the amp when importing!
                 patchCopy.AmpLocation = -1;
 
-                PatchInfoWindow wnd = new PatchInfoWindow(ref patchCopy, false);
+                PatchInfoWindow wnd = new PatchInfoWindow(ref patchCopy, true);
                 break;
             }
         }

@@ -230,6 +230,8 @@ namespace IxvaBex.FirmwareUpgrade
         /// </summary>
         private void FirmwareUpdateScript()
         {
+            // A failure of an earlier run must not mark this one as failed.
+            _error = null;
             try
             {
                 SetupSectorChunker();
@@ -259,6 +261,12 @@ namespace IxvaBex.FirmwareUpgrade
             {
                 // Cancellation only comes from the disconnect handler, hence this message.
                 var ex = new InvalidOperationException("USB cable was disconnected.", cancelException);
+                Error = ex;
+            }
+            catch (Exception ex)
+            {
+                // Set here, before the finally below reports the end of the upgrade, so the end
+                // is not taken for a success.
                 Error = ex;
             }
             finally
