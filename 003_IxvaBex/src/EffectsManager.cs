@@ -83,7 +83,7 @@ namespace IxvaBex
 			public void SetEffectVariants(Patch currentPatch)
 			{
 					// The slot number given here alone fixes the position. SetEffectVariant picks
-					// the array from the variant's enum range.
+					// the array from the type of the variant's effect.
 					SetEffectVariant(currentPatch.PhaserType, 0);	
 					SetEffectVariant(currentPatch.FlangerType, 1);
 					SetEffectVariant(currentPatch.ChorusType, 2);
@@ -200,20 +200,26 @@ namespace IxvaBex
 
 			private void SetEffectVariant(Patch.EffectVariants effectVariant, int nSlotNum)
 			{
-					// This depends on the enum declaring every reverb after every delay and every
-					// delay after every modulation. The checks run from the highest bound down,
-					// and variants below ModPhaser change nothing.
-					if (effectVariant >= Patch.EffectVariants.FirstRoom)
+					// The array follows the type of the variant's effect, as the library's enum keeps
+					// bass and second-generation variants after the reverbs. A variant with no
+					// effect of its own (e.g. PHASER 2) leaves the slot as it is.
+					Effect effect;
+					if (!_effectsStore.TryGetValue(effectVariant, out effect))
 					{
-							_reverbs[nSlotNum] = _effectsStore[effectVariant];
+							return;
 					}
-					else if (effectVariant >= Patch.EffectVariants.FirstLinear)
+
+					if (effect.EffectType == Patch.EffectTypes.Modulation)
 					{
-							_delays[nSlotNum] = _effectsStore[effectVariant];
+							_modulations[nSlotNum] = effect;
 					}
-					else if (effectVariant >= Patch.EffectVariants.FirstPhaser)
+					else if (effect.EffectType == Patch.EffectTypes.Delay)
 					{
-							_modulations[nSlotNum] = _effectsStore[effectVariant];
+							_delays[nSlotNum] = effect;
+					}
+					else
+					{
+							_reverbs[nSlotNum] = effect;
 					}
 			}
 

@@ -134,8 +134,9 @@ namespace IxvaBex.EffectsChain {
 
             foreach (var control in Controls) {
                 {
-                    // Cab bypass is never refreshed from amp data.
-                    if (control.ParameterID == enParameterMessageID.EmulatedOut)
+                    // A control left on the default ID has no amp parameter (the delay time knob
+                    // is refreshed by UpdateDlyTempo), so it is never refreshed from amp data.
+                    if (control.ParameterID == enParameterMessageID.END_PARAMETERS)
                     {
                         continue;
                     }
