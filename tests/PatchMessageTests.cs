@@ -77,5 +77,17 @@ namespace InsiderServer.Tests
             Assert.Equal(90, patch.DlyLevel);
             Assert.Equal(Patch.FocusedEffects.DlySelected, patch.FocusedEffect);
         }
+
+        [Fact]
+        public void LibraryBassEffectsTakeTheSlotsTheyReplace()
+        {
+            var patch = new Patch();
+            patch.ApplyEffectPatchParameters(new EffectPatchParameters { EffectType = Patch.EffectTypes.Distortion, EffectVariant = Patch.EffectVariants.Modern });
+            patch.ApplyEffectPatchParameters(new EffectPatchParameters { EffectType = Patch.EffectTypes.Modulation, EffectVariant = Patch.EffectVariants.Envelope });
+
+            Assert.Equal(Patch.DistTypes.Modern, patch.CurrentDist);
+            Assert.Equal(Patch.ModTypes.Flanger, patch.CurrentMod);
+            Assert.Equal(Patch.EffectVariants.Envelope, patch.FlangerType);
+        }
     }
 }

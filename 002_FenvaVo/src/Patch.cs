@@ -840,9 +840,9 @@ namespace FenvaVo
         #region Private Methods
         private void ApplyModulationParameters(IEffectPatch effectPatch)
         {
-            // ChorusFlanger takes the flanger slot and Octaver the chorus slot. On firmware "2"
-            // the display shows these positions as CHORUS-FLANGER and OCTAVER.
-            if (effectPatch.EffectVariant == Patch.EffectVariants.ChorusFlanger)
+            // ChorusFlanger (and the bass Envelope) takes the flanger slot and Octaver the chorus
+            // slot. On firmware "2" the display shows these positions as CHORUS-FLANGER and OCTAVER.
+            if (effectPatch.EffectVariant == Patch.EffectVariants.ChorusFlanger || effectPatch.EffectVariant == Patch.EffectVariants.Envelope)
             {
                 FlangerType = effectPatch.EffectVariant;
                 CurrentMod = Patch.ModTypes.Flanger;
@@ -927,8 +927,14 @@ namespace FenvaVo
 
         private void ApplyReverbParameters(IEffectPatch effectPatch)
         {
-            // The same highest-first range test is used for the reverb groups, from Room to Plate.
-            if (effectPatch.EffectVariant >= Patch.EffectVariants.FirstPlate)
+            // Distortions follow the reverbs in the enum and keep their own order, Drive to Fuzz.
+            // The same highest-first range test is then used for the reverb groups, from Room to
+            // Plate.
+            if (effectPatch.EffectVariant >= Patch.EffectVariants.Drive && effectPatch.EffectVariant <= Patch.EffectVariants.Fuzz)
+            {
+                CurrentDist = (DistTypes)(effectPatch.EffectVariant - Patch.EffectVariants.Drive);
+            }
+            else if (effectPatch.EffectVariant >= Patch.EffectVariants.FirstPlate)
             {
                 PlateType = effectPatch.EffectVariant;
                 CurrentRvb = Patch.RvbTypes.Plate;

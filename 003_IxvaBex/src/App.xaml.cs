@@ -248,24 +248,24 @@ namespace IxvaBex
         }
 
         /// <summary>
-        /// Contains the high byte of the DSP's ok reply, the amp's programming OK code 0xB5.
+        /// Contains the high byte of the DSP's ok reply: the first byte of a programming response.
         /// </summary>
         public static byte DspCrcOkHiByte
         {
             get
             {
-                return (byte)FenvaVo.enFirmwareMessageID.RESPONSE_DSP_ENTER_PROGRAMMING_OK;
+                return (byte)FenvaVo.enFirmwareMessageID.RESPONSE_DSP_PROGRAMMING_HI;
             }
         }
 
         /// <summary>
-        /// Contains the low byte of the DSP's ok reply: 0xB5 again, as in the micro's 0xB5B5.
+        /// Contains the low byte of the DSP's ok reply: programming OK.
         /// </summary>
         public static byte DspCrcOkLoByte
         {
             get
             {
-                return (byte)FenvaVo.enFirmwareMessageID.RESPONSE_DSP_ENTER_PROGRAMMING_OK;
+                return (byte)FenvaVo.enFirmwareMessageID.RESPONSE_DSP_PROGRAMMING_OK_LO;
             }
         }
 

@@ -228,10 +228,11 @@ namespace IxvaBex.FrontPanel
     protected override void UpdateControls(object sender, EventArgs e)
     {
       // Each control's value is read from the amp here. The UI update is then posted to the
-      // dispatcher with the value captured per control.
+      // dispatcher with the value captured per control. A control with no amp parameter (the bank
+      // switch button keeps LEDButton's default ID) is skipped.
       foreach (IEldarelControl control in Controls)
       {
-        if (Amp != null)
+        if (Amp != null && control.ParameterID < enParameterMessageID.END_PARAMETERS)
         {
           enParameterMessageID parameterID = control.ParameterID;
           int newValue = Amp.GetParameter(parameterID);
@@ -253,8 +254,7 @@ namespace IxvaBex.FrontPanel
                 }
               }
               
-              // Runs for every control, including the bank switch button, which gets no knob
-              // update.
+              // Runs for every control refreshed here, knob or not.
               SetPatchModifiedIfNeeded(_currentPatch);
             }
           );

@@ -172,7 +172,8 @@ namespace IxvaBex.PatchData
 				FirmwareVersion = (string)sound.Attribute( "FirmwareVersion" ),
 				CanEdit = (int)sound.Attribute( "CE" ) == 1,
 				CanShare = (int)sound.Attribute( "CS" ) == 1,
-				DateModified = DateTime.Parse( (string)sound.Attribute( "LastModified" ) ),
+				// XMLWriter writes the sound file's time in UTC.
+				DateModified = DateTime.Parse( (string)sound.Attribute( "LastModified" ) ).ToLocalTime(),
 
 				Voice = (Patch.Voices)(int)amp.Element( "Voice" ),
 				Gain = (int)amp.Element( "Gain" ),
