@@ -1,43 +1,10 @@
-using System;
-
 namespace IxvaBex.FirmwareUpgrade
 {
     /// <summary>
     /// The ID:Core BEAM flash, laid out as the ID:Core's (same message set and parser): 32 sectors
     /// of 64 KiB from 0x14000000, sector 8 holding the upgrade-in-progress flag.
     /// </summary>
-    public class IDBeamSectorAddresser
+    public class IDBeamSectorAddresser : IDCoreSectorAddresser
     {
-        public static int GetAddressOfSector(int sectorNumber)
-        {
-            if (sectorNumber > SectorCount)
-                throw new ArgumentOutOfRangeException("sectorNumber");
-
-            return BaseFlashAddress + (sectorNumber * SectorSizeInBytes);
-        }
-
-        public static int SectorCount
-        {
-            get
-            {
-                return 32;
-            }
-        }
-
-        public static int SectorSizeInBytes
-        {
-            get
-            {
-                return 0x10000;
-            }
-        }
-
-        public static int BaseFlashAddress
-        {
-            get
-            {
-                return 0x14000000;
-            }
-        }
     }
 }

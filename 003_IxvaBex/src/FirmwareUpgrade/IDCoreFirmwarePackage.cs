@@ -5,6 +5,7 @@ using IxvaBex.Amp;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -68,11 +69,9 @@ namespace IxvaBex.FirmwareUpgrade
         public event EventHandler<ProgressUpdateEventArgs> ProgressUpdated;
         public event EventHandler ErrorOccurred;
 
-        /// <summary>
-        /// The newest release in IDCoreFirmwareFlashMaps: an amp on it has nothing left to write.
-        /// </summary>
-        private Version _version = new Version(1, 2, 1);
-        private List<AmpRange> _suitableAmpRanges = new List<AmpRange> { Amps.IDCore };
+        private Version _version;
+        private List<AmpRange> _suitableAmpRanges;
+        private string _rangeName;
         private int _defaultTimeoutMilliseconds = 3000;
         private const int _sectorWriteTimeoutMilliseconds = 3000;
 
@@ -86,25 +85,31 @@ namespace IxvaBex.FirmwareUpgrade
         private Exception _error;
         private TaskQueue _taskQueue;
         private bool _isUpgradingFirmware;
-        private SectorChunker _chunker;
+        private List<SectorChunk> _sectors;
         private CancellationTokenSource _cancellationTokenSource;
         private CancellationToken _cancellationToken;
         private int _totalChunks;
         private int _totalChunksWritten;
 
         public IDCoreFirmwarePackage(IAmpConnection connection)
+            : this(connection, Assembly.GetExecutingAssembly().GetManifestResourceStream("IxvaBex.FirmwareUpgrade.IDCoreFullImage.bin"))
         {
-            Stream dataStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("IxvaBex.FirmwareUpgrade.IDCoreFullImage.bin");
-            Initialize(connection, dataStream);
         }
 
+        /// <summary>
+        /// The version is the newest release in IDCoreFirmwareFlashMaps: an amp on it has nothing
+        /// left to write.
+        /// </summary>
         public IDCoreFirmwarePackage(IAmpConnection connection, Stream dataStream)
+            : this(connection, dataStream, new Version(1, 2, 1), Amps.IDCore, "ID:CORE")
         {
-            Initialize(connection, dataStream);
         }
 
-        private void Initialize(IAmpConnection connection, Stream dataStream)
+        protected IDCoreFirmwarePackage(IAmpConnection connection, Stream dataStream, Version version, AmpRange range, string rangeName)
         {
+            _version = version;
+            _suitableAmpRanges = new List<AmpRange> { range };
+            _rangeName = rangeName;
             _connection = connection;
             _connection.AmpConnectedChanged += _connection_AmpConnectedChanged;
             _dataStream = dataStream;
@@ -124,7 +129,7 @@ namespace IxvaBex.FirmwareUpgrade
 
         public Task StartFirmwareUpdateAsync()
         {
-            IxvaBex.Utilities.EldarelLogger.Log("ID:CORE - Starting Firmware Upgrade - Manual");
+            IxvaBex.Utilities.EldarelLogger.Log(_rangeName + " - Starting Firmware Upgrade - Manual");
             return Task.Factory.StartNew(DoFirmwareUpdate);
         }
 
@@ -168,7 +173,7 @@ namespace IxvaBex.FirmwareUpgrade
                     if (!IsUpgradingFirmware)
                     {
                         IsUpgradingFirmware = true;
-                        IxvaBex.Utilities.EldarelLogger.Log("ID:CORE - Starting Firmware Upgrade - Firmware Upgrade Mode");
+                        IxvaBex.Utilities.EldarelLogger.Log(_rangeName + " - Starting Firmware Upgrade - Firmware Upgrade Mode");
 
                         newTask = Task.Factory.StartNew(DoFirmwareUpdateCore);
                     }
@@ -191,7 +196,7 @@ namespace IxvaBex.FirmwareUpgrade
         {
             try
             {
-                IxvaBex.Utilities.EldarelLogger.Log("ID:CORE - Starting Firmware Upgrade - Core");
+                IxvaBex.Utilities.EldarelLogger.Log(_rangeName + " - Starting Firmware Upgrade - Core");
                 FirmwareUpdateScript();
             }
             catch (Exception ex)
@@ -218,7 +223,7 @@ namespace IxvaBex.FirmwareUpgrade
             {
                 SetupSectorChunker();
 
-                _totalChunks = _chunker.Count;
+                _totalChunks = _sectors.Count;
                 _totalChunksWritten = 0;
 
                 var builder = new IDCoreAmpMessageBuilder();
@@ -253,8 +258,7 @@ namespace IxvaBex.FirmwareUpgrade
 
         private void SendFirmwareData(IDCoreAmpMessageBuilder builder)
         {
-            _chunker.Reset();
-            foreach (SectorChunk chunk in _chunker)
+            foreach (SectorChunk chunk in _sectors)
             {
                 SendPacketSynchronously(chunk.ProgrammingInfoPacket);
 
@@ -278,12 +282,20 @@ namespace IxvaBex.FirmwareUpgrade
         private void SetupSectorChunker()
         {
             var library = new FirmwareLibrary(_connection);
-            var maps = library.GetFlashMaps(FenvaVo.Amp.Amps.AmpRangeEnum.IDCore);
+            var maps = library.GetFlashMaps((Amps.AmpRangeEnum)_suitableAmpRanges[0].RangeID);
             uint flashMap = maps.GetFlashMapForVersion(_connection.AmpFirmwareVersion);
 
             string flashMapValue = String.Format("Using FlashMap: {0:X8}", flashMap);
             IxvaBex.Utilities.EldarelLogger.Log(flashMapValue);
-            _chunker = new SectorChunker(_dataStream, flashMap);
+            _sectors = ChunkImage(_dataStream, flashMap);
+        }
+
+        /// <summary>
+        /// The sectors of the image that the flash map selects, in the range's flash layout.
+        /// </summary>
+        protected virtual List<SectorChunk> ChunkImage(Stream image, uint flashMap)
+        {
+            return new SectorChunker(image, flashMap).ToList();
         }
 
         private Task SendPacketSynchronously(byte[] packet)
