@@ -19,6 +19,8 @@ namespace IxvaBex
             _source.ExternalLinkChanged += _source_ExternalLinkChanged;
             _salesLink.NavigateUri = _source.ExternalLink;
             DataContext = _source;
+            _webControl.Navigate(new Uri(_source.WebSource));
+            _fallbackImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(_source.ImageSource, UriKind.RelativeOrAbsolute));
 
             EldarelLogger.Log("In Dynamic Splash");
             DisplayContentToSuitInternetAvailablity();

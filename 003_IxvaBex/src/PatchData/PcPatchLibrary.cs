@@ -5,6 +5,7 @@ using System.Windows;
 using System.Xml.Linq;
 using FenvaVo;
 using IxvaBex.Logging;
+using IxvaBex.SplashScreens;
 using IxvaBex.Utilities;
 
 namespace IxvaBex.PatchData
@@ -127,6 +128,8 @@ namespace IxvaBex.PatchData
 				m_lstLibraryPatches.Clear();
 				m_lstLibraryPatches.AddRange( lstPatches );
 				RefreshLibrary();
+				// The start-up splash waits for this report; later reloads only repeat it.
+				SplashScreenController.PatchLoadingCompleted();
 			} );
 		}
 
