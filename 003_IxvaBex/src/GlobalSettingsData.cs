@@ -764,8 +764,9 @@ namespace IxvaBex
         }
         /// <summary>
         /// There is no change guard. On a Kennet amp the byte also sets the FS12 button D mode from
-        /// the high nibble and button E from the low nibble. It is sent as FootSwitch_Assign, the
-        /// same message the FS12 button setters use.
+        /// the high nibble and button E from the low nibble, and becomes the packed byte that the
+        /// button setters change and send. It is sent as FootSwitch_Assign, the same message the
+        /// FS12 button setters use.
         /// </summary>
         public byte FootswitchPatchA
         {
@@ -777,6 +778,7 @@ namespace IxvaBex
                 {
                     m_enFS12ButtonD = (enKennetFootcontrollerData)Utilities.BitwiseHelper.GetHiNibble(m_FootswitchPatchA, true);
                     m_enFS12ButtonE = (enKennetFootcontrollerData)Utilities.BitwiseHelper.GetLoNibble(m_FootswitchPatchA);
+                    m_byFS12ButtonData = m_FootswitchPatchA;
                 }
 
                 if (SendMessagesToAmp)
@@ -799,6 +801,7 @@ namespace IxvaBex
                 {
                     m_enFS13ButtonA = (enKennetFootcontrollerData)Utilities.BitwiseHelper.GetHiNibble(m_FootswitchPatchB, true);
                     m_enFS13ButtonB = (enKennetFootcontrollerData)Utilities.BitwiseHelper.GetLoNibble(m_FootswitchPatchB);
+                    m_byFS13ButtonData = m_FootswitchPatchB;
                 }
                 if(SendMessagesToAmp)
                 {

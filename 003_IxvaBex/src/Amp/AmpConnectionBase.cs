@@ -1569,10 +1569,16 @@ namespace IxvaBex.Amp
                     if (m_bRetryPatchSyncMessage == true)
                     {
                         // The first timeout after a reply costs no try. It re-sends the last
-                        // request type and clears the flag, so only a second silent period in a
+                        // request, stepping back a slot after a data request as the counted retry
+                        // below does, and clears the flag, so only a second silent period in a
                         // row decrements m_nPatchSyncTries.
                         m_enNextPatchSyncMsgToSend = m_enLastPatchSyncMsgSent;
                         m_bRetryPatchSyncMessage = false;
+
+                        if (m_enLastPatchSyncMsgSent == enPatchSyncMessageID.COMMAND_GET_PATCH_DATA)
+                        {
+                            m_nCurrentPatchToSync--;
+                        }
 
                         m_evPatchSync.Set();
                     }

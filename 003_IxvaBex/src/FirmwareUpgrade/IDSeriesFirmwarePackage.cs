@@ -370,6 +370,7 @@ namespace IxvaBex.FirmwareUpgrade
 								{
 									m_tFirmwareTimeout.Stop();
 									new MessageWindow("An error has occurred whilst attempting to update the amplifier firmware.\r\nPlease ensure that the USB cable is connected and the amplifier is switched on.\r\n\r\n" + m_enFirmwareErrorState.GetDescription(), "Firmware Update Error", MessageBoxButton.OK);
+									Error = new Exception();
 									IsUpgradingFirmware = false;
 									// Counters go back to their configured values so a later
 									// update starts with a full set of tries.
@@ -404,6 +405,7 @@ namespace IxvaBex.FirmwareUpgrade
 									{
 										m_tFirmwareTimeout.Stop();
 										new MessageWindow("An error has occurred whilst attempting to update the amplifier firmware.\r\nPlease ensure that the USB cable is connected and the amplifier is switched on.\r\n\r\n" + m_enFirmwareErrorState.GetDescription(), "Firmware Update Error", MessageBoxButton.OK);
+										Error = new Exception();
 										IsUpgradingFirmware = false;
 										m_nFirmwareTries = App.FirmwareUpgradeTotalTries;
 										m_nFirmwareMessageDelay = App.FirmwareUpgradeMessageDelayMs;
