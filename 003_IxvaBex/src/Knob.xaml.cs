@@ -517,6 +517,7 @@ namespace IxvaBex
             tooltip.HorizontalOffset = 5;
             tooltip.DisplayTime = Duration.Forever;
             tooltip.InitialDelay = TimeSpan.Zero;
+            Silverlight.Controls.ToolTips.ToolTipService.SetToolTip(ellKnob, tooltip);
 
             m_tInterpolationTimer = new DispatcherTimer();
             m_tInterpolationTimer.Tick += new EventHandler(interpolationTimer_Tick);

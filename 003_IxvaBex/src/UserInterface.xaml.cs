@@ -1170,6 +1170,7 @@ namespace IxvaBex
                 m_wndEffects = new Window();
                 m_wndEffects.Left = Application.Current.MainWindow.Left + 50;
                 m_wndEffects.Top = Application.Current.MainWindow.Top + 230;
+                m_wndEffects.Title = "EFFECTS CHAIN";
             }
 
             m_wndEffects.WindowStyle = WindowStyle.None;

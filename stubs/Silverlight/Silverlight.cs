@@ -74,6 +74,8 @@ namespace System.Windows
         public WindowStyle WindowStyle { get; set; }
         public bool Activate() { return false; }
         public void Close() { }
+        public void Show() { }
+        public void Hide() { }
         public void DragMove() { }
         public void DragResize(WindowResizeEdge resizeEdge) { }
         public event EventHandler<ComponentModel.ClosingEventArgs> Closing { add { } remove { } }
@@ -237,6 +239,11 @@ namespace Silverlight.Controls.ToolTips
         public double VerticalOffset { get; set; }
         public System.Windows.Duration DisplayTime { get; set; }
         public TimeSpan InitialDelay { get; set; }
+    }
+
+    public static class ToolTipService
+    {
+        public static void SetToolTip(System.Windows.DependencyObject element, object value) { }
     }
 }
 
