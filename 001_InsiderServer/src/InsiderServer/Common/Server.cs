@@ -318,7 +318,16 @@ namespace InsiderServer.Common
                     {
                         // Send blocks on the calling thread, which may be the USB read worker or a
                         // watcher callback.
-                        bool bResult = (m_socWorker.Send(byArrMessage) == byArrMessage.Length);
+                        bool bResult;
+                        try
+                        {
+                            bResult = (m_socWorker.Send(byArrMessage) == byArrMessage.Length);
+                        }
+                        catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
+                        {
+                            EldarelLogger.Log(ex.ToString());
+                            return false;
+                        }
                         EldarelLogger.Log("SOCKETTX: " + EldarelLogger.FormatBytes(byArrMessage, 6));
                         return bResult;
                     }
@@ -337,7 +346,14 @@ namespace InsiderServer.Common
             {
                 // Replaces any earlier worker socket; only the newest client receives output.
                 m_socWorker = m_socListener.EndAccept(asyn);
-                m_socWorker.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, true);
+                try
+                {
+                    m_socWorker.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, true);
+                }
+                catch (SocketException ex)
+                {
+                    EldarelLogger.Log(ex.ToString());
+                }
                 m_recievedMessageHandler.WaitForData(m_socWorker);
                 ClientConnected = true;
                 // Tells a newly connected client the current device state at once.
@@ -348,6 +364,14 @@ namespace InsiderServer.Common
             catch (Exception ex)
             {
                 EldarelLogger.Log(ex.ToString());
+                try
+                {
+                    m_socListener.BeginAccept(OnClientConnect, null);
+                }
+                catch (Exception exAccept)
+                {
+                    EldarelLogger.Log(exAccept.ToString());
+                }
             }
         }
 
