@@ -327,10 +327,15 @@ namespace SyteVel
 
                 SocketError thisError;
 
-                // The returned byte count and thisError are not checked, so a closed connection
-                // shows up only when WaitForData sees soc.Connected as false and closes the
-                // socket.
-                theSockId.m_currentSocket.EndReceive(asyn, out thisError);
+                // A zero byte count means the connection was closed, so the socket is closed and
+                // no further receive is started. thisError is not checked.
+                int nBytesReceived = theSockId.m_currentSocket.EndReceive(asyn, out thisError);
+                if (nBytesReceived == 0)
+                {
+                    theSockId.m_currentSocket.Close();
+                    ClientConnected = false;
+                    return;
+                }
 
                 //Send to usb..if the first byte is 0 its a empty message from
                 //the app
@@ -373,7 +378,13 @@ namespace SyteVel
             {
                 //Wait to recieve data
                 m_usbInterface.ReadEvent.WaitOne();
-                SendData(m_usbInterface.GetNextMessage());
+                try
+                {
+                    SendData(m_usbInterface.GetNextMessage());
+                }
+                catch (Exception)
+                {
+                }
                 m_usbInterface.MessageHandled();             
             }
         }
@@ -385,7 +396,13 @@ namespace SyteVel
                 //Wait for a USB connection change
                 m_usbInterface.USBEvent.WaitOne();
 
-                this.USBConnected = m_usbInterface.DeviceAttached || m_usbInterface.DeviceAttachedButBroken;
+                try
+                {
+                    this.USBConnected = m_usbInterface.DeviceAttached || m_usbInterface.DeviceAttachedButBroken;
+                }
+                catch (Exception)
+                {
+                }
 
                 // The event is reset only after the new state has been read, so it acts as a
                 // manual-reset signal. A change that arrives between the read and the Reset is
