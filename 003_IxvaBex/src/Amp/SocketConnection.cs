@@ -140,7 +140,7 @@ namespace IxvaBex.Amp
         /// </summary>
         private bool SendPacket(byte[] arrMessage)
         {
-            if (socket != null && socket.Connected)
+            if (socket != null && socket.Connected && sendEventArgs != null)
             {
                 bool bSendActive = m_evSendComplete.WaitOne(SEND_TIMEOUT_MILLISECONDS);
                 if (bSendActive)
@@ -157,7 +157,8 @@ namespace IxvaBex.Amp
                             lstArrMessage.Add(new ArraySegment<byte>(arrMessage));
                             sendEventArgs.BufferList = lstArrMessage;
 
-                            socket.SendAsync(sendEventArgs);
+                            if (!socket.SendAsync(sendEventArgs))
+                                m_evSendComplete.Set();
                             bSent = true;
                         }
                         catch
@@ -174,7 +175,7 @@ namespace IxvaBex.Amp
 
         /// <summary>
         /// On success, the same args object is reused for receiving by swapping its handler.
-        /// sendEventArgs exists only from here on, which SendPacket's Connected check relies on.
+        /// sendEventArgs exists only from here on, so SendPacket checks it before sending.
         /// </summary>
         private void connectEventArgs_Completed(object sender, SocketAsyncEventArgs e)
         {
@@ -189,7 +190,8 @@ namespace IxvaBex.Amp
 
                 transferBuffer = new byte[BUFFER_SIZE];
                 e.SetBuffer(transferBuffer, 0, transferBuffer.Length);
-                socket.ReceiveAsync(e);
+                if (!socket.ReceiveAsync(e))
+                    receiveEventArgs_Completed(socket, e);
 
                 // Set only after the first receive is posted.
                 ConnectedToServer = true;
@@ -202,16 +204,27 @@ namespace IxvaBex.Amp
         }
 
         /// <summary>
-        /// Every entry in Messages is a copy of the whole 64-byte buffer; BytesTransferred is not
-        /// read. The next receive is posted after listeners have run, on the socket's thread.
+        /// Every entry in Messages is a copy of the whole 64-byte buffer, queued once all 64 bytes
+        /// have arrived; a short read is completed by the next. A failed or zero-byte read ends
+        /// receiving. The next receive is posted after listeners have run, on the socket's thread.
         /// </summary>
         private void receiveEventArgs_Completed(object sender, SocketAsyncEventArgs e)
         {
-            byte[] arrMessage = (byte[])transferBuffer.Clone();
-            Messages.Enqueue(arrMessage);
-            OnMessagesReceived();
-
-            socket.ReceiveAsync(e);
+            do
+            {
+                if (e.SocketError != SocketError.Success || e.BytesTransferred == 0)
+                    return;
+                int nBytesInBuffer = e.Offset + e.BytesTransferred;
+                if (nBytesInBuffer < BUFFER_SIZE)
+                {
+                    e.SetBuffer(nBytesInBuffer, BUFFER_SIZE - nBytesInBuffer);
+                    continue;
+                }
+                byte[] arrMessage = (byte[])transferBuffer.Clone();
+                Messages.Enqueue(arrMessage);
+                OnMessagesReceived();
+                e.SetBuffer(0, BUFFER_SIZE);
+            } while (!socket.ReceiveAsync(e));
         }
 
         #endregion Connection Monitoring
