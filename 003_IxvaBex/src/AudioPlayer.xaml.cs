@@ -1187,7 +1187,8 @@ namespace IxvaBex
                                 }
                             )
                         );
-                        m_bCanDelete = true;
+                        m_lstAudioTracks.Add(szThisTrackName.ToUpper());
+                        m_bCanDelete = m_lstAudioTracks.Count > 1;
                     }
 
                     // Problems are collected during the loop and reported afterwards, so one bad
