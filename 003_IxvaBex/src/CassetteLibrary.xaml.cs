@@ -340,6 +340,7 @@ namespace IxvaBex
         public void ClearList(bool bRefreshList = true)
         {
             m_lstCassettes.Clear();
+            CurrentBlanksCount = 0;
 
             if (bRefreshList)
             {
@@ -518,6 +519,7 @@ namespace IxvaBex
         private void cassette_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             m_bMouseDown = false;
+            (sender as UIElement).ReleaseMouseCapture();
 
 
             //  Determine if there was an event raised to say an item was clicked
