@@ -127,13 +127,31 @@ namespace IxvaBex
             m_patchEditing.FileLocation = App.SavedEffectsPath + this.txtEffectName.Text + App.EffectFileExtenstion;
             m_patchEditing.DateModified = DateTime.Now;
             
-            // The old library entry and file are removed before the edited patch is added and
-            // written, so the name appears once.
+            // The old file is removed before the edited patch is written, and its contents are kept
+            // so they can be put back if the write fails.
+            byte[] originalFileData = null;
+            if (m_bRequiresOverwrite)
+            {
+                originalFileData = File.ReadAllBytes(m_patchEditing.FileLocation);
+                File.Delete(m_patchEditing.FileLocation);
+            }
+
+            // The library is only changed and refreshed when the write succeeds, and the old entry
+            // is removed before the edited patch is added, so the name appears once.
+            if (!XMLWriter.WriteEffectFile(ref m_patchEditing, App.EncryptEffectFiles))
+            {
+                if (originalFileData != null)
+                {
+                    File.WriteAllBytes(m_patchEditing.FileLocation, originalFileData);
+                }
+                new MessageWindow("An error has occurred whilst trying to save this Effect.\r\nPlease try again.", "Error Saving Effect", MessageBoxButton.OK);
+                DialogResult = false;
+                return;
+            }
+
             if (m_bRequiresOverwrite)
             {
                 m_effectPatchLibrary.RemovePatchByName(m_patchEditing.EffectName);
-
-                File.Delete(m_patchEditing.FileLocation);
 
                 m_effectPatchLibrary.AddPatch(m_patchEditing);
 
@@ -162,18 +180,8 @@ namespace IxvaBex
                 m_effectPatchLibrary.AddPatch(m_patchEditing);
             }
 
-            // By this point the patch is already in the library, and on overwrite the old file is
-            // deleted. The library is only refreshed when the write succeeds.
-            if (!XMLWriter.WriteEffectFile(ref m_patchEditing, App.EncryptEffectFiles))
-            {
-                new MessageWindow("An error has occurred whilst trying to save this Effect.\r\nPlease try again.", "Error Saving Effect", MessageBoxButton.OK);
-                DialogResult = false;
-            }
-            else
-            {
-                m_effectPatchLibrary.RefreshLibrary();
-                DialogResult = true;
-            }
+            m_effectPatchLibrary.RefreshLibrary();
+            DialogResult = true;
         }
 
         private void txtPatchName_TextChanged(object sender, TextChangedEventArgs e)
