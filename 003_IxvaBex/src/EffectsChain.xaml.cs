@@ -531,7 +531,8 @@ namespace IxvaBex
                         // This is the positive root of y = 0.5s / (5 + 2.5s - 0.25s²) solved for
                         // s, which gives s² - (10 - 2/y)s - 20 = 0. Example: 100 ms gives 10 Hz,
                         // so y = 1 and s = 4 + 6 = 10. Dividing by the step gives knob 127.
-                        dKnobValue = 5 - (1/dSpeedPercent) + Math.Sqrt(Math.Pow((1/dSpeedPercent) - 5 ,2) + 20);  
+                        if (dSpeedPercent > 0)
+                            dKnobValue = 5 - (1/dSpeedPercent) + Math.Sqrt(Math.Pow((1/dSpeedPercent) - 5 ,2) + 20);  
                         dKnobValue /= m_dPOT_INCREMENT_STEP;                        
                     }
                     break;
@@ -542,7 +543,8 @@ namespace IxvaBex
                         double dSpeedPercent = (dFreqHZ - m_dFLANGER_SLOW_RATE_HZ) / 8.52; //divide by 8.52 
                         // This uses the same root as the Phaser, with the Flanger offset and span.
                         // 116 ms gives y close to 1 and knob close to 127.
-                        dKnobValue = 5 - (1 / dSpeedPercent) + Math.Sqrt(Math.Pow((1 / dSpeedPercent) - 5, 2) + 20); //sq rt 20 of 'PowerXY (((1/Ydisplay)-5) ^ 2) + 20
+                        if (dSpeedPercent > 0)
+                            dKnobValue = 5 - (1 / dSpeedPercent) + Math.Sqrt(Math.Pow((1 / dSpeedPercent) - 5, 2) + 20); //sq rt 20 of 'PowerXY (((1/Ydisplay)-5) ^ 2) + 20
                         dKnobValue /= m_dPOT_INCREMENT_STEP;                        
                     }
                     break;
