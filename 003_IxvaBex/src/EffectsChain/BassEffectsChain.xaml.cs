@@ -97,9 +97,9 @@ namespace IxvaBex.EffectsChain
 			btnModEffectOn.Active = newPatch.ModOn;
 			ledModStatus.On = newPatch.ModOn;
 
-			// This reads knbModSpeed.Value as set above, together with _currentModType from
-			// SetCurrentModType, so it must stay after both.
-			int modTempo = Utilities.ModulationKnobToMilliseconds(knbModSpeed.Value, _currentModType, true);
+			// This reads the new patch's mod rate, together with _currentModType from
+			// SetCurrentModType, so it must stay after that call.
+			int modTempo = Utilities.ModulationKnobToMilliseconds(newPatch.ModRate, _currentModType, true);
 			btnModEffectRate.Tempo = modTempo;
 			ledModEffectRate.FlashRate = modTempo;
 
