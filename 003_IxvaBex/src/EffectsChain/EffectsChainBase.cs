@@ -224,7 +224,7 @@ namespace IxvaBex.EffectsChain {
                 }
 
                 // The "NEW SOUND" patch and manual mode never mark the patch as edited.
-                if (App.UI != null && !App.UI.toolbar.ManualMode && CurrentPatch.PatchName != "NEW SOUND" ) {
+                if (App.UI != null && !App.UI.toolbar.ManualMode && CurrentPatch != null && CurrentPatch.PatchName != "NEW SOUND" ) {
                     App.UI.toolbar.PatchEdited = true;
                 }
             });
@@ -256,7 +256,7 @@ namespace IxvaBex.EffectsChain {
                     CurrentPatch[button.ParameterID] = bOn;
                 }
 
-                if (App.UI != null && !App.UI.toolbar.ManualMode && CurrentPatch.PatchName != "NEW SOUND") {
+                if (App.UI != null && !App.UI.toolbar.ManualMode && CurrentPatch != null && CurrentPatch.PatchName != "NEW SOUND") {
                     App.UI.toolbar.PatchEdited = true;
                 }
             });
