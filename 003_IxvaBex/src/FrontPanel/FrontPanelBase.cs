@@ -44,6 +44,7 @@ namespace IxvaBex.FrontPanel
 		private AmpConnection _amp;
 		private ImageSource _imgSrcUsbConnected;
 		private ImageSource _imgSrcUsbDisconnected;
+		private Task _sendQueue = Task.Factory.StartNew(() => { });
 
 		/// <summary>
 		/// Both USB images are built once and reused on every connection change.
@@ -212,7 +213,7 @@ namespace IxvaBex.FrontPanel
 				knobControl.Mismatch = true;
 			}
 
-			Task.Factory.StartNew(() =>
+			_sendQueue = _sendQueue.ContinueWith(previous =>
 			{
 				// The connection is checked again because it can drop before the task runs.
 				if (_amp != null && _amp.AmpConnected)
