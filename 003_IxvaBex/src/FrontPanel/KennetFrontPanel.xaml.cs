@@ -255,7 +255,7 @@ namespace IxvaBex.FrontPanel
                 {
                     lock (AmpLock)
                     {
-                        SetTVPStatus(this.Amp != null ? this.Amp.CurrentAmpRange.IsTVPAvailable : true);
+                        SetTVPStatus(this.Amp == null || this.Amp.CurrentAmpRange == null || this.Amp.CurrentAmpRange.IsTVPAvailable);
                     }
                 });
             }
