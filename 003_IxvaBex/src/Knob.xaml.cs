@@ -72,6 +72,7 @@ namespace IxvaBex
         public Silverlight.Controls.ToolTips.ToolTip tooltip = new Silverlight.Controls.ToolTips.ToolTip();
 
         private int m_nValue;
+        private bool m_bValueSet;
         private bool m_bMouseDown;
         public Knob.KnobTypes m_enKnobType;
         private int m_nSteppedValue;
@@ -229,10 +230,11 @@ namespace IxvaBex
             {
 
 
-                // Setting the current value returns early: nothing is redrawn and Mismatch is not
-                // cleared.
-                if (value != m_nValue)
+                // Once a value has been set, setting the current value returns early: nothing is
+                // redrawn and Mismatch is not cleared.
+                if (value != m_nValue || !m_bValueSet)
                 {
+                    m_bValueSet = true;
                     switch (this.ControlType)
                     {
                         case ControlTypeEnum.STEPPED_KNOB:
@@ -545,6 +547,7 @@ namespace IxvaBex
                 else if ((nDiff > SByte.MinValue) && (nDiff <= SByte.MaxValue))
                 {
                     // deliberately fairly naive
+                    int nPrevValue = this.Value;
 
                     if (Math.Abs(nDiff) <= m_nInterpolationStep)
                         this.Value = this.InterpolationTargetValue;
@@ -554,6 +557,12 @@ namespace IxvaBex
                             this.Value += m_nInterpolationStep;
                         else if (nDiff < m_nInterpolationStep)
                             this.Value -= m_nInterpolationStep;
+                    }
+
+                    if (this.Value == nPrevValue)
+                    {
+                        m_tInterpolationTimer.Stop();
+                        this.Interpolating = false;
                     }
                 }
             }
