@@ -142,6 +142,8 @@ namespace IxvaBex
                 else
                 {
                     m_tLedFlashRateTimer.Stop();
+                    m_tLedOnOffTimer.Stop();
+                    imgLED.Visibility = Visibility.Visible;
                 }
 
             }
@@ -337,6 +339,7 @@ namespace IxvaBex
             {
                 m_bFlashOn = false;
                 imgLED.Source = imgSrcOffLED;
+                imgLED.Visibility = Visibility.Visible;
             }
         }
 
