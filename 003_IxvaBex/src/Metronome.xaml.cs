@@ -409,6 +409,7 @@ namespace IxvaBex
         private void imgIncreaseTempo_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             imgIncreaseTempo.Source = m_imgSrcTempoUpPressed;
+            imgIncreaseTempo.CaptureMouse();
             m_tIncreaseTempo.Start();
         }
 
@@ -422,6 +423,7 @@ namespace IxvaBex
 
             m_bHoldingDownIncreaseTempo = false;
             m_tIncreaseTempo.Stop();
+            imgIncreaseTempo.ReleaseMouseCapture();
         }
 
         private void imgDecreaseTempo_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
