@@ -119,6 +119,9 @@ namespace IxvaBex
         /// </summary>
         private void btnSaveSound_Click(object sender, RoutedEventArgs e)
         {
+            Patch oldPatch = null;
+            byte[] oldPatchData = null;
+            Patch addedPatch = null;
             try
             {
                 // Tidy up settings
@@ -169,11 +172,13 @@ namespace IxvaBex
                 // Need to delete old file?
                 if (m_bRequiresOverwrite)
                 {
-                    Patch oldPatch = null;
                     // The lookup uses the new name. If it isn't found, the event is only logged
                     // and the save goes on.
                     if(m_pcPatchLibrary.FindPatch(patch.PatchName, out oldPatch))
                     {
+                        // Keep the old contents so they can be put back if the save fails
+                        oldPatchData = File.ReadAllBytes(oldPatch.FileLocation);
+
                         // Remove from library
                         m_pcPatchLibrary.PatchesList.Remove(oldPatch);
 
@@ -188,6 +193,7 @@ namespace IxvaBex
 
                 // Add to PC library
                 m_pcPatchLibrary.AddPatch(patch);
+                addedPatch = patch;
 
                 // 16/10/15 Negate any changes
                 if (txtPatchName.Text == m_patchEditing.PatchName)
@@ -216,6 +222,22 @@ namespace IxvaBex
             {
                 // Log this error
                 InsiderLogger.Log(ex);
+
+                // Put back the previous patch if it was replaced
+                try
+                {
+                    if (addedPatch != null)
+                        m_pcPatchLibrary.PatchesList.Remove(addedPatch);
+                    if (oldPatch != null && oldPatchData != null)
+                    {
+                        File.WriteAllBytes(oldPatch.FileLocation, oldPatchData);
+                        m_pcPatchLibrary.AddPatch(oldPatch);
+                    }
+                }
+                catch (Exception exRestore)
+                {
+                    InsiderLogger.Log(exRestore);
+                }
 
                 // Shows an error and closes the dialog with false.
                 new MessageWindow("An error has occurred whilst trying to save this patch.\r\nPlease try again.", "Error Saving Patch", MessageBoxButton.OK);
