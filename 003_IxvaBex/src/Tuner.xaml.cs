@@ -134,6 +134,13 @@ namespace IxvaBex
                             HideAllHighlights();
                             break;
                     }
+
+                    // While in tune, the green bar stands alone without marker or highlight.
+                    if (this.IsInTune)
+                    {
+                        imgCentMarker.Visibility = Visibility.Collapsed;
+                        HideAllHighlights();
+                    }
                 }
             }
         }
