@@ -18,7 +18,9 @@ namespace IxvaBex.Utilities
                 // isn't found are skipped.
                 grid.ScrollIntoView(item, grid.Columns.First());
 
-                DataGridRow row = DataGridRow.GetRowContainingElement(grid.Columns.First().GetCellContent(item).Parent as FrameworkElement);
+                FrameworkElement cellContent = grid.Columns.First().GetCellContent(item);
+                FrameworkElement cell = cellContent == null ? null : cellContent.Parent as FrameworkElement;
+                DataGridRow row = cell == null ? null : DataGridRow.GetRowContainingElement(cell);
 
                 if (row != null)
                 {
