@@ -53,6 +53,7 @@ namespace IxvaBex.Utilities
 
         public void DownloadStringAsync()
         {
+            _event.Reset();
             _webClient = new WebClient();
             _webClient.DownloadStringCompleted += this._webClient_DownloadStringCompleted;
 
