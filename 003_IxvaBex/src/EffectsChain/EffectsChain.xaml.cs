@@ -122,10 +122,10 @@ namespace IxvaBex.EffectsChain
 
             btnModEffectOn.Active = newPatch.ModOn;
             ledModStatus.On = newPatch.ModOn;
-            // The tempo is derived from the knob's Value, not from newPatch.ModRate, and the
-            // interpolation branch above sets only InterpolationTargetValue. Linear laws are used
-            // only when an amp range is known and it is not IDSeries.
-            int nTempo = ModulationKnobToMilliseconds(knbModSpeed.Value, (Amp.CurrentAmpRange != null && Amp.CurrentAmpRange != Amps.IDSeries));
+            // The tempo is derived from newPatch.ModRate, since the interpolation branch above
+            // sets only InterpolationTargetValue. Linear laws are used only when an amp range is
+            // known and it is not IDSeries.
+            int nTempo = ModulationKnobToMilliseconds(newPatch.ModRate, (Amp.CurrentAmpRange != null && Amp.CurrentAmpRange != Amps.IDSeries));
             btnModEffectRate.Tempo = nTempo;
             ledModEffectRate.FlashRate = nTempo;
 

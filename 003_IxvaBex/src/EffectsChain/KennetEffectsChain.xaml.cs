@@ -115,9 +115,9 @@ namespace IxvaBex.EffectsChain
             btnModEffectOn.Active = newPatch.ModOn;
             ledModStatus.On = newPatch.ModOn;
             
-            // This reads the knob's Value, not newPatch.ModRate, and converts it using the mod
-            // type set above.
-            nTime = ModulationKnobToMilliseconds(knbModSpeed.Value);                    
+            // This reads newPatch.ModRate, which the knob may still be moving towards, and
+            // converts it using the mod type set above.
+            nTime = ModulationKnobToMilliseconds(newPatch.ModRate);                    
             btnModEffectRate.Tempo = nTime;
             ledModEffectRate.FlashRate = nTime;
 
