@@ -429,6 +429,7 @@ namespace IxvaBex
         private void imgDecreaseTempo_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             imgDecreaseTempo.Source = m_imgSrcTempoDownPressed;
+            imgDecreaseTempo.CaptureMouse();
             m_tDecreaseTempo.Start();
         }
 
@@ -440,6 +441,7 @@ namespace IxvaBex
 
             m_bHoldingDownDecreaseTempo = false;
             m_tDecreaseTempo.Stop();
+            imgDecreaseTempo.ReleaseMouseCapture();
         }
 
         private void IncreaseTempo_Tick(object sender, EventArgs e)
