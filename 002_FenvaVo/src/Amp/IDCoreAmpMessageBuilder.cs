@@ -15,7 +15,7 @@ namespace FenvaVo.Amp
         {
             byte[] values = new byte[]
             {
-                0x04, 
+                (byte)IDCoreFirmwareMessages.StartSoftwareUpdate,
                 0x00,
                 0x00,
                 0x00
@@ -35,7 +35,7 @@ namespace FenvaVo.Amp
 
             byte[] values = new byte[]
             {
-                0x81,
+                (byte)IDCoreFirmwareMessages.ReadBootInfo,
                 0x00,
                 0x00,
                 0x00,
@@ -65,15 +65,15 @@ namespace FenvaVo.Amp
         public byte[] BuildFileChunkPacket(byte[] bytes)
         {
             // A 60-byte chunk plus the 4-byte header fills the 64-byte packet exactly.
-            if (bytes.Count() > 0x3c)
+            if (bytes.Count() > MessageConstants.MaximumSinglePacketDataSize)
             {
-                string message = string.Format("Chunk size must be less than {0} bytes", 0x3c);
+                string message = string.Format("Chunk size must be less than {0} bytes", MessageConstants.MaximumSinglePacketDataSize);
                 throw new ArgumentOutOfRangeException(message);
             }
 
             byte[] values = ByteArray.Build
             (
-                (byte)0x85,
+                (byte)IDCoreFirmwareMessages.SendFileChunk,
                 (byte)0x00,
                 (byte)0x00,
                 (byte)0x00,
@@ -87,7 +87,7 @@ namespace FenvaVo.Amp
         {
             byte[] values = new byte[]
             {
-                0x86,
+                (byte)IDCoreFirmwareMessages.VerifySentData,
                 0x00,
                 0x00,
                 0x00
@@ -100,7 +100,7 @@ namespace FenvaVo.Amp
         {
             byte[] values = new byte[]
             {
-                0x83, 
+                (byte)IDCoreFirmwareMessages.CommitData,
                 0x00, 
                 0x00,
                 0x00
@@ -113,7 +113,7 @@ namespace FenvaVo.Amp
         {
             byte[] values = new byte[]
             {
-                0x9f, 
+                (byte)IDCoreFirmwareMessages.Reboot,
                 0x00, 
                 0x00,
                 0x00
@@ -139,7 +139,7 @@ namespace FenvaVo.Amp
             // 20.
             byte[] values = ByteArray.Build
             (
-                (byte)0x82, 
+                (byte)IDCoreFirmwareMessages.SendProgrammingInfo,
                 (byte)0x00, 
                 (byte)0x00,
                 (byte)0x00, 
@@ -170,7 +170,7 @@ namespace FenvaVo.Amp
 
         protected virtual byte[] GetBasicPacket()
         {
-            return new byte[0x40]; //hid packets are length 64 (0x40)
+            return new byte[MessageConstants.PacketSize]; //hid packets are length 64
         }
 
         private static void FillPacket(byte[] array, byte[] values)
@@ -180,14 +180,14 @@ namespace FenvaVo.Amp
 
         private void SetLengthField(byte[] array, byte[] values)
         {
-            array[3] = (byte)(values.Length - 4);
+            array[3] = (byte)(values.Length - MessageConstants.HeaderSize);
         }
 
         private static void AssignCrcToPacketHeader(byte[] array)
         {
             // The header is left out, so bytes 1 to 3 can be written in any order without changing
             // the CRC.
-            byte[] dataToCal = array.Skip(4).ToArray();
+            byte[] dataToCal = array.Skip(MessageConstants.HeaderSize).ToArray();
             ushort crc = Crc.Calculate(dataToCal, dataToCal.Length);
 
             array[1] = (byte)((crc >> 8) & 0xff);

@@ -15,7 +15,7 @@ namespace FenvaVo.Amp
         {
             byte[] values = new byte[]
             {
-                0x04, 
+                (byte)KennetFirmwareMessages.StartSoftwareUpdate,
                 0x00,
                 0x00,
                 0x00
@@ -35,7 +35,7 @@ namespace FenvaVo.Amp
 
             byte[] values = new byte[]
             {
-                0x81,
+                (byte)KennetFirmwareMessages.ReadBootInfo,
                 0x00,
                 0x00,
                 0x00,
@@ -65,15 +65,15 @@ namespace FenvaVo.Amp
         public byte[] BuildFileChunkPacket(byte[] bytes)
         {
             // 60 payload bytes plus the 4-byte header exactly fill the 64-byte packet.
-            if (bytes.Count() > 0x3c)
+            if (bytes.Count() > MessageConstants.MaximumSinglePacketDataSize)
             {
-                string message = string.Format("Chunk size must be less than {0} bytes", 0x3c);
+                string message = string.Format("Chunk size must be less than {0} bytes", MessageConstants.MaximumSinglePacketDataSize);
                 throw new ArgumentOutOfRangeException(message);
             }
 
             byte[] values = ByteArray.Build
             (
-                (byte)0x85,
+                (byte)KennetFirmwareMessages.SendFileChunk,
                 (byte)0x00,
                 (byte)0x00,
                 (byte)0x00,
@@ -87,7 +87,7 @@ namespace FenvaVo.Amp
         {
             byte[] values = new byte[]
             {
-                0x86,
+                (byte)KennetFirmwareMessages.VerifySentData,
                 0x00,
                 0x00,
                 0x00
@@ -100,7 +100,7 @@ namespace FenvaVo.Amp
         {
             byte[] values = new byte[]
             {
-                0x83, 
+                (byte)KennetFirmwareMessages.CommitData,
                 0x00, 
                 0x00,
                 0x00
@@ -113,7 +113,7 @@ namespace FenvaVo.Amp
         {
             byte[] values = new byte[]
             {
-                0x9f, 
+                (byte)KennetFirmwareMessages.Reboot,
                 0x00, 
                 0x00,
                 0x00
@@ -139,7 +139,7 @@ namespace FenvaVo.Amp
             // then three 4-byte ints, so byte 3 becomes 20.
             byte[] values = ByteArray.Build
             (
-                (byte)0x82, 
+                (byte)KennetFirmwareMessages.SendProgrammingInfo,
                 (byte)0x00, 
                 (byte)0x00,
                 (byte)0x00, 
@@ -171,7 +171,7 @@ namespace FenvaVo.Amp
 
         protected virtual byte[] GetBasicPacket()
         {
-            return new byte[0x40]; //hid packets are length 64 (0x40)
+            return new byte[MessageConstants.PacketSize]; //hid packets are length 64
         }
 
         private static void FillPacket(byte[] array, byte[] values)
@@ -181,13 +181,13 @@ namespace FenvaVo.Amp
 
         private void SetLengthField(byte[] array, byte[] values)
         {
-            array[3] = (byte)(values.Length - 4);
+            array[3] = (byte)(values.Length - MessageConstants.HeaderSize);
         }
 
         private static void AssignCrcToPacketHeader(byte[] array)
         {
             // The CRC skips the header, so writing the length field does not change it.
-            byte[] dataToCal = array.Skip(4).ToArray();
+            byte[] dataToCal = array.Skip(MessageConstants.HeaderSize).ToArray();
             ushort crc = Crc.Calculate(dataToCal, dataToCal.Length);
 
             array[1] = (byte)((crc >> 8) & 0xff);

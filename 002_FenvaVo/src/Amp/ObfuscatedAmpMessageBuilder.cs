@@ -13,7 +13,7 @@ namespace FenvaVo.Amp
         /// </summary>
         protected override byte[] GetBasicPacket()
         {
-            byte[] packet = new byte[0x40];
+            byte[] packet = new byte[MessageConstants.PacketSize];
             _random.NextBytes(packet);
 
             return packet;
