@@ -24,7 +24,7 @@ namespace FenvaVo
             : base(packetFactory)
         {
             // Request and reply share the 0x05 0x05 header, so this also accepts a request packet.
-            if (bytes[0] != (byte)0x05 || bytes[1] != (byte)0x05)
+            if (bytes[0] != (byte)enMessageType.GUI_Internal || bytes[1] != (byte)enGuiInternalMessageID.IsFlashInstalled)
             {
                 throw new ArgumentException("Invalid FlashDetectReplyMessage packet.");
             }
@@ -36,8 +36,8 @@ namespace FenvaVo
         {
             byte[] result = PacketFactory.GetBasicPacket();
 
-            result[0] = 0x05;
-            result[1] = 0x05;
+            result[0] = (byte)enMessageType.GUI_Internal;
+            result[1] = (byte)enGuiInternalMessageID.IsFlashInstalled;
             result[2] = (byte)(IsFlashPresent ? 0x01 : 0x00);
             // Bytes from 4 onward keep whatever the factory's packet already held.
             result[3] = 0x00;

@@ -17,8 +17,8 @@ namespace FenvaVo
             // Byte 2 is not set, so it keeps whatever the factory's packet held.
             byte[] result = PacketFactory.GetBasicPacket();
 
-            result[0] = (byte)0x05;
-            result[1] = (byte)0x05;
+            result[0] = (byte)enMessageType.GUI_Internal;
+            result[1] = (byte)enGuiInternalMessageID.IsFlashInstalled;
             result[3] = (byte)0x00;
 
             return result;

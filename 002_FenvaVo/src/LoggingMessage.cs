@@ -30,7 +30,7 @@ namespace FenvaVo
         {
             // Only the two header bytes are checked. The array must hold at least four bytes plus
             // the stated length, or decoding throws.
-            if (bytes[0] != 0x05 || bytes[1] != 0x04)
+            if (bytes[0] != (byte)enMessageType.GUI_Internal || bytes[1] != (byte)enGuiInternalMessageID.LogMessage)
             {
                 throw new ArgumentException("Not a valid Log Message packet.");
             }
@@ -43,27 +43,27 @@ namespace FenvaVo
 
         public override byte[] ToBytes()
         {
-            byte[] size = Encoding.UTF8.GetBytes(this.Message);
+            byte[] messageBytes = Encoding.UTF8.GetBytes(this.Message);
 
             // Caps the UTF-8 byte count so it fits the two-byte length field.
-            if (size.Length > 0xffff)
+            if (messageBytes.Length > 0xffff)
             {
-                size = size.Take(0xffff).ToArray();
+                messageBytes = messageBytes.Take(0xffff).ToArray();
             }
 
             // The packet is never smaller than 64 bytes: a 10-byte message yields a 64-byte packet
             // and a 100-byte one yields 104.
-            int basicPacketSize = Math.Max(64, size.Length + 4);
+            int basicPacketSize = Math.Max(MessageConstants.PacketSize, messageBytes.Length + 4);
             byte[] result = this.PacketFactory.GetBasicPacket((ushort)basicPacketSize);
 
-            result[0] = 0x05;
-            result[1] = 0x04;
+            result[0] = (byte)enMessageType.GUI_Internal;
+            result[1] = (byte)enGuiInternalMessageID.LogMessage;
 
             // BitConverter writes in platform byte order, which is the same order the byte-array
             // constructor reads back.
-            BitConverter.GetBytes((ushort)size.Length).CopyTo(result, 2);
+            BitConverter.GetBytes((ushort)messageBytes.Length).CopyTo(result, 2);
 
-            size.CopyTo(result, 4);
+            messageBytes.CopyTo(result, 4);
 
             return result;
         }

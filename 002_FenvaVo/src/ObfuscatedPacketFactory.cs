@@ -10,7 +10,7 @@ namespace FenvaVo
 
         public byte[] GetBasicPacket()
         {
-            return GetBasicPacket(64);
+            return GetBasicPacket(MessageConstants.PacketSize);
         }
 
         public byte[] GetBasicPacket(ushort size)

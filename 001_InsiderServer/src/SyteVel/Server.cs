@@ -323,27 +323,27 @@ namespace SyteVel
         {
             try
             {
-                SocketPacket theSockId = (SocketPacket)asyn.AsyncState;
+                SocketPacket socketPacket = (SocketPacket)asyn.AsyncState;
 
                 SocketError thisError;
 
                 // A zero byte count means the connection was closed, so the socket is closed and
                 // no further receive is started. thisError is not checked.
-                int nBytesReceived = theSockId.m_currentSocket.EndReceive(asyn, out thisError);
+                int nBytesReceived = socketPacket.m_currentSocket.EndReceive(asyn, out thisError);
                 if (nBytesReceived == 0)
                 {
-                    theSockId.m_currentSocket.Close();
+                    socketPacket.m_currentSocket.Close();
                     ClientConnected = false;
                     return;
                 }
 
                 //Send to usb..if the first byte is 0 its a empty message from
                 //the app
-                if (theSockId.dataBuffer[0]!=0)                
-                    m_usbInterface.QueMessage(theSockId.dataBuffer);
+                if (socketPacket.dataBuffer[0]!=0)                
+                    m_usbInterface.QueMessage(socketPacket.dataBuffer);
                 
                 //Wait again
-                WaitForData(theSockId.m_currentSocket);
+                WaitForData(socketPacket.m_currentSocket);
 
             }
             catch (Exception)

@@ -6,7 +6,7 @@ namespace FenvaVo.Amp
     {
         public Version ParseFirmwareHandshake(byte[] byArrMessage)
         {
-            if(byArrMessage.Length != 64)
+            if(byArrMessage.Length != MessageConstants.PacketSize)
             {
                 throw new ArgumentException("Message is not a valid size for an ID Series packet.");
             }

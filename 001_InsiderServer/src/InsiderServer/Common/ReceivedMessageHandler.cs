@@ -24,7 +24,7 @@ namespace InsiderServer.Common
             /// <summary>
             /// Default buffer of 64 bytes, one standard packet.
             /// </summary>
-            public SocketPacket(System.Net.Sockets.Socket currentSocket) : this(currentSocket, 64)
+            public SocketPacket(System.Net.Sockets.Socket currentSocket) : this(currentSocket, MessageConstants.PacketSize)
             {}
 
             public SocketPacket(System.Net.Sockets.Socket currentSocket, int bufferSize)
@@ -56,7 +56,7 @@ namespace InsiderServer.Common
 
         public void WaitForData(Socket soc)
         {
-            WaitForData(soc, 64);
+            WaitForData(soc, MessageConstants.PacketSize);
         }
 
         public void WaitForData(Socket soc, int dataSize)
@@ -94,26 +94,26 @@ namespace InsiderServer.Common
         {
             try
             {
-                SocketPacket theSockId = (SocketPacket)asyn.AsyncState ;
+                SocketPacket socketPacket = (SocketPacket)asyn.AsyncState ;
                 SocketError errorCode;
-                int bytesReceived = theSockId.CurrentSocket.EndReceive(asyn, out errorCode);
+                int bytesReceived = socketPacket.CurrentSocket.EndReceive(asyn, out errorCode);
                 // No bytes, or an error, means the client has gone.
                 if (bytesReceived == 0 || errorCode != SocketError.Success)
                 {
-                    theSockId.CurrentSocket.Close();
+                    socketPacket.CurrentSocket.Close();
                     OnClientDisconnected();
                     return;
                 }
                 // A short read is parsed only once the rest of the buffer has arrived.
-                theSockId.BytesReceived += bytesReceived;
-                if (theSockId.BytesReceived < theSockId.DataBuffer.Length)
+                socketPacket.BytesReceived += bytesReceived;
+                if (socketPacket.BytesReceived < socketPacket.DataBuffer.Length)
                 {
-                    theSockId.CurrentSocket.BeginReceive(theSockId.DataBuffer, theSockId.BytesReceived,
-                        theSockId.DataBuffer.Length - theSockId.BytesReceived,
-                        SocketFlags.None, pfnWorkerCallBack, theSockId);
+                    socketPacket.CurrentSocket.BeginReceive(socketPacket.DataBuffer, socketPacket.BytesReceived,
+                        socketPacket.DataBuffer.Length - socketPacket.BytesReceived,
+                        SocketFlags.None, pfnWorkerCallBack, socketPacket);
                     return;
                 }
-                HandleReceivedData(theSockId);
+                HandleReceivedData(socketPacket);
             }
             catch (Exception ex)
             {
@@ -134,7 +134,7 @@ namespace InsiderServer.Common
         {
             var state = new StateDescriptor
             {
-                ExpectedDataSize = 64,
+                ExpectedDataSize = MessageConstants.PacketSize,
                 MessageToParse = socketData.DataBuffer
             };
             try
@@ -174,8 +174,8 @@ namespace InsiderServer.Common
             }
             else
             {
-                var joinedPacket = _unfinishedPacket.Concat(state.MessageToParse).ToArray();
-                newState.MessageToParse = joinedPacket;
+                newState.MessageToParse = _unfinishedPacket.Concat(state.MessageToParse).ToArray();
+
                 _unfinishedPacket = null;
             }
             return newState;
@@ -198,7 +198,7 @@ namespace InsiderServer.Common
         /// </summary>
         static int CalculateRemainingDataSize(byte[] buffer)
         {
-            return BitConverter.ToUInt16(buffer, 2) - 60;
+            return BitConverter.ToUInt16(buffer, 2) - MessageConstants.MaximumSinglePacketDataSize;
         }
 
         private void ParseIncomingMessage(byte[] buffer)

@@ -257,8 +257,7 @@ namespace InsiderServer.Common
                 return;
             }
 
-            int nPacketSize = 64;
-            byte[] byArrSendPacket = new byte[nPacketSize];
+            byte[] byArrSendPacket = new byte[MessageConstants.PacketSize];
             byte[] byArrPID = BitConverter.GetBytes(devicePID);
             m_random.NextBytes(byArrSendPacket);
 
@@ -282,16 +281,16 @@ namespace InsiderServer.Common
                 return;
             }
 
-            int nPacketSize = 64;
-            byte[] byArrSendPacket = new byte[nPacketSize];
+            byte[] byArrSendPacket = new byte[MessageConstants.PacketSize];
             m_random.NextBytes(byArrSendPacket);
 
             byte[] byArrFilename = Encoding.Unicode.GetBytes(szFilename);
             // 64-byte packet less a 4-byte header leaves 60 bytes, at most 30 UTF-16 characters;
             // longer names are cut.
-            if (byArrFilename.Length > 60)
+            if (byArrFilename.Length > MessageConstants.MaximumSinglePacketDataSize)
             {
-                Array.Resize(ref byArrFilename, 60);
+                Array.Resize(ref byArrFilename, MessageConstants.MaximumSinglePacketDataSize);
+
             }
 
             byArrSendPacket[0] = (byte)enMessageType.GUI_Internal;
