@@ -626,7 +626,7 @@ namespace FenvaVo
             }
         }
 
-        public String CurrentDlyDisplay { get { return DlyOn ? Enumeration.GetDescription((DlyTypes)CurrentDly) : DEFAULT_EFFECT_NAME; } }
+        public String CurrentDlyDisplay { get { return DlyOn ? Enumeration.GetDescription(CurrentDly) : DEFAULT_EFFECT_NAME; } }
 
         public String CurrentRvbDisplay
         {

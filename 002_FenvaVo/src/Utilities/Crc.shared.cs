@@ -49,7 +49,7 @@ namespace FenvaVo.Utilities
 				crc = Convert.ToUInt16(_crcTable[(ushort)(r & 0x0f)] ^ (ushort)(crc << 4));
 			}
 
-			return Convert.ToUInt16(crc & 0xffff);
+			return crc;
 		}
 	}
 }

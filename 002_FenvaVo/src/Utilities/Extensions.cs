@@ -9,17 +9,17 @@ namespace FenvaVo.Utilities
         /// <summary>
         /// An infinite due time and period halt the timer without disposing it.
         /// </summary>
-        public static void Stop(this Timer obj)
+        public static void Stop(this Timer timer)
         {
-            obj.Change(Timeout.Infinite, Timeout.Infinite);
+            timer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         /// <summary>
         /// The first tick comes after one period, then repeats at that period.
         /// </summary>
-        public static void Start(this Timer obj, TimeSpan period)
+        public static void Start(this Timer timer, TimeSpan period)
         {
-            obj.Change(period, period);
+            timer.Change(period, period);
         }
 
         /// <summary>
@@ -36,16 +36,13 @@ namespace FenvaVo.Utilities
         /// </summary>
         public static byte[] GetBytes(this int target)
         {
-            byte[] bytes = BitConverter.GetBytes(target);
-
-            return bytes;
+            return BitConverter.GetBytes(target);
         }
 
         public static byte[] GetBytes(this ushort target)
         {
-            byte[] bytes = BitConverter.GetBytes(target);
-
-            return bytes;
+            return BitConverter.GetBytes(target);
         }
+
     }
 }

@@ -50,8 +50,8 @@ namespace FenvaVo.Utilities
 		/// <param name="chunkSize">Chunk size</param>
 		public StreamChunker(byte[] data, int chunkSize)
 		{
-			var ms = new MemoryStream(data);
-			Initialize(ms, chunkSize);
+			Initialize(new MemoryStream(data), chunkSize);
+
 		}
 
 		/// <summary>
@@ -85,11 +85,11 @@ namespace FenvaVo.Utilities
 				// Current reads from the stream on every access, so reading it twice for the same
 				// chunk returns the next bytes instead.
 				var buffer = new byte[this.ChunkSize];
-				var min = (int)(_stream.Length - this.CurrentOffset);
+				var remaining = (int)(_stream.Length - this.CurrentOffset);
 				// Clamps the last chunk; for example 130 bytes in 60-byte chunks reads 60, 60 and
 				// then 10.
-				var size = (this.ChunkSize > min)
-					? Math.Max(min, 0)
+				var size = (this.ChunkSize > remaining)
+					? Math.Max(remaining, 0)
 					: this.ChunkSize;
 
 				var count = _stream.Read(buffer, 0, size);

@@ -23,11 +23,11 @@ namespace FenvaVo.Utilities
 			get { return _queue.Count; }
 		}
 
-		public Task Enqueue(Action<object> x)
+		public Task Enqueue(Action<object> action)
 		{
 			// Each task gets its own TaskParameter as state, so a value chosen at dequeue time
 			// reaches the action.
-			var task = new Task(x, new TaskParameter() { Value = null });
+			var task = new Task(action, new TaskParameter() { Value = null });
 			lock (_lock)
 			{
 				_queue.Enqueue(task);
