@@ -54,7 +54,7 @@ namespace IxvaBex
 
                 if (EffectType == Patch.EffectTypes.Delay)
                 {
-                    m_nEffectRate_DelayTempo = TaldatecConverters.KnobToMilliseconds_Linear(100, 2000, m_nEffectRate);
+                    m_nEffectRate_DelayTempo = TaldatecConverters.KnobToMilliseconds_Linear(Patch.MIN_DLY_TEMPO, Patch.MAX_DLY_TEMPO, m_nEffectRate);
                 }
             }
         }
@@ -71,7 +71,7 @@ namespace IxvaBex
 
                 if (EffectType == Patch.EffectTypes.Delay)
                 {
-                    m_nEffectRate = TaldatecConverters.MillisecondsToKnob_Linear(100, 2000, m_nEffectRate_DelayTempo);
+                    m_nEffectRate = TaldatecConverters.MillisecondsToKnob_Linear(Patch.MIN_DLY_TEMPO, Patch.MAX_DLY_TEMPO, m_nEffectRate_DelayTempo);
                 }
             }
         }

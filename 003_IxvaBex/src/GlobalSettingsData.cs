@@ -469,19 +469,19 @@ namespace IxvaBex
                             default:
                                 {
 
-                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, 0);
+                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, (int)enAudioModes.Record1);
                                 }
                                 break;
 
                             case enAudioModes.Record2:
                                 {
-                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, 1);
+                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, (int)enAudioModes.Record2);
                                 }
                                 break;
 
                             case enAudioModes.Reamp:
                                 {
-                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, 2);
+                                    m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, (int)enAudioModes.Reamp);
                                 }
                                 break;
                         }
@@ -623,7 +623,7 @@ namespace IxvaBex
                     m_bEnableAmpSettings = value;
                     if (!m_bEnableAmpSettings)
                     {
-                        m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, 0);
+                        m_ampConnection.SendAudioControl(enAudioControlMessageID.AudioRouting, (int)enAudioModes.Record1);
                     }
                 }
             }

@@ -240,7 +240,7 @@ namespace IxvaBex
 
 
            // 15W / 30W combo amps don't support effects loop setting , midi channel settings
-            if (amp.ModelID == 15 || amp.ModelID == 30)
+            if (amp.ModelID == Amps.ID15.ModelID || amp.ModelID == Amps.ID30.ModelID)
             {
                 lblEffectsLoop.Visibility             = System.Windows.Visibility.Collapsed;
                 cmbEffectsLoop.Visibility             = System.Windows.Visibility.Collapsed;

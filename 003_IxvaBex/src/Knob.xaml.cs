@@ -526,7 +526,7 @@ namespace IxvaBex
             m_tInterpolationTimer.Interval = new TimeSpan(0, 0, 0, 0, 10);
 
             this.UpdateData = true;
-            this.ParameterID = (enParameterMessageID)43;
+            this.ParameterID = enParameterMessageID.END_PARAMETERS;
 
             
         }

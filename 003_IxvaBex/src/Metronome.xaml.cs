@@ -155,8 +155,8 @@ namespace IxvaBex
 
             // The range is set before assigning Tempo so that writing numBPM.Value in the setter
             // is not clamped by the control's own defaults.
-            numBPM.Minimum = 1;
-            numBPM.Maximum = 270;
+            numBPM.Minimum = MIN_TEMPO;
+            numBPM.Maximum = MAX_TEMPO;
             Tempo = 120;
 
             // Reads the beat count already set to 4 in XAML. The control's minimum of 1 keeps this

@@ -1061,18 +1061,18 @@ namespace IxvaBex.Amp
         {
             // Byte 0 of 0x05 marks a message from the socket bridge, not the amp. Byte 1 then
             // selects USB state (0), directory change (1 or 2) or Flash detection (5).
-            if (byArrMessage[0] == 0x05)
+            if (byArrMessage[0] == (byte)enMessageType.GUI_Internal)
             {
                 switch (byArrMessage[1])
                 {
-                    case 0:
+                    case (byte)enGuiInternalMessageID.UsbConnectionState:
                         ParseUsbConnectionStateMessage(byArrMessage);
                         break;
-                    case 1:
-                    case 2:
+                    case (byte)enGuiInternalMessageID.PatchesDirectoryChanged:
+                    case (byte)enGuiInternalMessageID.EffectsDirectoryChanged:
                         ParseDirectoryChangeMessage(byArrMessage);
                         break;
-                    case 5:
+                    case (byte)enGuiInternalMessageID.IsFlashInstalled:
                         ParseIsFlashInstalled(byArrMessage);
                         break;
                 }
@@ -1136,11 +1136,12 @@ namespace IxvaBex.Amp
         {
             // PC library reloads happen only when App.RespondToDirectoryMessages is set. Effect
             // library reloads always happen.
-            if (byArrMessage[1] == 1 && App.RespondToDirectoryMessages)
+            if (byArrMessage[1] == (byte)enGuiInternalMessageID.PatchesDirectoryChanged && App.RespondToDirectoryMessages)
             {
                 PcPatchLibrary.Instance().ReLoadPatchDataFromFile();
             }
-            else if (byArrMessage[1] == 2)
+            else if (byArrMessage[1] == (byte)enGuiInternalMessageID.EffectsDirectoryChanged)
+
             {
                 EffectPatchLibrary.Instance().ReLoadPatchDataFromFile();
             }

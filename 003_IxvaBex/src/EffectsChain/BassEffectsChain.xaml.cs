@@ -72,7 +72,7 @@ namespace IxvaBex.EffectsChain
 				// The 100 to 2000 ms range must match the tap button's MinTempo and MaxTempo in
 				// SetCurrentDlyType and the conversion in UpdateDlyRate, or the knob and tap tempo
 				// disagree for the same time.
-				knbDlyTime.InterpolationTargetValue = TaldatecConverters.MillisecondsToKnob_Linear(100, 2000, newPatch.DlyTempo);
+				knbDlyTime.InterpolationTargetValue = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, newPatch.DlyTempo);
 				knbDlyGUI.InterpolationTargetValue = newPatch.DlyAdjust2;
 
 				knbDistAdjust.InterpolationTargetValue = newPatch.RvbAdjust * 4;
@@ -87,7 +87,7 @@ namespace IxvaBex.EffectsChain
 
 				knbDlySegment.Value = newPatch.DlyAdjust * 4;
 				knbDlyLevel.Value = newPatch.DlyLevel;
-				knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(100, 2000, newPatch.DlyTempo);
+				knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, newPatch.DlyTempo);
 				knbDlyGUI.Value = newPatch.DlyAdjust2;
 
 				knbDistAdjust.Value = newPatch.RvbAdjust * 4;
@@ -196,8 +196,8 @@ namespace IxvaBex.EffectsChain
 
 			#region Set the delay time range for the tap button
 
-			btnDlyEffectTap.MinTempo = 100;
-			btnDlyEffectTap.MaxTempo = 2000;
+			btnDlyEffectTap.MinTempo = Utilities.m_nMIN_DLY_TIME;
+			btnDlyEffectTap.MaxTempo = Utilities.m_nMAX_DLY_TIME;
 
 			#endregion
 
@@ -377,9 +377,10 @@ namespace IxvaBex.EffectsChain
 
 			this.knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear
 				(
-				100,
-				2000,
+				Utilities.m_nMIN_DLY_TIME,
+				Utilities.m_nMAX_DLY_TIME,
 				newTempo
+
 				);
 		}
 

@@ -96,7 +96,7 @@ namespace IxvaBex.EffectsChain
                 knbDlyLevel.InterpolationTargetValue = newPatch.DlyLevel;
                 // The delay time in milliseconds is mapped onto the knob over 100..2000 ms, the
                 // same span the tap button is limited to.
-                knbDlyTime.InterpolationTargetValue = TaldatecConverters.MillisecondsToKnob_Linear(100, 2000, newPatch.DlyTempo);
+                knbDlyTime.InterpolationTargetValue = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, newPatch.DlyTempo);
                 knbDlyGUI.InterpolationTargetValue = newPatch.DlyAdjust2;
 
                 knbRvbSegment.InterpolationTargetValue = newPatch.RvbAdjust * 4;
@@ -112,7 +112,7 @@ namespace IxvaBex.EffectsChain
 
                 knbDlySegment.Value = newPatch.DlyAdjust * 4;
                 knbDlyLevel.Value = newPatch.DlyLevel;
-                knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(100, 2000, newPatch.DlyTempo);
+                knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, newPatch.DlyTempo);
                 knbDlyGUI.Value = newPatch.DlyAdjust2;
 
                 knbRvbSegment.Value = newPatch.RvbAdjust * 4;
@@ -238,12 +238,12 @@ namespace IxvaBex.EffectsChain
                     {
                         // Linear law. Example: 200 ms is 5 Hz, (5 - 0.1) / 9.9 = 0.495, times 127
                         // = 62.85, rounded to 63.
-                        dKnobValue = (((1000d / (double)nSpeed) - 0.1d) / 9.9d) * 127d;
+                        dKnobValue = (((1000d / (double)nSpeed) - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9d) * 127d;
                     }
                     else
                     {
                         double dNanFreq = 1000d / (double)nSpeed;
-                        double dNewSpeed = (dNanFreq - 0.1d) / 9.9d;
+                        double dNewSpeed = (dNanFreq - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9d;
                         // This is the non-linear law, used when bAllLinearLaws is false. With a =
                         // 1 / dNewSpeed, the expression 5 - a + sqrt((a - 5)^2 + 20) rises towards
                         // 10 at the top of the span: a = 1 gives 4 + 6 = 10.
@@ -251,36 +251,36 @@ namespace IxvaBex.EffectsChain
                         // 0.07874... is 1/12.7, so this multiplies by 12.7 and maps the top of the
                         // span to 127. Example: 200 ms gives dNewSpeed 0.495, a = 2.02, 2.98 +
                         // 5.37 = 8.35, times 12.7 = 106.
-                        dKnobValue /= 0.07874015748031496d;
+                        dKnobValue /= Utilities.m_dPOT_INCREMENT_STEP;
                     }
                     break;
 
                 case ModTypes.Flanger:
                     if (bAllLinearLaws)
                     {
-                        dKnobValue = (((1000d / (double)nSpeed) - 0.08d) / 8.52d) * 127d;
+                        dKnobValue = (((1000d / (double)nSpeed) - Utilities.m_dFLANGER_SLOW_RATE_HZ) / 8.52d) * 127d;
                     }
                     else
                     {
                         double dNanFreq = 1000d / (double)nSpeed;
-                        double dNewSpeed = (dNanFreq - 0.08d) / 8.52d;
+                        double dNewSpeed = (dNanFreq - Utilities.m_dFLANGER_SLOW_RATE_HZ) / 8.52d;
                         // Same law as the Phaser branch, applied over the Flanger span of 0.08 to
                         // 8.6 Hz.
                         dKnobValue = (5d - (1d / (dNewSpeed)) + Math.Sqrt(Math.Pow(((1d / dNewSpeed) - 5d), 2d) + 20d));
-                        dKnobValue /= 0.07874015748031496d;
+                        dKnobValue /= Utilities.m_dPOT_INCREMENT_STEP;
                     }
                     break;
 
                 // Chorus and Tremolo always use the linear law, whatever bAllLinearLaws says. The
                 // Chorus span is 0.28 to 3.8 Hz.
                 case ModTypes.Chorus:
-                    dKnobValue = (((1000d / (double)nSpeed) - 0.28d) / 3.5199999999999996d) * 127d;
+                    dKnobValue = (((1000d / (double)nSpeed) - Utilities.m_dCHORUS_SLOW_RATE_HZ) / Utilities.m_dCHORUS_RANGE_HZ) * 127d;
                     break;
 
                 // The Tremolo span is 0.7 to 12 Hz. Example: 250 ms is 4 Hz, (4 - 0.7) / 11.3 *
                 // 127 = 37.09, rounded to 37.
                 case ModTypes.Tremolo:
-                    dKnobValue = (((1000d / (double)nSpeed) - 0.7d) / 11.3d) * 127d;
+                    dKnobValue = (((1000d / (double)nSpeed) - Utilities.m_dTREMOLO_SLOW_RATE_HZ) / Utilities.m_dTREMOLO_RANGE_HZ) * 127d;
                     break;
             }
 
@@ -498,8 +498,8 @@ namespace IxvaBex.EffectsChain
             // These fixed limits of 100..2000 ms apply to every delay type and replace the 32..352
             // set in the XAML. The same bounds are passed to MillisecondsToKnob_Linear wherever
             // the time knob is set.
-            btnDlyEffectTap.MinTempo = 100;
-            btnDlyEffectTap.MaxTempo = 2000;
+            btnDlyEffectTap.MinTempo = Utilities.m_nMIN_DLY_TIME;
+            btnDlyEffectTap.MaxTempo = Utilities.m_nMAX_DLY_TIME;
 
             InvalidateMeasure();
             InvalidateArrange();
@@ -590,7 +590,7 @@ namespace IxvaBex.EffectsChain
         {
             btnDlyEffectTap.Tempo = newTempo;
             ledDlyEffectTap.FlashRate = newTempo;
-            knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(100, 2000, newTempo);
+            knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, newTempo);
         }
 
         /// <summary>
@@ -845,7 +845,7 @@ namespace IxvaBex.EffectsChain
             PushButton button = sender as PushButton;
             int nNewSpeed = button.Tempo;
             ledDlyEffectTap.FlashRate = nNewSpeed;
-            knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(100, 2000, nNewSpeed);
+            knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, nNewSpeed);
 
             List<byte> lstParams = new List<byte>();
 

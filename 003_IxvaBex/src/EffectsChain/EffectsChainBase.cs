@@ -320,7 +320,7 @@ namespace IxvaBex.EffectsChain {
 
         void ProcessAndSendDlyRate(Knob knobControl) {
             // Knob position mapped linearly onto 100–2000 ms.
-            ushort tempo = TaldatecConverters.KnobToMilliseconds_Linear(100, 2000, knobControl.Value);
+            ushort tempo = TaldatecConverters.KnobToMilliseconds_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, knobControl.Value);
 
             UpdateDlyRate(tempo);
 

@@ -86,7 +86,7 @@ namespace IxvaBex.EffectsChain
                 knbDlyLevel.InterpolationTargetValue = newPatch.DlyLevel;
                 // The 100–2000 ms bounds here must stay the same as the tap button limits in
                 // SetCurrentDlyType and the other MillisecondsToKnob_Linear calls.
-                knbDlyTime.InterpolationTargetValue = TaldatecConverters.MillisecondsToKnob_Linear(100.0f, 2000.0f, newPatch.DlyTempo);
+                knbDlyTime.InterpolationTargetValue = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, newPatch.DlyTempo);
                 knbDlyGUI.InterpolationTargetValue = newPatch.DlyAdjust2;
 
                 knbRvbSegment.InterpolationTargetValue = newPatch.RvbAdjust * 4;
@@ -102,7 +102,7 @@ namespace IxvaBex.EffectsChain
                 
                 knbDlySegment.Value = newPatch.DlyAdjust * 4;
                 knbDlyLevel.Value = newPatch.DlyLevel;
-                knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(100.0f, 2000.0f, newPatch.DlyTempo);
+                knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, newPatch.DlyTempo);
                 knbDlyGUI.Value = newPatch.DlyAdjust2;
 
                 knbRvbSegment.Value = newPatch.RvbAdjust * 4;
@@ -226,11 +226,11 @@ namespace IxvaBex.EffectsChain
             switch ((Patch.KennetModTypes)CurrentPatch.CurrentMod)
             {
                 case Patch.KennetModTypes.Phaser:
-                    fSpeed = ((((double)(1000.0 / (double)nSpeed) - 0.1) / 9.9) * 127);
+                    fSpeed = ((((double)(1000.0 / (double)nSpeed) - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9) * 127);
                     break;
 
                 case Patch.KennetModTypes.ChorusFlanger:
-                    fSpeed = ((((double)(1000.0 / (double)nSpeed) - 0.28) / 3.52) * 127);
+                    fSpeed = ((((double)(1000.0 / (double)nSpeed) - Utilities.m_dCHORUS_SLOW_RATE_HZ) / 3.52) * 127);
                     break;
 
                 case Patch.KennetModTypes.Octaver:
@@ -238,7 +238,7 @@ namespace IxvaBex.EffectsChain
                     break;
 
                 case Patch.KennetModTypes.Tremolo:
-                    fSpeed = (((double)(1000.0 / (double)nSpeed) - 0.7) / 11.3) * 127;
+                    fSpeed = (((double)(1000.0 / (double)nSpeed) - Utilities.m_dTREMOLO_SLOW_RATE_HZ) / Utilities.m_dTREMOLO_RANGE_HZ) * 127;
                     break;
             }
 
@@ -479,8 +479,8 @@ namespace IxvaBex.EffectsChain
 
             // These are the same 100–2000 ms bounds used by every delay time knob conversion;
             // change them together.
-            btnDlyEffectTap.MinTempo = 100;
-            btnDlyEffectTap.MaxTempo = 2000;
+            btnDlyEffectTap.MinTempo = Utilities.m_nMIN_DLY_TIME;
+            btnDlyEffectTap.MaxTempo = Utilities.m_nMAX_DLY_TIME;
 
             this.InvalidateMeasure();
             this.InvalidateArrange();
@@ -591,7 +591,7 @@ namespace IxvaBex.EffectsChain
             btnDlyEffectTap.Tempo = newTempo;
             ledDlyEffectTap.FlashRate = newTempo;
 
-            knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(100.0f, 2000.0f, newTempo);        
+            knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, newTempo);        
         }
 
         /// <summary>
@@ -894,7 +894,7 @@ namespace IxvaBex.EffectsChain
             ledDlyEffectTap.FlashRate = value;
 
             // Update the knob to reflect the new position
-            knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(100.0f, 2000.0f, value);
+            knbDlyTime.Value = TaldatecConverters.MillisecondsToKnob_Linear(Utilities.m_nMIN_DLY_TIME, Utilities.m_nMAX_DLY_TIME, value);
 
             // Send value to amp
             List<byte> data = new List<byte>();

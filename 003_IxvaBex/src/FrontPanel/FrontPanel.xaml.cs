@@ -136,7 +136,7 @@ namespace IxvaBex.FrontPanel
                 bool on = m_currentPatch.TvpOn;
                 ledbtnTVP.On = on;
                 // Now set the LEDs correctly
-                m_TVPCluster.SetKnobStepValue(on ? knbTVP.StepValue : -1);
+                m_TVPCluster.SetKnobStepValue(on ? knbTVP.StepValue : TURN_OFF_ALL_LEDS);
 
                 // Queued on the dispatcher, so it runs after work already queued, such as knob
                 // updates from UpdateControl. Loading a patch therefore leaves it unedited. In
@@ -385,7 +385,7 @@ As you move from KT88 to EL84 the amount of compression and overdrive available 
                             bool bTVP = Convert.ToBoolean(Amp.GetParameter(ledButton.ParameterID));
                             ledButton.On = bTVP;
 
-                            m_TVPCluster.SetKnobStepValue(bTVP ? Amp.GetParameter(knbTVP.ParameterID) : -1);
+                            m_TVPCluster.SetKnobStepValue(bTVP ? Amp.GetParameter(knbTVP.ParameterID) : TURN_OFF_ALL_LEDS);
                         }
                     }
                 });
@@ -637,7 +637,7 @@ As you move from KT88 to EL84 the amount of compression and overdrive available 
             if (m_bTvpLeftMouseDown)
             {
                 bool bEnabled = ledbtnTVP.On;
-                m_TVPCluster.SetKnobStepValue(bEnabled ? knbTVP.StepValue : -1);
+                m_TVPCluster.SetKnobStepValue(bEnabled ? knbTVP.StepValue : TURN_OFF_ALL_LEDS);
 
                 // 1 means on, matching the checks in UpdateControl and MoveSteppedKnob.
                 int onOff = GetControl(EldarelControls.BTN_TVP).Value;
