@@ -902,52 +902,52 @@ namespace IxvaBex
 
             try
             {
-                object objtemp = null;
+                object storedValue = null;
 
                 // SaveLayout is copied into the global settings before it gates the window keys.
-                objtemp = UserData.GetData("SaveLayout");
-                if (objtemp != null)
+                storedValue = UserData.GetData("SaveLayout");
+                if (storedValue != null)
                 {
-                    GlobalSettingsData.Instance.SaveLayout = Convert.ToBoolean(objtemp);
+                    GlobalSettingsData.Instance.SaveLayout = Convert.ToBoolean(storedValue);
                     if (GlobalSettingsData.Instance.SaveLayout)
                     {
-                        objtemp = UserData.GetData("WindowWidth");
-                        if (objtemp != null)
+                        storedValue = UserData.GetData("WindowWidth");
+                        if (storedValue != null)
                         {
-                            m_wndMainWindow.Width = Convert.ToDouble(objtemp);
+                            m_wndMainWindow.Width = Convert.ToDouble(storedValue);
                         }
 
-                        objtemp = UserData.GetData("WindowHeight");
-                        if (objtemp != null)
+                        storedValue = UserData.GetData("WindowHeight");
+                        if (storedValue != null)
                         {
-                            m_wndMainWindow.Height = Convert.ToDouble(objtemp);
+                            m_wndMainWindow.Height = Convert.ToDouble(storedValue);
                         }
 
-                        objtemp = UserData.GetData("WindowTop");
-                        if (objtemp != null)
+                        storedValue = UserData.GetData("WindowTop");
+                        if (storedValue != null)
                         {
-                            m_wndMainWindow.Top = Convert.ToDouble(objtemp);
+                            m_wndMainWindow.Top = Convert.ToDouble(storedValue);
                         }
 
-                        objtemp = UserData.GetData("WindowLeft");
-                        if (objtemp != null)
+                        storedValue = UserData.GetData("WindowLeft");
+                        if (storedValue != null)
                         {
-                            m_wndMainWindow.Left = Convert.ToDouble(objtemp);
+                            m_wndMainWindow.Left = Convert.ToDouble(storedValue);
                         }
                     }
                 }
 
                 // Read regardless of SaveLayout, matching WriteUserData.
-                objtemp = UserData.GetData("ShowWarnings");
-                if (objtemp != null)
+                storedValue = UserData.GetData("ShowWarnings");
+                if (storedValue != null)
                 {
-                    GlobalSettingsData.Instance.ShowWarnings = Convert.ToBoolean(objtemp);
+                    GlobalSettingsData.Instance.ShowWarnings = Convert.ToBoolean(storedValue);
                 }
 
-                objtemp = UserData.GetData("OrganiseTrackLibrary");
-                if (objtemp != null)
+                storedValue = UserData.GetData("OrganiseTrackLibrary");
+                if (storedValue != null)
                 {
-                    GlobalSettingsData.Instance.AutoArrangeAudio = Convert.ToBoolean(objtemp);
+                    GlobalSettingsData.Instance.AutoArrangeAudio = Convert.ToBoolean(storedValue);
                 }
             }
             catch (Exception)
@@ -978,41 +978,41 @@ namespace IxvaBex
 
             try
             {
-                object objtemp = UserData.GetData("SaveLayout");
-                if (objtemp != null)
+                object storedValue = UserData.GetData("SaveLayout");
+                if (storedValue != null)
                 {
-                    if (Convert.ToBoolean(objtemp))
+                    if (Convert.ToBoolean(storedValue))
                     {
-                        objtemp = UserData.GetData("EffectsOpen");
-                        if (objtemp != null)
+                        storedValue = UserData.GetData("EffectsOpen");
+                        if (storedValue != null)
                         {
-                            UI.expEffects.IsExpanded = Convert.ToBoolean(objtemp);
+                            UI.expEffects.IsExpanded = Convert.ToBoolean(storedValue);
                         }
 
-                        objtemp = UserData.GetData("AudioOpen");
-                        if (objtemp != null)
+                        storedValue = UserData.GetData("AudioOpen");
+                        if (storedValue != null)
                         {
-                            UI.expAudio.IsExpanded = Convert.ToBoolean(objtemp);
+                            UI.expAudio.IsExpanded = Convert.ToBoolean(storedValue);
                         }
 
-                        objtemp = UserData.GetData("LibraryOpen");
-                        if (objtemp != null)
+                        storedValue = UserData.GetData("LibraryOpen");
+                        if (storedValue != null)
                         {
-                            UI.expLibrary.IsExpanded = Convert.ToBoolean(objtemp);
+                            UI.expLibrary.IsExpanded = Convert.ToBoolean(storedValue);
                         }
 
-                        objtemp = UserData.GetData("CommunityOpen");
-                        if (objtemp != null)
+                        storedValue = UserData.GetData("CommunityOpen");
+                        if (storedValue != null)
                         {
-                            UI.expFamily.IsExpanded = Convert.ToBoolean(objtemp);
+                            UI.expFamily.IsExpanded = Convert.ToBoolean(storedValue);
                         }
 
                         if (Environment.OSVersion.Platform != PlatformID.MacOSX)
                         {
-                            objtemp = UserData.GetData("EffectsWndOpen");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("EffectsWndOpen");
+                            if (storedValue != null)
                             {
-                                if (Convert.ToBoolean(objtemp))
+                                if (Convert.ToBoolean(storedValue))
                                 {
                                     // The window is shown before its stored position is applied
                                     // below.
@@ -1020,103 +1020,103 @@ namespace IxvaBex
                                 }
                             }
 
-                            objtemp = UserData.GetData("EffectsWndTop");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("EffectsWndTop");
+                            if (storedValue != null)
                             {
-                                UI.m_wndEffects.Top = Convert.ToDouble(objtemp);
+                                UI.m_wndEffects.Top = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("EffectsWndLeft");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("EffectsWndLeft");
+                            if (storedValue != null)
                             {
-                                UI.m_wndEffects.Left = Convert.ToDouble(objtemp);
+                                UI.m_wndEffects.Left = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("AudioWndOpen");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("AudioWndOpen");
+                            if (storedValue != null)
                             {
-                                if (Convert.ToBoolean(objtemp))
+                                if (Convert.ToBoolean(storedValue))
                                 {
                                     UI.ShowAudioPopoutWindow();
                                 }
                             }
 
-                            objtemp = UserData.GetData("AudioWndTop");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("AudioWndTop");
+                            if (storedValue != null)
                             {
-                                UI.m_wndAudio.Top = Convert.ToDouble(objtemp);
+                                UI.m_wndAudio.Top = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("AudioWndLeft");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("AudioWndLeft");
+                            if (storedValue != null)
                             {
-                                UI.m_wndAudio.Left = Convert.ToDouble(objtemp);
+                                UI.m_wndAudio.Left = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("LibraryWndOpen");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("LibraryWndOpen");
+                            if (storedValue != null)
                             {
-                                if (Convert.ToBoolean(objtemp))
+                                if (Convert.ToBoolean(storedValue))
                                 {
                                     UI.ShowLibraryPopoutWindow();
                                 }
                             }
 
-                            objtemp = UserData.GetData("LibraryWndWidth");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("LibraryWndWidth");
+                            if (storedValue != null)
                             {
-                                UI.m_wndLibrary.Width = Convert.ToDouble(objtemp);
+                                UI.m_wndLibrary.Width = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("LibraryWndHeight");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("LibraryWndHeight");
+                            if (storedValue != null)
                             {
-                                UI.m_wndLibrary.Height = Convert.ToDouble(objtemp);
+                                UI.m_wndLibrary.Height = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("LibraryWndTop");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("LibraryWndTop");
+                            if (storedValue != null)
                             {
-                                UI.m_wndLibrary.Top = Convert.ToDouble(objtemp);
+                                UI.m_wndLibrary.Top = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("LibraryWndLeft");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("LibraryWndLeft");
+                            if (storedValue != null)
                             {
-                                UI.m_wndLibrary.Left = Convert.ToDouble(objtemp);
+                                UI.m_wndLibrary.Left = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("CommunityWndOpen");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("CommunityWndOpen");
+                            if (storedValue != null)
                             {
-                                if (Convert.ToBoolean(objtemp))
+                                if (Convert.ToBoolean(storedValue))
                                 {
                                     UI.ShowCommunityPopoutWindow();
                                 }
                             }
 
-                            objtemp = UserData.GetData("CommunityWndWidth");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("CommunityWndWidth");
+                            if (storedValue != null)
                             {
-                                UI.m_wndCommunity.Width = Convert.ToDouble(objtemp);
+                                UI.m_wndCommunity.Width = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("CommunityWndHeight");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("CommunityWndHeight");
+                            if (storedValue != null)
                             {
-                                UI.m_wndCommunity.Height = Convert.ToDouble(objtemp);
+                                UI.m_wndCommunity.Height = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("CommunityWndTop");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("CommunityWndTop");
+                            if (storedValue != null)
                             {
-                                UI.m_wndCommunity.Top = Convert.ToDouble(objtemp);
+                                UI.m_wndCommunity.Top = Convert.ToDouble(storedValue);
                             }
 
-                            objtemp = UserData.GetData("CommunityWndLeft");
-                            if (objtemp != null)
+                            storedValue = UserData.GetData("CommunityWndLeft");
+                            if (storedValue != null)
                             {
-                                UI.m_wndCommunity.Left = Convert.ToDouble(objtemp);
+                                UI.m_wndCommunity.Left = Convert.ToDouble(storedValue);
                             }
                         }
                     }

@@ -1141,12 +1141,12 @@ namespace IxvaBex
                         byte[] buffer = new byte[source.Length];
                         source.Read(buffer, 0, (int)source.Length);
 
-                        FileStream writeFlash = new FileStream(szFullPath, FileMode.Create);
+                        FileStream destination = new FileStream(szFullPath, FileMode.Create);
                         for (int i = 0; i < buffer.Length; i++)
                         {
-                            writeFlash.WriteByte(buffer[i]);
+                            destination.WriteByte(buffer[i]);
                         }
-                        writeFlash.Close();
+                        destination.Close();
 
                         // szThisTrackName is declared inside the loop body, so each queued action
                         // captures its own file name.
@@ -1345,10 +1345,10 @@ namespace IxvaBex
 
         private void lblInPoint_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            TimeSpan tsTemp = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(this.sldSeek.Value));
+            TimeSpan tsSeekPosition = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(this.sldSeek.Value));
             // Clicking IN again at the same position removes the in point. Positions come from the
             // seek slider in milliseconds.
-            if (InPoint == tsTemp) //Turn off
+            if (InPoint == tsSeekPosition) //Turn off
             {
                 sldInPoint.Visibility = Visibility.Collapsed;
                 InPoint = TimeSpan.MinValue;
@@ -1356,7 +1356,7 @@ namespace IxvaBex
             }
             else //Turn on
             {
-                InPoint = tsTemp;
+                InPoint = tsSeekPosition;
                 lblInPoint.Foreground = m_brInPointActive;
                 
                 // A new in point at or after the out point clears the out point, so the in point
@@ -1372,8 +1372,8 @@ namespace IxvaBex
 
         private void lblOutPoint_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            TimeSpan tsTemp = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(this.sldSeek.Value));
-            if (OutPoint == tsTemp) //Turn off
+            TimeSpan tsSeekPosition = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(this.sldSeek.Value));
+            if (OutPoint == tsSeekPosition) //Turn off
             {
                 sldOutPoint.Visibility = Visibility.Collapsed;
                 OutPoint = TimeSpan.MaxValue;
@@ -1383,9 +1383,9 @@ namespace IxvaBex
             {
                 // An out point is only accepted after the in point. With no in point set, any
                 // position qualifies, and clicking at or before the in point does nothing.
-                if (tsTemp > InPoint)
+                if (tsSeekPosition > InPoint)
                 {
-                    OutPoint = tsTemp;
+                    OutPoint = tsSeekPosition;
                     lblOutPoint.Foreground = m_brOutPointActive;
                 }
             }
@@ -1397,8 +1397,8 @@ namespace IxvaBex
             {
                 // While dragging, the label follows the thumb, but the audio only moves when the
                 // button is released.
-                TimeSpan tsTemp = new TimeSpan(0, 0, 0, 0, (int)this.sldSeek.Value);
-                lblPosition.Content = tsTemp.Hours.ToString("00") + ":" + tsTemp.Minutes.ToString("00") + ":" + tsTemp.Seconds.ToString("00");
+                TimeSpan tsSeekPosition = new TimeSpan(0, 0, 0, 0, (int)this.sldSeek.Value);
+                lblPosition.Content = tsSeekPosition.Hours.ToString("00") + ":" + tsSeekPosition.Minutes.ToString("00") + ":" + tsSeekPosition.Seconds.ToString("00");
             }
         }
 
@@ -1463,12 +1463,12 @@ namespace IxvaBex
         {
             if (ChangingVolume)
             {
-                ModifierKeys fn = Keyboard.Modifiers;
+                ModifierKeys modifiers = Keyboard.Modifiers;
                 // Vertical movement counts four volume points per pixel, or one with Shift held,
                 // while horizontal movement always counts one. For example, moving up 3 px and
                 // right 2 px adds 3 * 4 + 2 = 14, or 5 with Shift.
                 int nFineControlScaleForKeyboard = 4;
-                if((fn & ModifierKeys.Shift) != 0)
+                if((modifiers & ModifierKeys.Shift) != 0)
                 {
                     nFineControlScaleForKeyboard = 1;
                 }
@@ -1485,9 +1485,9 @@ namespace IxvaBex
             }
             else if (ChangingSpeed)
             {
-                ModifierKeys fn = Keyboard.Modifiers;
+                ModifierKeys modifiers = Keyboard.Modifiers;
                 int nFineControlScaleForKeyboard = 4;
-                if ((fn & ModifierKeys.Shift) != 0)
+                if ((modifiers & ModifierKeys.Shift) != 0)
                 {
                     nFineControlScaleForKeyboard = 1;
                 }

@@ -368,10 +368,10 @@ namespace IxvaBex
             // amount is -(5 × 400) + 400 = -1600 px. The amount is relative to the current offset,
             // so from the top it lands on the last view.
             double dCassettesPerScrollHostHeight = listBox.GetScrollHost().ActualHeight / dHeightOfEachCassette;
-            double dOOneScrollHostLength = m_lstCassettes.Count / dCassettesPerScrollHostHeight;
+            double dScrollHostLengths = m_lstCassettes.Count / dCassettesPerScrollHostHeight;
 
             //  Start the easing animation effect to jump to the bottom
-            StartEasingAnimation(-(dOOneScrollHostLength * listBox.GetScrollHost().ActualHeight) + listBox.GetScrollHost().ActualHeight);
+            StartEasingAnimation(-(dScrollHostLengths * listBox.GetScrollHost().ActualHeight) + listBox.GetScrollHost().ActualHeight);
 
             m_bHasJumpedToBottomOnStartup = true;
         }
@@ -384,10 +384,10 @@ namespace IxvaBex
             // Same estimate as JumpToBottom, but with a positive amount, which eases toward the
             // top.
             double dCassettesPerScrollHostHeight = listBox.GetScrollHost().ActualHeight / dHeightOfEachCassette;
-            double dOOneScrollHostLength = m_lstCassettes.Count / dCassettesPerScrollHostHeight;
+            double dScrollHostLengths = m_lstCassettes.Count / dCassettesPerScrollHostHeight;
 
             //  Start the easing animation effect to jump to the top
-            StartEasingAnimation((dOOneScrollHostLength * listBox.GetScrollHost().ActualHeight) - listBox.GetScrollHost().ActualHeight);
+            StartEasingAnimation((dScrollHostLengths * listBox.GetScrollHost().ActualHeight) - listBox.GetScrollHost().ActualHeight);
         }
 
         public void ShowItemAtBottomOfList()

@@ -841,11 +841,11 @@ namespace IxvaBex
                 {
                     // Must be read before the field is overwritten. Example: D and E are both
                     // Looper, D is set to DlyOnOff, and E becomes ModOnOff.
-                    bool lgReSetLevel = false;
+                    bool bWasLooper = false;
 
                     if (m_enFS12ButtonD == enKennetFootcontrollerData.Looper)
                     {
-                        lgReSetLevel = true;
+                        bWasLooper = true;
                     }
                     m_enFS12ButtonD = value;
                     m_byFS12ButtonData = Utilities.BitwiseHelper.SetHiNibble(m_byFS12ButtonData, (byte)(m_enFS12ButtonD), true);
@@ -857,7 +857,7 @@ namespace IxvaBex
                         m_byFS12ButtonData = Utilities.BitwiseHelper.SetLoNibble(m_byFS12ButtonData, (byte)(m_enFS12ButtonE));
                     }
                     // if switched off looper, release both bits
-                    else if (lgReSetLevel)
+                    else if (bWasLooper)
                     {
                         m_enFS12ButtonE = enKennetFootcontrollerData.ModOnOff;
                         m_byFS12ButtonData = Utilities.BitwiseHelper.SetLoNibble(m_byFS12ButtonData, (byte)(m_enFS12ButtonE));
@@ -880,11 +880,11 @@ namespace IxvaBex
             {
                 if (value != m_enFS12ButtonE)
                 {
-                    bool reSetLevel = false;
+                    bool bWasLooper = false;
 
                     if (m_enFS12ButtonE == enKennetFootcontrollerData.Looper)
                     {
-                        reSetLevel = true;
+                        bWasLooper = true;
                     }
                     m_enFS12ButtonE = value;
                     m_byFS12ButtonData = Utilities.BitwiseHelper.SetLoNibble(m_byFS12ButtonData, (byte)(m_enFS12ButtonE));
@@ -896,7 +896,7 @@ namespace IxvaBex
                         m_byFS12ButtonData = Utilities.BitwiseHelper.SetHiNibble(m_byFS12ButtonData, (byte)(m_enFS12ButtonD), true);
                     }
                     // if switched off looper, release both bits
-                    else if (reSetLevel)
+                    else if (bWasLooper)
                     {
                         m_enFS12ButtonD = enKennetFootcontrollerData.ModOnOff;
                         m_byFS12ButtonData = Utilities.BitwiseHelper.SetHiNibble(m_byFS12ButtonData, (byte)(m_enFS12ButtonD), true);
@@ -920,11 +920,11 @@ namespace IxvaBex
             {
                 if (value != m_enFS13ButtonA)
                 {
-                    bool reSetLevel = false;
+                    bool bWasLooper = false;
 
                     if (m_enFS13ButtonA == enKennetFootcontrollerData.Looper)
                     {
-                        reSetLevel = true;
+                        bWasLooper = true;
                     }
                     m_enFS13ButtonA = value;
                     m_byFS13ButtonData = Utilities.BitwiseHelper.SetHiNibble(m_byFS13ButtonData, (byte)(m_enFS13ButtonA), true);
@@ -936,7 +936,7 @@ namespace IxvaBex
                         m_byFS13ButtonData = Utilities.BitwiseHelper.SetLoNibble(m_byFS13ButtonData, (byte)(m_enFS13ButtonB));
                     }
                     // if switched off looper, release both bits
-                    else if (reSetLevel)
+                    else if (bWasLooper)
                     {
                         m_enFS13ButtonB = enKennetFootcontrollerData.ModOnOff;
                         m_byFS13ButtonData = Utilities.BitwiseHelper.SetLoNibble(m_byFS13ButtonData, (byte)(m_enFS13ButtonB));
@@ -959,11 +959,11 @@ namespace IxvaBex
             {
                 if (value != m_enFS13ButtonB)
                 {
-                    bool reSetLevel = false;
+                    bool bWasLooper = false;
 
                     if (m_enFS13ButtonB == enKennetFootcontrollerData.Looper)
                     {
-                        reSetLevel = true;
+                        bWasLooper = true;
                     }
                     m_enFS13ButtonB = value;
                     m_byFS13ButtonData = Utilities.BitwiseHelper.SetLoNibble(m_byFS13ButtonData, (byte)(m_enFS13ButtonB));
@@ -975,7 +975,7 @@ namespace IxvaBex
                         m_byFS13ButtonData = Utilities.BitwiseHelper.SetHiNibble(m_byFS13ButtonData, (byte)(m_enFS13ButtonA), true);
                     }
                     // if switched off looper, release both bits
-                    else if (reSetLevel)
+                    else if (bWasLooper)
                     {
                         m_enFS13ButtonA = enKennetFootcontrollerData.ModOnOff;
                         m_byFS13ButtonData = Utilities.BitwiseHelper.SetHiNibble(m_byFS13ButtonData, (byte)(m_enFS13ButtonA), true);

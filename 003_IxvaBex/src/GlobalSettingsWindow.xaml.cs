@@ -273,19 +273,19 @@ namespace IxvaBex
 
             // get current footswitch Patch A and B and footswitch modes
 
-            byte _idx1 = m_settings.FootswitchPatchA;
+            byte byStoredPatchA = m_settings.FootswitchPatchA;
             // Both stored patch numbers are read before the lists are rebuilt. Clearing a combo's
             // items resets its selection, and the PatchA/PatchB handlers would then write
             // SelectedIndex + 1 back into m_settings. That would overwrite the values read here.
-            byte _idx2 = m_settings.FootswitchPatchB;
+            byte byStoredPatchB = m_settings.FootswitchPatchB;
 
             SetupFootControllerPatchList(amp, cmbFootswitchPatchA.Items);
             SetupFootControllerPatchList(amp, cmbFootswitchPatchB.Items);
 
             FootControllerPanel.Visibility = System.Windows.Visibility.Visible;
             cmbFootswitchMode.SelectedIndex = (Int32)m_settings.FootswitchMode;
-            SetCorrectFootswitchItem(cmbFootswitchPatchA, _idx1);
-            SetCorrectFootswitchItem(cmbFootswitchPatchB, _idx2);
+            SetCorrectFootswitchItem(cmbFootswitchPatchA, byStoredPatchA);
+            SetCorrectFootswitchItem(cmbFootswitchPatchB, byStoredPatchB);
         }
 
         private void SetupKennetOnlyControls(bool bEnable, SolidColorBrush brush, AmpModel amp)

@@ -20,9 +20,9 @@ namespace IxvaBex
                 // it throws elsewhere or once installed.
                 Application.Current.Install();
             }
-            catch (Exception moo)
+            catch (Exception ex)
             {
-                MessageBox.Show("INSTALL FAIL: " + moo.ToString());
+                MessageBox.Show("INSTALL FAIL: " + ex.ToString());
             }
         }
     }

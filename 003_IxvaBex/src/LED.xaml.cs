@@ -216,15 +216,15 @@ namespace IxvaBex
         {
             // The on/off delay is 20% of the flash rate, so 500 gives 100 ms and 1200 gives 240
             // ms. A rate of zero or less falls back to 50 ms.
-            double dbFlashRate = ((nFlashRate / 100D) * 20D);
-            int nFlashRateChange = 50;
+            double dNewInterval = ((nFlashRate / 100D) * 20D);
+            int nInterval = 50;
 
-            if (dbFlashRate > 0)
+            if (dNewInterval > 0)
             {
-                nFlashRateChange = System.Convert.ToInt32(dbFlashRate);
+                nInterval = System.Convert.ToInt32(dNewInterval);
             }
 
-            m_tLedOnOffTimer.Interval = new TimeSpan(0, 0, 0, 0, nFlashRateChange);
+            m_tLedOnOffTimer.Interval = new TimeSpan(0, 0, 0, 0, nInterval);
         
         }
 

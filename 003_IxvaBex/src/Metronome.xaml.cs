@@ -101,7 +101,7 @@ namespace IxvaBex
         private List<SoundEffect> m_lstMetronomeSounds = new List<SoundEffect>();
         private int m_nTargetBeat = 4;
 
-        private long m_dtTimeSinceLastTick = DateTime.UtcNow.Ticks;
+        private long m_lLastTickTime = DateTime.UtcNow.Ticks;
         private const int MAX_TEMPO = 270;
         private const int MIN_TEMPO = 1;
         private const int THREAD_SLEEP_TIME_MS = 1;
@@ -267,11 +267,11 @@ namespace IxvaBex
             {
                 if (numBPM.Value >= MIN_TEMPO && numBPM.Value <= MAX_TEMPO)
                 {
-                    int nTap = (int)numBPM.Value;
+                    int nBpm = (int)numBPM.Value;
                     // The LED flash period in ms matches the tick interval, e.g. 120 BPM gives
                     // 500.
-                    ledbtnBPM.FlashRate = 60 * 1000 / nTap;
-                    Tempo = nTap;
+                    ledbtnBPM.FlashRate = 60 * 1000 / nBpm;
+                    Tempo = nBpm;
                 }
                 else
                 {
@@ -308,7 +308,7 @@ namespace IxvaBex
             while (!m_thTick.CancellationPending)
             {
                 long dtNow = DateTime.UtcNow.Ticks;
-                TimeSpan tsElapsed = new TimeSpan(dtNow - m_dtTimeSinceLastTick);
+                TimeSpan tsElapsed = new TimeSpan(dtNow - m_lLastTickTime);
                 if (tsElapsed >= m_tsTargetTickTime)
                 {
                     // The counter is preset to the target on start, so the first tick is the
@@ -327,7 +327,7 @@ namespace IxvaBex
 
                     // Taking the actual time instead of adding the interval means any lateness
                     // from the 1 ms polling carries into the next tick.
-                    m_dtTimeSinceLastTick = dtNow;
+                    m_lLastTickTime = dtNow;
                 }
                 System.Threading.Thread.Sleep(THREAD_SLEEP_TIME_MS);
             }
@@ -369,7 +369,7 @@ namespace IxvaBex
                 // Backdating the last tick by one interval makes the first tick fire on the next
                 // poll instead of one beat later.
                 m_nCurrentBeat = m_nTargetBeat;
-                m_dtTimeSinceLastTick = DateTime.UtcNow.Subtract(m_tsTargetTickTime).Ticks;
+                m_lLastTickTime = DateTime.UtcNow.Subtract(m_tsTargetTickTime).Ticks;
                 m_thTick.RunWorkerAsync();
             }
             else

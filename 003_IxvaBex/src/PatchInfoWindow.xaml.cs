@@ -265,9 +265,9 @@ namespace IxvaBex
                 
                 txtPatchName.Foreground = new SolidColorBrush(Color.FromArgb(255, 255, 021, 051));
                 txtPatchName.FontWeight = FontWeights.Bold;
-                ImageBrush breddit = new ImageBrush();
-                breddit.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_LightRed.png", UriKind.RelativeOrAbsolute));
-                btnSaveSound.Background = breddit;
+                ImageBrush imgBrush = new ImageBrush();
+                imgBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_LightRed.png", UriKind.RelativeOrAbsolute));
+                btnSaveSound.Background = imgBrush;
                 m_bRequiresOverwrite = true;
                 lblOverwriteWarning.Visibility = Visibility.Visible;
                 lblOverwrite.Visibility = Visibility.Visible;
@@ -276,9 +276,9 @@ namespace IxvaBex
             {
                 txtPatchName.Foreground = new SolidColorBrush(Colors.Black);
                 txtPatchName.FontWeight = FontWeights.Normal;
-                ImageBrush brick = new ImageBrush();
-                brick.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_mouseover.png", UriKind.RelativeOrAbsolute));
-                btnSaveSound.Background = brick;
+                ImageBrush imgBrush = new ImageBrush();
+                imgBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_mouseover.png", UriKind.RelativeOrAbsolute));
+                btnSaveSound.Background = imgBrush;
                 m_bRequiresOverwrite = false;
                 lblOverwriteWarning.Visibility = Visibility.Collapsed;
                 lblOverwrite.Visibility = Visibility.Collapsed;
@@ -289,47 +289,47 @@ namespace IxvaBex
 
         private void btnCancel_MouseEnter(object sender, MouseEventArgs e)
         {
-            ImageBrush brick = new ImageBrush();
-            brick.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Return_Grey.png", UriKind.RelativeOrAbsolute));
-            btnCancel.Background = brick;
+            ImageBrush imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Return_Grey.png", UriKind.RelativeOrAbsolute));
+            btnCancel.Background = imgBrush;
         }
 
         private void btnCancel_MouseLeave(object sender, MouseEventArgs e)
         {
-            ImageBrush brick = new ImageBrush();
-            brick.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Return_White.png", UriKind.RelativeOrAbsolute));
-            btnCancel.Background = brick;
+            ImageBrush imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Return_White.png", UriKind.RelativeOrAbsolute));
+            btnCancel.Background = imgBrush;
         }
 
         private void btnSaveSound_MouseEnter(object sender, MouseEventArgs e)
         {
-            ImageBrush brick = new ImageBrush();
+            ImageBrush imgBrush = new ImageBrush();
             // While an overwrite is pending, the hover images use the red variants. MouseLeave
             // restores the same images ValidateSaveFilename sets.
             if (m_bRequiresOverwrite)
             {
-                brick.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_DarkRed.png", UriKind.RelativeOrAbsolute));
+                imgBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_DarkRed.png", UriKind.RelativeOrAbsolute));
             }
             else
             {
-                brick.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_normal.png", UriKind.RelativeOrAbsolute));
+                imgBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_normal.png", UriKind.RelativeOrAbsolute));
             }
-            btnSaveSound.Background = brick;
+            btnSaveSound.Background = imgBrush;
         }
 
         private void btnSaveSound_MouseLeave(object sender, MouseEventArgs e)
         {
-            ImageBrush brick = new ImageBrush();
+            ImageBrush imgBrush = new ImageBrush();
             if (m_bRequiresOverwrite)
             {
-                brick.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_LightRed.png", UriKind.RelativeOrAbsolute));
+                imgBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_LightRed.png", UriKind.RelativeOrAbsolute));
             }
             else
             {
-                brick.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_mouseover.png", UriKind.RelativeOrAbsolute));
+                imgBrush.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Save_mouseover.png", UriKind.RelativeOrAbsolute));
 
             }
-            btnSaveSound.Background = brick;
+            btnSaveSound.Background = imgBrush;
         }
         #endregion
 

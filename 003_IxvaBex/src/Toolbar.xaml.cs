@@ -165,17 +165,17 @@ namespace IxvaBex
                 if (m_browserData.HistoryIndex > 1)
                 {
                     m_browserData.CanGoBack = true;
-                    var currentStyle = new ImageBrush();
-                    currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/BackArrow_White.png", UriKind.Relative));
-                    btnBack.Background = currentStyle;
+                    var imgBrush = new ImageBrush();
+                    imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/BackArrow_White.png", UriKind.Relative));
+                    btnBack.Background = imgBrush;
                     btnBack.Cursor = Cursors.Hand;
                 }
                 else
                 {
                     m_browserData.CanGoBack = false;
-                    var currentStyle = new ImageBrush();
-                    currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/BackArrow_Grey.png", UriKind.Relative));
-                    btnBack.Background = currentStyle;
+                    var imgBrush = new ImageBrush();
+                    imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/BackArrow_Grey.png", UriKind.Relative));
+                    btnBack.Background = imgBrush;
                     btnBack.Cursor = Cursors.Arrow;
                 }
 
@@ -183,17 +183,17 @@ namespace IxvaBex
                 if (m_browserData.HistoryIndex < m_browserData.BrowserHistory.Count)
                 {
                     m_browserData.CanGoForward = true;
-                    var currentStyle = new ImageBrush();
-                    currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/ForwardArrow_White.png", UriKind.Relative));
-                    btnForward.Background = currentStyle;
+                    var imgBrush = new ImageBrush();
+                    imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/ForwardArrow_White.png", UriKind.Relative));
+                    btnForward.Background = imgBrush;
                     btnForward.Cursor = Cursors.Hand;
                 }
                 else
                 {
                     m_browserData.CanGoForward = false;
-                    var currentStyle = new ImageBrush();
-                    currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/ForwardArrow_Grey.png", UriKind.Relative));
-                    btnForward.Background = currentStyle;
+                    var imgBrush = new ImageBrush();
+                    imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/ForwardArrow_Grey.png", UriKind.Relative));
+                    btnForward.Background = imgBrush;
                     btnForward.Cursor = Cursors.Arrow;
                 }
             }
@@ -273,58 +273,58 @@ namespace IxvaBex
 
         private void btnSettings_MouseEnter(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/CogGrey.png", UriKind.Relative));
-            btnSettings.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/CogGrey.png", UriKind.Relative));
+            btnSettings.Background = imgBrush;
         }
 
         private void btnSettings_MouseLeave(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/CogWhite.png", UriKind.Relative));
-            btnSettings.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/CogWhite.png", UriKind.Relative));
+            btnSettings.Background = imgBrush;
         }
 
         private void btnNew_MouseEnter(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/New_normal.png", UriKind.Relative));
-            btnNew.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/New_normal.png", UriKind.Relative));
+            btnNew.Background = imgBrush;
         }
 
         private void btnNew_MouseLeave(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/New_mouseover.png", UriKind.Relative));
-            btnNew.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/New_mouseover.png", UriKind.Relative));
+            btnNew.Background = imgBrush;
         }
 
         private void btnSave_MouseEnter(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/Save_normal.png", UriKind.Relative));
-            btnSave.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/Save_normal.png", UriKind.Relative));
+            btnSave.Background = imgBrush;
         }
 
         private void btnSave_MouseLeave(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/Save_mouseover.png", UriKind.Relative));
-            btnSave.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/Save_mouseover.png", UriKind.Relative));
+            btnSave.Background = imgBrush;
         }
 
         private void btnHome_MouseEnter(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/Home_normal.png", UriKind.Relative));
-            btnHome.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/Home_normal.png", UriKind.Relative));
+            btnHome.Background = imgBrush;
         }
 
         private void btnHome_MouseLeave(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/Home_mouseover.png", UriKind.Relative));
-            btnHome.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/Home_mouseover.png", UriKind.Relative));
+            btnHome.Background = imgBrush;
         }
 
         private void btnBack_MouseEnter(object sender, MouseEventArgs e)
@@ -333,9 +333,9 @@ namespace IxvaBex
             // stay distinct.
             if(m_browserData.CanGoBack)
             {
-                var currentStyle = new ImageBrush();
-                currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/BackArrow_Grey.png", UriKind.Relative));
-                btnBack.Background = currentStyle;
+                var imgBrush = new ImageBrush();
+                imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/BackArrow_Grey.png", UriKind.Relative));
+                btnBack.Background = imgBrush;
             }
         }
 
@@ -345,9 +345,9 @@ namespace IxvaBex
             // white.
             if(m_browserData.CanGoBack)
             {
-                var currentStyle = new ImageBrush();
-                currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/BackArrow_White.png", UriKind.Relative));
-                btnBack.Background = currentStyle;
+                var imgBrush = new ImageBrush();
+                imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/BackArrow_White.png", UriKind.Relative));
+                btnBack.Background = imgBrush;
             }
         }
 
@@ -355,9 +355,9 @@ namespace IxvaBex
         {
             if(m_browserData.CanGoForward)
             {
-                var currentStyle = new ImageBrush();
-                currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/ForwardArrow_Grey.png", UriKind.Relative));
-                btnForward.Background = currentStyle;
+                var imgBrush = new ImageBrush();
+                imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/ForwardArrow_Grey.png", UriKind.Relative));
+                btnForward.Background = imgBrush;
             }
         }
 
@@ -365,9 +365,9 @@ namespace IxvaBex
         {
             if(m_browserData.CanGoForward)
             {
-                var currentStyle = new ImageBrush();
-                currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/ForwardArrow_White.png", UriKind.Relative));
-                btnForward.Background = currentStyle;
+                var imgBrush = new ImageBrush();
+                imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/ForwardArrow_White.png", UriKind.Relative));
+                btnForward.Background = imgBrush;
             }
         }
 
@@ -381,16 +381,16 @@ namespace IxvaBex
 
         private void btnAbReturn_MouseEnter(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Return_Grey.png", UriKind.Relative));
-            btnAbReturn.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Return_Grey.png", UriKind.Relative));
+            btnAbReturn.Background = imgBrush;
         }
 
         private void btnAbReturn_MouseLeave(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Return_White.png", UriKind.Relative));
-            btnAbReturn.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Return_White.png", UriKind.Relative));
+            btnAbReturn.Background = imgBrush;
         }
 
         private void btnAbToggle_Click(object sender, RoutedEventArgs e)
@@ -400,16 +400,16 @@ namespace IxvaBex
 
         private void btnAbToggle_MouseEnter(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Toggle_Grey.png", UriKind.Relative));
-            btnAbToggle.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Toggle_Grey.png", UriKind.Relative));
+            btnAbToggle.Background = imgBrush;
         }
 
         private void btnAbToggle_MouseLeave(object sender, MouseEventArgs e)
         {
-            var currentStyle = new ImageBrush();
-            currentStyle.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Toggle_White.png", UriKind.Relative));
-            btnAbToggle.Background = currentStyle;
+            var imgBrush = new ImageBrush();
+            imgBrush.ImageSource = new BitmapImage(new Uri("/IxvaBex;component/Images/A_B_Toggle_White.png", UriKind.Relative));
+            btnAbToggle.Background = imgBrush;
         }
         #endregion
 

@@ -1175,22 +1175,22 @@ namespace IxvaBex
 
             m_wndEffects.WindowStyle = WindowStyle.None;
 
-            Grid grid1 = new Grid();
+            Grid gridWindowContent = new Grid();
 
             WindowChrome chrome = new WindowChrome(m_wndEffects.Title.ToUpper());
             chrome.ParentWindow = m_wndEffects;
-            grid1.Children.Add(chrome);
+            gridWindowContent.Children.Add(chrome);
 
             ImageBrush imgBrushBg = new ImageBrush();
             imgBrushBg.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/WoodBlack.png", UriKind.Relative));
 
-            grid1.Background = imgBrushBg;
+            gridWindowContent.Background = imgBrushBg;
 
             // A Silverlight element can have only one parent, so effectsChain must leave
             // gridEffects before it is added to the window's grid.
             gridEffects.Children.Remove(effectsChain);
             effectsChain.Margin = new Thickness(chrome.ChromeWidth, chrome.TitleBarHeight, chrome.ChromeWidth, chrome.ChromeWidth);
-            grid1.Children.Add(effectsChain);
+            gridWindowContent.Children.Add(effectsChain);
 
             //also disabled grid for the effects chain
             m_gridEffectsDisabled.Background = new SolidColorBrush(Color.FromArgb(128, 0, 0, 0));
@@ -1202,9 +1202,9 @@ namespace IxvaBex
             {
                 m_gridEffectsDisabled.Visibility = Visibility.Collapsed;
             }
-            grid1.Children.Add(m_gridEffectsDisabled);
+            gridWindowContent.Children.Add(m_gridEffectsDisabled);
 
-            m_wndEffects.Content = grid1;
+            m_wndEffects.Content = gridWindowContent;
             // The +10 width and +35 height leave room for the window chrome around the content.
             // For example, a 900 × 400 effects chain gives a 910 × 435 window.
             m_wndEffects.Width = effectsChain.Width + 10;
@@ -1251,20 +1251,20 @@ namespace IxvaBex
         {
             m_wndAudio.WindowStyle = WindowStyle.None;
 
-            Grid grid1 = new Grid();
+            Grid gridWindowContent = new Grid();
 
             WindowChrome chrome = new WindowChrome(m_wndAudio.Title.ToUpper());
             chrome.ParentWindow = m_wndAudio;
-            grid1.Children.Add(chrome);
+            gridWindowContent.Children.Add(chrome);
 
             // The cassette is ejected before gridAudio changes parent. The same is done when it
             // moves back.
             audioPlayer.Eject();
             gridAudioContainer.Children.Remove(gridAudio);
             gridAudio.Margin = new Thickness(chrome.ChromeWidth, chrome.TitleBarHeight, chrome.ChromeWidth, chrome.ChromeWidth);
-            grid1.Children.Add(gridAudio);
+            gridWindowContent.Children.Add(gridAudio);
 
-            m_wndAudio.Content = grid1;
+            m_wndAudio.Content = gridWindowContent;
             m_wndAudio.Width = gridAudio.Width + 10;
             m_wndAudio.Height = this.audioPlayer.imgCassetteDeck.Height + 35;
 
@@ -1304,20 +1304,20 @@ namespace IxvaBex
         {
             m_wndLibrary.WindowStyle = WindowStyle.None;
 
-            Grid grid1 = new Grid();
+            Grid gridWindowContent = new Grid();
 
             WindowChrome chrome = new WindowChrome(m_wndLibrary.Title.ToUpper(), true);
             chrome.ParentWindow = m_wndLibrary;
-            grid1.Children.Add(chrome);
+            gridWindowContent.Children.Add(chrome);
 
             ImageBrush imgBrushBg = new ImageBrush();
             imgBrushBg.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/IxvaBex;component/Images/Background.jpg", UriKind.Relative));
 
-            grid1.Background = imgBrushBg;
+            gridWindowContent.Background = imgBrushBg;
 
             gridLibraryContainer.Children.Remove(gridPatches);
             gridPatches.Margin = new Thickness(chrome.ChromeWidth, chrome.TitleBarHeight, chrome.ChromeWidth, chrome.ChromeWidth);
-            grid1.Children.Add(gridPatches);
+            gridWindowContent.Children.Add(gridPatches);
 
             //also disabled grid for the library
             m_gridLibraryDisabled.Background = new SolidColorBrush(Color.FromArgb(128, 0, 0, 0));
@@ -1326,9 +1326,9 @@ namespace IxvaBex
             {
                 m_gridLibraryDisabled.Visibility = Visibility.Collapsed;
             }
-            grid1.Children.Add(m_gridLibraryDisabled);
+            gridWindowContent.Children.Add(m_gridLibraryDisabled);
 
-            m_wndLibrary.Content = grid1;
+            m_wndLibrary.Content = gridWindowContent;
             m_wndLibrary.Width = 1000;
             m_wndLibrary.Height = 700;
 
@@ -1366,28 +1366,28 @@ namespace IxvaBex
         {
             m_wndCommunity.WindowStyle = WindowStyle.None;
 
-            Grid grid1 = new Grid();
+            Grid gridWindowContent = new Grid();
 
             WindowChrome chrome = new WindowChrome(m_wndCommunity.Title.ToUpper(), true);
             chrome.ParentWindow = m_wndCommunity;
-            grid1.Children.Add(chrome);
+            gridWindowContent.Children.Add(chrome);
 
             // A new browser toolbar is made for each pop-out. webFamily_LoadCompleted updates
             // whichever instance the field currently holds.
             browserToolbar = new BrowserToolbar();
             browserToolbar.Margin = new Thickness(chrome.ChromeWidth, chrome.TitleBarHeight, chrome.ChromeWidth, chrome.ChromeWidth);
             browserToolbar.UpdateNavButtons();
-            grid1.Children.Add(browserToolbar);
+            gridWindowContent.Children.Add(browserToolbar);
 
             gridFamily.Children.Remove(this.webFamily);
             webFamily.Margin = new Thickness(chrome.ChromeWidth, chrome.TitleBarHeight + browserToolbar.ToolbarHeight, chrome.ChromeWidth, chrome.ChromeWidth);
             webFamily.Height = Double.NaN;
-            grid1.Children.Add(webFamily);
+            gridWindowContent.Children.Add(webFamily);
 
             gridFamily.Children.Remove(this.imgOfflineFamily);
             imgOfflineFamily.Margin = new Thickness(chrome.ChromeWidth, chrome.TitleBarHeight + browserToolbar.ToolbarHeight, chrome.ChromeWidth, chrome.ChromeWidth);
             imgOfflineFamily.Height = Double.NaN;
-            grid1.Children.Add(imgOfflineFamily);
+            gridWindowContent.Children.Add(imgOfflineFamily);
 
             // The size and position are read before Content is replaced and written back
             // afterwards. The window keeps the values it had before the assignment, such as the
@@ -1397,7 +1397,7 @@ namespace IxvaBex
             double dLeft = m_wndCommunity.Left;
             double dTop = m_wndCommunity.Top;
 
-            m_wndCommunity.Content = grid1;
+            m_wndCommunity.Content = gridWindowContent;
             m_wndCommunity.Width = dWidth;
             m_wndCommunity.Height = dHeight;
             m_wndCommunity.Left = dLeft;

@@ -384,9 +384,9 @@ namespace IxvaBex.Amp
             }
 
             // Calculate the CRC value...
-            byte[] byTemp3 = new byte[PacketSize - 4];
-            Array.Copy(byArrMessage, 4, byTemp3, 0, byTemp3.Length);
-            UInt16 usCrc = Crc.Calculate(byTemp3, byTemp3.Length);
+            byte[] byArrCrcData = new byte[PacketSize - 4];
+            Array.Copy(byArrMessage, 4, byArrCrcData, 0, byArrCrcData.Length);
+            UInt16 usCrc = Crc.Calculate(byArrCrcData, byArrCrcData.Length);
             byArrMessage[1] = Convert.ToByte((usCrc >> 8) & 0xFF);
             byArrMessage[2] = Convert.ToByte((usCrc & 0xFF));
 
@@ -414,9 +414,9 @@ namespace IxvaBex.Amp
             Array.Copy(byArrData, 0, byArrMessage, 4, nCount);
 
             // Calculate the CRC value...
-            byte[] byTemp2 = new byte[nPacketSize - 4];
-            Array.Copy(byArrMessage, 4, byTemp2, 0, byTemp2.Length);
-            UInt16 usCrc = Crc.Calculate(byTemp2, byTemp2.Length);
+            byte[] byArrCrcData = new byte[nPacketSize - 4];
+            Array.Copy(byArrMessage, 4, byArrCrcData, 0, byArrCrcData.Length);
+            UInt16 usCrc = Crc.Calculate(byArrCrcData, byArrCrcData.Length);
             byArrMessage[1] = Convert.ToByte((usCrc >> 8) & 0xFF);
             byArrMessage[2] = Convert.ToByte((usCrc & 0xFF));
 
@@ -863,9 +863,9 @@ namespace IxvaBex.Amp
             byArrMessage[7] = Convert.ToByte(App.GuiVersionRevision);
 
             // Calculate the CRC value...
-            byte[] byTemp = new byte[PacketSize - 4];
-            Array.Copy(byArrMessage, 4, byTemp, 0, byTemp.Length);
-            UInt16 usCrc = Crc.Calculate(byTemp, byTemp.Length);
+            byte[] byArrCrcData = new byte[PacketSize - 4];
+            Array.Copy(byArrMessage, 4, byArrCrcData, 0, byArrCrcData.Length);
+            UInt16 usCrc = Crc.Calculate(byArrCrcData, byArrCrcData.Length);
             byArrMessage[1] = Convert.ToByte((usCrc >> 8) & 0xFF);
             byArrMessage[2] = Convert.ToByte((usCrc & 0xFF));
 

@@ -142,8 +142,8 @@ namespace IxvaBex.Amp
         {
             if (socket != null && socket.Connected && sendEventArgs != null)
             {
-                bool bSendActive = m_evSendComplete.WaitOne(SEND_TIMEOUT_MILLISECONDS);
-                if (bSendActive)
+                bool bPreviousSendDone = m_evSendComplete.WaitOne(SEND_TIMEOUT_MILLISECONDS);
+                if (bPreviousSendDone)
                 {
                     bool bSent = false;
                     int nNumberOfTries = 1000;

@@ -242,8 +242,8 @@ namespace IxvaBex.EffectsChain
                     }
                     else
                     {
-                        double dNanFreq = 1000d / (double)nSpeed;
-                        double dNewSpeed = (dNanFreq - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9d;
+                        double dFreqHz = 1000d / (double)nSpeed;
+                        double dNewSpeed = (dFreqHz - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9d;
                         // This is the non-linear law, used when bAllLinearLaws is false. With a =
                         // 1 / dNewSpeed, the expression 5 - a + sqrt((a - 5)^2 + 20) rises towards
                         // 10 at the top of the span: a = 1 gives 4 + 6 = 10.
@@ -262,8 +262,8 @@ namespace IxvaBex.EffectsChain
                     }
                     else
                     {
-                        double dNanFreq = 1000d / (double)nSpeed;
-                        double dNewSpeed = (dNanFreq - Utilities.m_dFLANGER_SLOW_RATE_HZ) / 8.52d;
+                        double dFreqHz = 1000d / (double)nSpeed;
+                        double dNewSpeed = (dFreqHz - Utilities.m_dFLANGER_SLOW_RATE_HZ) / 8.52d;
                         // Same law as the Phaser branch, applied over the Flanger span of 0.08 to
                         // 8.6 Hz.
                         dKnobValue = (5d - (1d / (dNewSpeed)) + Math.Sqrt(Math.Pow(((1d / dNewSpeed) - 5d), 2d) + 20d));

@@ -326,7 +326,7 @@ namespace IxvaBex.EffectsChain {
 
             // Low byte first, sent from DLY_TIME_LO, matching how UpdateDlyTempo reads it back.
             // 1000 ms goes out as 0xE8, 0x03.
-            List<byte> dlays = new List<byte>   {
+            List<byte> tempoBytes = new List<byte>   {
                                                 BitwiseHelper.GetLoByte(tempo),
                                                 BitwiseHelper.GetHiByte(tempo)
                                                 };
@@ -334,7 +334,7 @@ namespace IxvaBex.EffectsChain {
             // stays updated if the send fails.
             try {
                 CurrentPatch.DlyTempo = tempo;
-                Amp.SendParameters(enParameterMessageID.DlyTapLo, dlays);
+                Amp.SendParameters(enParameterMessageID.DlyTapLo, tempoBytes);
             } catch (Exception e ) {
                 InsiderLogger.Log( e );
             }

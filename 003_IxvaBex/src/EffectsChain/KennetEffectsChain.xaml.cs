@@ -219,26 +219,26 @@ namespace IxvaBex.EffectsChain
         /// </summary>
         private int ModulationMillisecondsToKnob(int nSpeed)
         {
-            double fSpeed = 0.0;            
+            double dKnobValue = 0.0;            
 
             // This switch reads the patch's mod type, not _currentModType, and SetCurrentModType
             // does not write CurrentPatch.CurrentMod.
             switch ((Patch.KennetModTypes)CurrentPatch.CurrentMod)
             {
                 case Patch.KennetModTypes.Phaser:
-                    fSpeed = ((((double)(1000.0 / (double)nSpeed) - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9) * 127);
+                    dKnobValue = ((((double)(1000.0 / (double)nSpeed) - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9) * 127);
                     break;
 
                 case Patch.KennetModTypes.ChorusFlanger:
-                    fSpeed = ((((double)(1000.0 / (double)nSpeed) - Utilities.m_dCHORUS_SLOW_RATE_HZ) / 3.52) * 127);
+                    dKnobValue = ((((double)(1000.0 / (double)nSpeed) - Utilities.m_dCHORUS_SLOW_RATE_HZ) / 3.52) * 127);
                     break;
 
                 case Patch.KennetModTypes.Octaver:
-                    fSpeed = 0;
+                    dKnobValue = 0;
                     break;
 
                 case Patch.KennetModTypes.Tremolo:
-                    fSpeed = (((double)(1000.0 / (double)nSpeed) - Utilities.m_dTREMOLO_SLOW_RATE_HZ) / Utilities.m_dTREMOLO_RANGE_HZ) * 127;
+                    dKnobValue = (((double)(1000.0 / (double)nSpeed) - Utilities.m_dTREMOLO_SLOW_RATE_HZ) / Utilities.m_dTREMOLO_RANGE_HZ) * 127;
                     break;
             }
 
@@ -246,7 +246,7 @@ namespace IxvaBex.EffectsChain
             // 0 or above 127. The range is held only by the MinTempo and MaxTempo set in
             // SetModEffectKnobs. An nSpeed of 0 divides to infinity, and Convert.ToInt32 then
             // throws OverflowException.
-            return Convert.ToInt32(Math.Round(fSpeed, 0));
+            return Convert.ToInt32(Math.Round(dKnobValue, 0));
         }
 
         /// <summary>
@@ -904,9 +904,9 @@ namespace IxvaBex.EffectsChain
                 // Convert.ToUInt16 throws OverflowException for a negative value or one above
                 // 65535. The empty catch then drops the send, and the patch is not marked edited,
                 // though the LED and knob above have already changed.
-                ushort data0 = Convert.ToUInt16(value);
-                data.Add(BitwiseHelper.GetLoByte(data0));
-                data.Add(BitwiseHelper.GetHiByte(data0));
+                ushort newTempo = Convert.ToUInt16(value);
+                data.Add(BitwiseHelper.GetLoByte(newTempo));
+                data.Add(BitwiseHelper.GetHiByte(newTempo));
 
                 Amp.SendParameters(enParameterMessageID.DlyTapLo, data);
 

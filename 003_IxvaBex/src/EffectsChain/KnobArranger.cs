@@ -46,35 +46,35 @@ namespace IxvaBex.EffectsChain
             }
         }
 
-        private static void SetVisibility(int effectCount, IList<Control> controls)
+        private static void SetVisibility(int knobCount, IList<Control> controls)
         {
             for (int i = 0; i < controls.Count; i++)
             {
                 // Controls past the count are collapsed so they take no layout space.
-                controls[i].Visibility = (i < effectCount) ? Visibility.Visible : Visibility.Collapsed;
+                controls[i].Visibility = (i < knobCount) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
-        private static void SetMargins(int effectCount, IList<Knob> knobs, IList<Label> labels)
+        private static void SetMargins(int knobCount, IList<Knob> knobs, IList<Label> labels)
         {
-            for (int i = 0; i < effectCount; i++)
+            for (int i = 0; i < knobCount; i++)
             {
-                labels[i].Margin = GetThicknessForLabel(effectCount, i, labels[i]);
-                knobs[i].Margin = GetThicknessForKnob(effectCount, i, knobs[i]);
+                labels[i].Margin = GetThicknessForLabel(knobCount, i, labels[i]);
+                knobs[i].Margin = GetThicknessForKnob(knobCount, i, knobs[i]);
             }
         }
 
-        private static Thickness GetThicknessForLabel(int effectCount, int index, Label label)
+        private static Thickness GetThicknessForLabel(int knobCount, int index, Label label)
         {
-            var thicknesses = _marginLookup[effectCount];
+            var thicknesses = _marginLookup[knobCount];
             // The right margin mirrors the left one from the opposite end. Example: with 3 knobs,
             // label 0 gets left 32 and right 170.
             return new Thickness(thicknesses[index], label.Margin.Top, thicknesses[thicknesses.Count() - 1 - index], label.Margin.Bottom);
         }
 
-        private static Thickness GetThicknessForKnob(int effectCount, int index, Knob knob)
+        private static Thickness GetThicknessForKnob(int knobCount, int index, Knob knob)
         {
-            var thicknesses = _marginLookup[effectCount];
+            var thicknesses = _marginLookup[knobCount];
             return new Thickness(thicknesses[index], knob.Margin.Top, knob.Margin.Right, knob.Margin.Bottom);
         }
     }

@@ -77,13 +77,14 @@ namespace IxvaBex.FirmwareUpgrade
                     for (int i = 2; i <= 8; i += 2) // 2, 4, 6, 8
                     {
                         // Extract bytes
-                        byte x = Byte.Parse(entry.Substring(i, 1), System.Globalization.NumberStyles.HexNumber);
-                        // Each digit is 0 to 15, so (x << 4) + y is at most 255 and never
-                        // overflows a byte.
-                        byte y = Byte.Parse(entry.Substring(i + 1, 1), System.Globalization.NumberStyles.HexNumber);
+                        byte firstNybble = Byte.Parse(entry.Substring(i, 1), System.Globalization.NumberStyles.HexNumber);
+                        // Each digit is 0 to 15, so (firstNybble << 4) + secondNybble is at most
+                        // 255 and never overflows a byte.
+
+                        byte secondNybble = Byte.Parse(entry.Substring(i + 1, 1), System.Globalization.NumberStyles.HexNumber);
 
                         // Assign into byte
-                        byte current = Convert.ToByte((x << 4) + y);
+                        byte current = Convert.ToByte((firstNybble << 4) + secondNybble);
 
                         // Add to the list
                         currentMessageByteBuffer.Add(current);

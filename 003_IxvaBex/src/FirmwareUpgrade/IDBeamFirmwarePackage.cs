@@ -172,8 +172,8 @@ namespace IxvaBex.FirmwareUpgrade
 
         private Task StartFirmwareUpdateIfNecessary(byte[] message, Task newTask)
         {
-            var checker = new IDBeamAmpMessageBuilder();
-            byte[] comparison = checker.BuildReadBootInfoPacket(TimeSpan.Zero);
+            var builder = new IDBeamAmpMessageBuilder();
+            byte[] comparison = builder.BuildReadBootInfoPacket(TimeSpan.Zero);
             if (comparison[0] == message[0])
             {
                 lock (_upgradeLock)
@@ -329,11 +329,11 @@ namespace IxvaBex.FirmwareUpgrade
             {
                 SendPacketSynchronously(chunk.ProgrammingInfoPacket);
 
-                var dataStream = new StreamChunker(chunk.SectorData, 60);
-                foreach (byte[] data in dataStream)
+                var chunker = new StreamChunker(chunk.SectorData, 60);
+                foreach (byte[] data in chunker)
                 {
                     SendPacketSynchronously(builder.BuildFileChunkPacket(data));
-                    UpdateProgress(dataStream.Progress);
+                    UpdateProgress(chunker.Progress);
                 }
 
                 WaitForSectorWrite();

@@ -53,14 +53,14 @@ namespace IxvaBex.SplashScreens
             }
         }
 
-        private List<SplashScreenSource> GetXmlSplashScreens(XmlSplashChecker xsc)
+        private List<SplashScreenSource> GetXmlSplashScreens(XmlSplashChecker xmlSplashChecker)
         {
             List<SplashScreenSource> sources = new List<SplashScreenSource>();
 
             // When no action is required the list is empty, so the loop below shows nothing.
-            if (xsc.IsActionRequired())
+            if (xmlSplashChecker.IsActionRequired())
             {
-                var descriptors = xsc.GetNewSplashScreens();
+                var descriptors = xmlSplashChecker.GetNewSplashScreens();
                 foreach (var descriptor in descriptors)
                 {
                     // Every XML splash uses the bundled default image; only the web source and

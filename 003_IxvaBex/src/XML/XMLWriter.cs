@@ -100,14 +100,14 @@ namespace IxvaBex.XML
                     // XDocument.ToString() leaves out the XML declaration, so it is prepended here
                     // by hand to keep it in the saved text.
                     string docToWrite = xDoc.Declaration.ToString() + Environment.NewLine + xDoc.ToString();
-                    string toEncrypt = docToWrite;
+                    string fileText = docToWrite;
 
                     // When encrypting, the declaration is encrypted together with the body. The
                     // file then holds only the output of EncryptionTools.Encrypt.
                     if (bEncrypt)
-                        toEncrypt = EncryptionTools.Encrypt(docToWrite);
+                        fileText = EncryptionTools.Encrypt(docToWrite);
 
-                    sw.Write(toEncrypt);
+                    sw.Write(fileText);
                 }
             }
             catch(Exception e)
@@ -157,12 +157,12 @@ namespace IxvaBex.XML
                     // The declaration is prepended by hand for the same reason as in
                     // WritePatchFile.
                     string docToWrite = xDoc.Declaration.ToString() + Environment.NewLine + xDoc.ToString();
-                    string toEncrypt = docToWrite;
+                    string fileText = docToWrite;
 
                     if (bEncrypt)
-                        toEncrypt = EncryptionTools.Encrypt(docToWrite);
+                        fileText = EncryptionTools.Encrypt(docToWrite);
 
-                    sw.Write(toEncrypt);
+                    sw.Write(fileText);
                 }
             }
             catch(Exception e)
