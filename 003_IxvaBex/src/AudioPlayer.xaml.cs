@@ -322,7 +322,7 @@ namespace IxvaBex
                     if (audioPlayer != null) //Could get here with a mousewheel message before the page has initialised
                     {
                         // MediaElement volume runs from 0.0 to 1.0, so 50 becomes 0.5.
-                        audioPlayer.Volume = (double)((double)m_nVolume / 100.0);
+                        audioPlayer.Volume = m_nVolume / 100.0;
                     }
 
                     // Maps volume 0..100 onto a dial angle of 140..40 degrees, falling as volume
@@ -456,7 +456,7 @@ namespace IxvaBex
                 // The sentinel value only stores the field, so callers hide the slider themselves.
                 if (m_tsInPoint != TimeSpan.MinValue)
                 {
-                    sldInPoint.Value = (double)value.TotalMilliseconds;
+                    sldInPoint.Value = value.TotalMilliseconds;
                     sldInPoint.Visibility = Visibility.Visible;
                 }
             }
@@ -470,7 +470,7 @@ namespace IxvaBex
                 m_tsOutPoint = value;
                 if (m_tsOutPoint != TimeSpan.MaxValue)
                 {
-                    sldOutPoint.Value = (double)value.TotalMilliseconds;
+                    sldOutPoint.Value = value.TotalMilliseconds;
                     sldOutPoint.Visibility = Visibility.Visible;
                 }
             }

@@ -47,7 +47,7 @@ namespace IxvaBex
 
             m_patchEditing = patch;
 
-            this.txtEffectName.MaxLength = (int) App.PatchNameMaxNumBytes;
+            this.txtEffectName.MaxLength = App.PatchNameMaxNumBytes;
             this.txtEffectName.Text = m_patchEditing.EffectName.ToUpper();
             this.txtCreator.Text = m_patchEditing.Creator.ToUpper();
             this.cmbGenre.ItemsSource = genreNames;

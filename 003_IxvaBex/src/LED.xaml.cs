@@ -248,11 +248,11 @@ namespace IxvaBex
 
                 case enumLEDType.CLICK_RATE_FLASH:
                     {
-                        // Get the time since last click
-                        DateTime dtNow = DateTime.Now;
-                        // On the first click m_tClickTime still holds DateTime's default value, so
-                        // the span is far above MaxFlashRate and only the click time is recorded.
-                        TimeSpan dtSpan = (dtNow - m_tClickTime);
+                        // Get the time since last click. On the first click m_tClickTime still
+                        // holds DateTime's default value, so the span is far above MaxFlashRate
+                        // and only the click time is recorded.
+                        TimeSpan dtSpan = DateTime.Now - m_tClickTime;
+
 
                         // Calculate flash rate
                         if(dtSpan.TotalMilliseconds < MaxFlashRate)

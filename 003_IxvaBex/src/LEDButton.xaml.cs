@@ -631,10 +631,8 @@ namespace IxvaBex
                             Value = 1;
                             break;
                         case enumLEDType.CLICK_RATE_FLASH:
-                            DateTime dtNow = new DateTime();
-                            dtNow = DateTime.Now;
+                            TimeSpan dtElapsed = DateTime.Now - m_tClickTime;
 
-                            TimeSpan dtElapsed = dtNow - m_tClickTime;
 
                             // Tap tempo: the time between this mouse-up and the previous one
                             // becomes the flash rate, but only if it is below MaxFlashRate. Taps

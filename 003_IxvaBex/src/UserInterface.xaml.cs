@@ -981,8 +981,7 @@ namespace IxvaBex
             }
             else
             {
-                Patch patchCopy = new Patch();
-                patchCopy = m_RightClickedPatch.DeepCopy<Patch>();
+                Patch patchCopy = m_RightClickedPatch.DeepCopy<Patch>();
 
                 PatchInfoWindow infoWnd = new PatchInfoWindow(ref patchCopy, true);
             }
@@ -1105,8 +1104,7 @@ namespace IxvaBex
                 }
 
                 //amp was dragged below a local patch, pop up patchInfoWindow
-                Patch patchCopy = new Patch();
-                patchCopy = p.DeepCopy<Patch>();
+                Patch patchCopy = p.DeepCopy<Patch>();
 
                 //set the AmpLocation to -1 in the copy, or might end up sending to the amp when importing!
                 patchCopy.AmpLocation = -1;

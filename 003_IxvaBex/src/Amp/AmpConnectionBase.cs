@@ -376,7 +376,7 @@ namespace IxvaBex.Amp
             {
                 byArrMessage[3] = 1;
                 // COMMAND_READ_BOOT_INFO carries one data byte, the delay, which is why byte 3 is 1.
-                byArrMessage[4] = Convert.ToByte(firmwareMessageDelay); // user defined delay between subseqently sent messages
+                byArrMessage[4] = firmwareMessageDelay; // user defined delay between subseqently sent messages
             }
             else
             {
@@ -1485,8 +1485,9 @@ namespace IxvaBex.Amp
                 case enSettingsMessageID.Modulation_SuperWide:
                 case enSettingsMessageID.Reverb_SuperWide:
                     // Only the On value maps to On; every other value becomes Off.
-                    GlobalSettingsData.Instance.SuperWidestereo = (GlobalSettingsData.enSuperWidestereoMode)(nValue == ((int)GlobalSettingsData.enSuperWidestereoMode.On) ?
-                        GlobalSettingsData.enSuperWidestereoMode.On : GlobalSettingsData.enSuperWidestereoMode.Off);
+                    GlobalSettingsData.Instance.SuperWidestereo = nValue == ((int)GlobalSettingsData.enSuperWidestereoMode.On) ?
+                        GlobalSettingsData.enSuperWidestereoMode.On : GlobalSettingsData.enSuperWidestereoMode.Off;
+
                     break;
                 case enSettingsMessageID.SpeakerMute:
                     // Only the low byte of the value is compared with the mute code.

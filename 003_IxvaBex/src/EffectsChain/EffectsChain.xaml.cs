@@ -238,11 +238,11 @@ namespace IxvaBex.EffectsChain
                     {
                         // Linear law. Example: 200 ms is 5 Hz, (5 - 0.1) / 9.9 = 0.495, times 127
                         // = 62.85, rounded to 63.
-                        dKnobValue = (((1000d / (double)nSpeed) - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9d) * 127d;
+                        dKnobValue = (((1000d / nSpeed) - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9d) * 127d;
                     }
                     else
                     {
-                        double dFreqHz = 1000d / (double)nSpeed;
+                        double dFreqHz = 1000d / nSpeed;
                         double dNewSpeed = (dFreqHz - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9d;
                         // This is the non-linear law, used when bAllLinearLaws is false. With a =
                         // 1 / dNewSpeed, the expression 5 - a + sqrt((a - 5)^2 + 20) rises towards
@@ -258,11 +258,11 @@ namespace IxvaBex.EffectsChain
                 case ModTypes.Flanger:
                     if (bAllLinearLaws)
                     {
-                        dKnobValue = (((1000d / (double)nSpeed) - Utilities.m_dFLANGER_SLOW_RATE_HZ) / 8.52d) * 127d;
+                        dKnobValue = (((1000d / nSpeed) - Utilities.m_dFLANGER_SLOW_RATE_HZ) / 8.52d) * 127d;
                     }
                     else
                     {
-                        double dFreqHz = 1000d / (double)nSpeed;
+                        double dFreqHz = 1000d / nSpeed;
                         double dNewSpeed = (dFreqHz - Utilities.m_dFLANGER_SLOW_RATE_HZ) / 8.52d;
                         // Same law as the Phaser branch, applied over the Flanger span of 0.08 to
                         // 8.6 Hz.
@@ -274,13 +274,13 @@ namespace IxvaBex.EffectsChain
                 // Chorus and Tremolo always use the linear law, whatever bAllLinearLaws says. The
                 // Chorus span is 0.28 to 3.8 Hz.
                 case ModTypes.Chorus:
-                    dKnobValue = (((1000d / (double)nSpeed) - Utilities.m_dCHORUS_SLOW_RATE_HZ) / Utilities.m_dCHORUS_RANGE_HZ) * 127d;
+                    dKnobValue = (((1000d / nSpeed) - Utilities.m_dCHORUS_SLOW_RATE_HZ) / Utilities.m_dCHORUS_RANGE_HZ) * 127d;
                     break;
 
                 // The Tremolo span is 0.7 to 12 Hz. Example: 250 ms is 4 Hz, (4 - 0.7) / 11.3 *
                 // 127 = 37.09, rounded to 37.
                 case ModTypes.Tremolo:
-                    dKnobValue = (((1000d / (double)nSpeed) - Utilities.m_dTREMOLO_SLOW_RATE_HZ) / Utilities.m_dTREMOLO_RANGE_HZ) * 127d;
+                    dKnobValue = (((1000d / nSpeed) - Utilities.m_dTREMOLO_SLOW_RATE_HZ) / Utilities.m_dTREMOLO_RANGE_HZ) * 127d;
                     break;
             }
 

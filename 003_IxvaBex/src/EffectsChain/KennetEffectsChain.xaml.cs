@@ -226,11 +226,11 @@ namespace IxvaBex.EffectsChain
             switch ((Patch.KennetModTypes)CurrentPatch.CurrentMod)
             {
                 case Patch.KennetModTypes.Phaser:
-                    dKnobValue = ((((double)(1000.0 / (double)nSpeed) - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9) * 127);
+                    dKnobValue = ((((1000.0 / nSpeed) - Utilities.m_dPHASER_SLOW_RATE_HZ) / 9.9) * 127);
                     break;
 
                 case Patch.KennetModTypes.ChorusFlanger:
-                    dKnobValue = ((((double)(1000.0 / (double)nSpeed) - Utilities.m_dCHORUS_SLOW_RATE_HZ) / 3.52) * 127);
+                    dKnobValue = ((((1000.0 / nSpeed) - Utilities.m_dCHORUS_SLOW_RATE_HZ) / 3.52) * 127);
                     break;
 
                 case Patch.KennetModTypes.Octaver:
@@ -238,7 +238,7 @@ namespace IxvaBex.EffectsChain
                     break;
 
                 case Patch.KennetModTypes.Tremolo:
-                    dKnobValue = (((double)(1000.0 / (double)nSpeed) - Utilities.m_dTREMOLO_SLOW_RATE_HZ) / Utilities.m_dTREMOLO_RANGE_HZ) * 127;
+                    dKnobValue = (((1000.0 / nSpeed) - Utilities.m_dTREMOLO_SLOW_RATE_HZ) / Utilities.m_dTREMOLO_RANGE_HZ) * 127;
                     break;
             }
 

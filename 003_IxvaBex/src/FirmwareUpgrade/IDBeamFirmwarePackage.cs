@@ -260,8 +260,7 @@ namespace IxvaBex.FirmwareUpgrade
             catch (OperationCanceledException cancelException)
             {
                 // Cancellation only comes from the disconnect handler, hence this message.
-                var ex = new InvalidOperationException("USB cable was disconnected.", cancelException);
-                Error = ex;
+                Error = new InvalidOperationException("USB cable was disconnected.", cancelException);
             }
             catch (Exception ex)
             {

@@ -237,8 +237,7 @@ namespace IxvaBex.FirmwareUpgrade
             }
             catch (OperationCanceledException cancelException)
             {
-                var ex = new InvalidOperationException("USB cable was disconnected.", cancelException);
-                Error = ex;
+                Error = new InvalidOperationException("USB cable was disconnected.", cancelException);
             }
             catch (Exception ex)
             {

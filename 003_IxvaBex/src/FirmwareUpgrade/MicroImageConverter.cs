@@ -57,7 +57,7 @@ namespace IxvaBex.FirmwareUpgrade
                             byte secondNybble = byte.Parse(hexString.Substring(i + 1, 1), System.Globalization.NumberStyles.HexNumber);
                             // Two nybbles give at most 255, e.g. (10 << 4) + 15 = 0xAF, so the
                             // conversion always fits.
-                            byte nextByte = (byte) Convert.ToByte((firstNybble << 4) + secondNybble);
+                            byte nextByte = Convert.ToByte((firstNybble << 4) + secondNybble);
                             nextDataPacket.Add(nextByte);
                         }
 
