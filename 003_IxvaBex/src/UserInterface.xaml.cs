@@ -520,7 +520,7 @@ namespace IxvaBex
             this.CorrectPatchVolumeIfIDCore(patch);
 
             // The amp connection's stored parameters are updated before any panel receives the
-            // patch. Per the existing comment, this can already change the front panel values.
+            // patch, so this can already change the front panel values.
             m_ampConnection.SetParameter(patch);    //this can update the front panel values
             toolbar.CurrentPatch = patch;
             frontPanel.CurrentPatch = patch;

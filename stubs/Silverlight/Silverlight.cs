@@ -4,7 +4,7 @@
 // WPF (net48) lacks or shapes differently. Declarations only, enough to compile: bodies do nothing
 // or throw. Where WPF has a same-named type that differs (Application, Window, ...), the one here
 // replaces it in this compilation (warning CS0436, suppressed in slcheck.csproj).
-// Nothing of the project's own namespaces (IxvaBex*, FenvaVo*, InsiderServer*, Fenlano*) belongs here:
+// Nothing of the project's own namespaces (IxvaBex*, FenvaVo*, InsiderServer*) belongs here:
 // those gaps must stay visible.
 using System;
 using System.Collections.Generic;
