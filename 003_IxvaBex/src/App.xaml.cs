@@ -645,7 +645,7 @@ namespace IxvaBex
                     Current.MainWindow.Closing += this.MainWindow_Closing;
 
                     // Disable auto-zoom when shifting between desktop resolutions, but only if we're
-                    // running OOB with elevated privelages.  The Current.HasElevatedPriveleges line might seem
+                    // running OOB with elevated privelages.  The Current.HasElevatedPermissions line might seem
                     // a bit redundant, but it throws an exception if we're not running OOB.
                     Current.Host.Settings.EnableAutoZoom = false;
                 }
