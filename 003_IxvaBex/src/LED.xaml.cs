@@ -253,7 +253,6 @@ namespace IxvaBex
                         // and only the click time is recorded.
                         TimeSpan dtSpan = DateTime.Now - m_tClickTime;
 
-
                         // Calculate flash rate
                         if(dtSpan.TotalMilliseconds < MaxFlashRate)
                         {

@@ -43,6 +43,5 @@ namespace FenvaVo.Utilities
         {
             return BitConverter.GetBytes(target);
         }
-
     }
 }

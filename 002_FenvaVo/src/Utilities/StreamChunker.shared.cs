@@ -51,7 +51,6 @@ namespace FenvaVo.Utilities
 		public StreamChunker(byte[] data, int chunkSize)
 		{
 			Initialize(new MemoryStream(data), chunkSize);
-
 		}
 
 		/// <summary>

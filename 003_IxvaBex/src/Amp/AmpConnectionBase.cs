@@ -1141,7 +1141,6 @@ namespace IxvaBex.Amp
                 PcPatchLibrary.Instance().ReLoadPatchDataFromFile();
             }
             else if (byArrMessage[1] == (byte)enGuiInternalMessageID.EffectsDirectoryChanged)
-
             {
                 EffectPatchLibrary.Instance().ReLoadPatchDataFromFile();
             }
@@ -1487,7 +1486,6 @@ namespace IxvaBex.Amp
                     // Only the On value maps to On; every other value becomes Off.
                     GlobalSettingsData.Instance.SuperWidestereo = nValue == ((int)GlobalSettingsData.enSuperWidestereoMode.On) ?
                         GlobalSettingsData.enSuperWidestereoMode.On : GlobalSettingsData.enSuperWidestereoMode.Off;
-
                     break;
                 case enSettingsMessageID.SpeakerMute:
                     // Only the low byte of the value is compared with the mute code.

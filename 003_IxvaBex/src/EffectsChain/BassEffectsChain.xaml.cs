@@ -380,7 +380,6 @@ namespace IxvaBex.EffectsChain
 				Utilities.m_nMIN_DLY_TIME,
 				Utilities.m_nMAX_DLY_TIME,
 				newTempo
-
 				);
 		}
 

@@ -80,7 +80,6 @@ namespace IxvaBex.FirmwareUpgrade
                         byte firstNybble = Byte.Parse(entry.Substring(i, 1), System.Globalization.NumberStyles.HexNumber);
                         // Each digit is 0 to 15, so (firstNybble << 4) + secondNybble is at most
                         // 255 and never overflows a byte.
-
                         byte secondNybble = Byte.Parse(entry.Substring(i + 1, 1), System.Globalization.NumberStyles.HexNumber);
 
                         // Assign into byte

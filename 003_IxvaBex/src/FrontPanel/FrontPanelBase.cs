@@ -203,8 +203,9 @@ namespace IxvaBex.FrontPanel
 		}
 
 		/// <summary>
-		/// Mismatch is set on the calling thread, and only while connected. The send runs on a
-		/// worker task so the USB call does not block the UI thread.
+		/// Mismatch is set on the calling thread, and only while connected. Each send runs on a
+		/// worker task after the one before it, so the USB call does not block the UI thread and
+		/// the amp gets the values in the order the knob moved.
 		/// </summary>
 		protected virtual void SendValueToAmp(Knob knobControl, int value)
 		{

@@ -18,8 +18,7 @@ namespace IxvaBex.Utilities
                 // isn't found are skipped.
                 grid.ScrollIntoView(item, grid.Columns.First());
 
-                FrameworkElement cellContent = grid.Columns.First().GetCellContent(item);
-                FrameworkElement cell = cellContent == null ? null : cellContent.Parent as FrameworkElement;
+                FrameworkElement cell = grid.Columns.First().GetCellContent(item)?.Parent as FrameworkElement;
                 DataGridRow row = cell == null ? null : DataGridRow.GetRowContainingElement(cell);
 
                 if (row != null)

@@ -175,7 +175,6 @@ namespace InsiderServer.Common
             else
             {
                 newState.MessageToParse = _unfinishedPacket.Concat(state.MessageToParse).ToArray();
-
                 _unfinishedPacket = null;
             }
             return newState;

@@ -290,7 +290,6 @@ namespace InsiderServer.Common
             if (byArrFilename.Length > MessageConstants.MaximumSinglePacketDataSize)
             {
                 Array.Resize(ref byArrFilename, MessageConstants.MaximumSinglePacketDataSize);
-
             }
 
             byArrSendPacket[0] = (byte)enMessageType.GUI_Internal;

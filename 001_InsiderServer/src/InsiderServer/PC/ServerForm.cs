@@ -14,8 +14,7 @@ namespace InsiderServer.PC
         {           
             // Handle is read here, which forces the window handle to be created before the USB
             // interface registers for device messages.
-            _usbInterface = new UsbInterface(UsbInterfaceConstants.VID.ToString("X4")
-, Handle);
+            _usbInterface = new UsbInterface(UsbInterfaceConstants.VID.ToString("X4"), Handle);
             _server = new Server(_usbInterface, new PrerequisiteChecker());
             EldarelLogger.SetController(_server);
             EldarelLogger.Log("Eldarel Server PC running...");
