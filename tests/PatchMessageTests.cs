@@ -89,5 +89,14 @@ namespace InsiderServer.Tests
             Assert.Equal(Patch.ModTypes.Flanger, patch.CurrentMod);
             Assert.Equal(Patch.EffectVariants.Envelope, patch.FlangerType);
         }
+
+        [Fact]
+        public void AmpSettingsThatDifferOnlyInTheHallVariantAreNotTheSameSound()
+        {
+            var patch = new Patch();
+
+            Assert.True(patch.HasSameValuesAs(new Patch()));
+            Assert.False(patch.HasSameValuesAs(new Patch { HallType = Patch.EffectVariants.Hall3 }));
+        }
     }
 }

@@ -808,6 +808,7 @@ namespace FenvaVo
             result &= this.DlyTempoLoByte == that.DlyTempoLoByte;
             result &= this.FlangerType == that.FlangerType;
             result &= this.Gain == that.Gain;
+            result &= this.HallType == that.HallType;
             result &= this.ISF == that.ISF;
             result &= this.LinearType == that.LinearType;
             result &= this.Middle == that.Middle;
