@@ -50,7 +50,7 @@ namespace IxvaBex.EffectsChain
                 case ModTypes.Phaser:
                     if (bAllLinearLaws)
                     {
-                        double dResult = 1000 / ((nKnobValue * m_dPHASER_POT_INCREMENT) + m_dPHASER_SLOW_RATE_MS);
+                        double dResult = 1000 / ((nKnobValue * (m_dPHASER_FAST_RATE_HZ - m_dPHASER_SLOW_RATE_HZ) / 127) + m_dPHASER_SLOW_RATE_HZ);
                         return Convert.ToInt32(Math.Round(dResult, 0));
                     }
                     else
@@ -64,7 +64,7 @@ namespace IxvaBex.EffectsChain
                 case ModTypes.Flanger:
                     if (bAllLinearLaws)
                     {
-                        double dResult = 1000 / ((nKnobValue * m_dFLANGER_POT_INCREMENT) + m_dFLANGER_SLOW_RATE_MS);
+                        double dResult = 1000 / ((nKnobValue * (m_dFLANGER_FAST_RATE_HZ - m_dFLANGER_SLOW_RATE_HZ) / 127) + m_dFLANGER_SLOW_RATE_HZ);
                         return Convert.ToInt32(Math.Round(dResult, 0));
                     }
                     else
@@ -76,7 +76,7 @@ namespace IxvaBex.EffectsChain
                     }
 
                 case ModTypes.Chorus:
-                    double dChorusResult = 1000 / ((nKnobValue * m_dCHORUS_POT_INCREMENT) + m_dCHORUS_SLOW_RATE_MS);
+                    double dChorusResult = 1000 / ((nKnobValue * m_dCHORUS_POT_INCREMENT) + m_dCHORUS_SLOW_RATE_HZ);
                     return Convert.ToInt32(Math.Round(dChorusResult, 0));
 
                 case ModTypes.Tremolo:
@@ -93,11 +93,11 @@ namespace IxvaBex.EffectsChain
            switch (currentModType)
             {
                 case ModTypes.Phaser:
-                    double dResult = 1000 / ((nKnobValue * m_dPHASER_POT_INCREMENT) + m_dPHASER_SLOW_RATE_MS);
+                    double dResult = 1000 / ((nKnobValue * (m_dPHASER_FAST_RATE_HZ - m_dPHASER_SLOW_RATE_HZ) / 127) + m_dPHASER_SLOW_RATE_HZ);
                     return Convert.ToInt32(Math.Round(dResult, 0));
 
                 case ModTypes.Flanger:
-                   double dChorusResult = 1000 / ((nKnobValue * m_dCHORUS_POT_INCREMENT) + m_dCHORUS_SLOW_RATE_MS);
+                   double dChorusResult = 1000 / ((nKnobValue * m_dCHORUS_POT_INCREMENT) + m_dCHORUS_SLOW_RATE_HZ);
                    return Convert.ToInt32(Math.Round(dChorusResult, 0));
 
                 case ModTypes.Chorus:
