@@ -192,10 +192,11 @@ namespace IxvaBex
 
 			private void SwitchToBassEffects()
 			{
-					// Only slot 1 of the modulations changes here. Slot 2 keeps whatever effect it
-					// held before.
+					// Slot 1 of the modulations becomes the envelope. Slot 2 is restored to the
+					// chorus because an earlier second-generation switch may have replaced it.
 					SetDistortions();
 					_modulations[1] = _effectsStore[Patch.EffectVariants.Envelope];
+					_modulations[2] = _effectsStore[Patch.EffectVariants.FirstChorus];
 			}
 
 			private void SetEffectVariant(Patch.EffectVariants effectVariant, int nSlotNum)
