@@ -49,7 +49,7 @@ namespace IxvaBex.FirmwareUpgrade
 		private bool m_bFirmwareTimedOut = false;
 		private bool m_bDspUpgradeCompleted = false;
 		private bool m_bFinalisedFirmwareUpgrade = false;
-		private ManualResetEvent m_evFirmwareUpgrade = new ManualResetEvent(false);
+		private AutoResetEvent m_evFirmwareUpgrade = new AutoResetEvent(false);
 		private enFirmwareMessageID m_enNextFirmwareMsgToSend = enFirmwareMessageID.COMMAND_DSP_RESET;
 		private int m_nFirmwareTries = 1;
 		private enFirmwareErrorStates m_enFirmwareErrorState;
@@ -136,6 +136,12 @@ namespace IxvaBex.FirmwareUpgrade
 			{
 				throw new InvalidOperationException("Firmware Upgrade is already in progress.");
 			}
+			// A later run on the same package starts again from the first session.
+			m_enNextFirmwareMsgToSend = UpdateDSPFirmware ? enFirmwareMessageID.COMMAND_DSP_RESET : enFirmwareMessageID.COMMAND_SEND_APP_CRC;
+			m_enFirmwareUpdateInProgress = enCurrentFirmwareUpdate.None;
+			m_nNextFirmwareChunkToSend = 0;
+			m_bDspUpgradeCompleted = false;
+			m_bFinalisedFirmwareUpgrade = false;
 			// Set before the start command goes out, so the amp's echo of it is treated as part of
 			// this update.
 			IsUpgradingFirmware = true;
@@ -145,7 +151,7 @@ namespace IxvaBex.FirmwareUpgrade
 			Thread.Sleep(5000);
 			m_tFirmwareTimeout.Start(_firmwareTimeout);
 			m_evFirmwareUpgrade.Set();
-			return null;
+			return Task.Factory.StartNew(() => { });
 		}
 
 		private void SendFirmwareUpdate(enFirmwareMessageID enCommand)
@@ -320,12 +326,17 @@ namespace IxvaBex.FirmwareUpgrade
 			m_enFirmwareErrorState = (enFirmwareErrorStates)message[0];
 			if (IsUpgradingFirmware)
 			{
-				// While upgrading, the echo of the start command only stops the timeout and does
-				// not advance the worker.
+				// While upgrading, the echo of the start command stops the timeout. It advances the
+				// worker only when the worker itself resent the command after a timeout, to reopen
+				// the segment that was in progress.
 				if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.COMMAND_READ_BOOT_INFO)
 				{
 					Deployment.Current.Dispatcher.BeginInvoke(() => m_tFirmwareTimeout.Stop());
-					return new Task(() => { });
+					if (m_enLastFirmwareMsgSent == enFirmwareMessageID.COMMAND_READ_BOOT_INFO && m_enFirmwareUpdateInProgress != enCurrentFirmwareUpdate.None)
+					{
+						m_evFirmwareUpgrade.Set();
+					}
+					return Task.Factory.StartNew(() => { });
 				}
 			}
 
@@ -388,7 +399,8 @@ namespace IxvaBex.FirmwareUpgrade
 						{
 							if (!IsUpgradingFirmware)
 							{
-								StartFirmwareUpdateAsync();
+								// The start signals the worker itself.
+								return StartFirmwareUpdateAsync();
 							}
 						}
 						else if (m_enLastFirmwareMsgReceived == enFirmwareMessageID.COMMAND_VERIFY)
@@ -419,15 +431,15 @@ namespace IxvaBex.FirmwareUpgrade
 					m_evFirmwareUpgrade.Set();
 				}
 			}
-			return new Task(() => { });
+			return Task.Factory.StartNew(() => { });
 		}
 
 		private void FirmwareUpgrade_DoWork(object sender, DoWorkEventArgs e)
 		{
 			while (true)
 			{
-				// One message is sent per signal. The event is reset afterwards, so the worker
-				// waits for the next reply or timeout.
+				// One message is sent per signal. The event resets as the worker wakes, so a reply
+				// that arrives while the message is still being sent signals the next one.
 				m_evFirmwareUpgrade.WaitOne();
 				if (IsUpgradingFirmware)
 				{
@@ -443,7 +455,6 @@ namespace IxvaBex.FirmwareUpgrade
 						});
 					}
 				}
-				m_evFirmwareUpgrade.Reset();
 			}
 		}
 
