@@ -1144,10 +1144,11 @@ namespace IxvaBex
                 if (!toolbar.ManualMode && (nActive > 0) && (nActive <= m_ampConnection.CurrentAmpRange.StandardPatchStorageSlots))
                 {
                     List<DataGridRow> patches = DataGridUtilities.GetRows(dataAmpPatches);
-                    if (patches.Count > 0 && (patches.Count <= m_ampConnection.CurrentAmpRange.StandardPatchStorageSlots))
+                    if (nActive <= patches.Count && (patches.Count <= m_ampConnection.CurrentAmpRange.StandardPatchStorageSlots))
                     {
                         // Rows are in slot order, with index 0 being slot 1. For example, active
-                        // slot 3 colours patches[2].
+                        // slot 3 colours patches[2]. While fewer rows than that are found, none is
+                        // coloured.
                         patches[nActive - 1].Foreground = m_brCurrentPatchRowColor;
                     }
                 }
